@@ -1,5 +1,6 @@
 namespace JohnPorkMod.Survivors.JohnPork
 {
+    using RoR2;
     using UnityEngine;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using HG;
 using JohnPorkMod.Modules;
 using R2API;
 using RoR2;

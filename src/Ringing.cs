@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HG;
 using R2API;
 using RoR2;
 using UnityEngine;

@@ -9,7 +9,6 @@ using R2API.Utils;
 using AncientScepter;
 using JohnPorkMod.Survivors.JohnPork;
 using JohnPorkMod.Modules;
-using On;
 
 namespace JohnPorkMod
 {

@@ -1,0 +1,59 @@
+using EntityStates;
+using UnityEngine;
+
+namespace JohnPorkMod.Modules
+{
+    /// <summary>Values for Skills.CreateSkillDef; unset fields keep a plain SkillDef's defaults.</summary>
+    public class SkillDefInfo
+    {
+        public string skillName;
+        public string skillNameToken;
+        public string skillDescriptionToken;
+        public string[] keywordTokens = new string[0];
+        public Sprite skillIcon;
+
+        public SerializableEntityStateType activationState;
+        public string activationStateMachineName = "Weapon";
+        public InterruptPriority interruptPriority = InterruptPriority.Any;
+
+        public float baseRechargeInterval = 1f;
+        public int baseMaxStock = 1;
+        public int rechargeStock = 1;
+        public int requiredStock = 1;
+        public int stockToConsume = 1;
+
+        public bool resetCooldownTimerOnUse = false;
+        public bool fullRestockOnAssign = true;
+        public bool dontAllowPastMaxStocks = false;
+        public bool beginSkillCooldownOnSkillEnd = false;
+        public bool mustKeyPress = false;
+
+        public bool isCombatSkill = true;
+        public bool canceledFromSprinting = false;
+        public bool cancelSprintingOnActivation = true;
+        public bool forceSprintDuringState = false;
+
+        /// <summary>Empty info, all defaults.</summary>
+        public SkillDefInfo()
+        {
+        }
+
+        /// <summary>Info for a primary-style skill, with no cooldown; an agile skill keeps sprinting and shows the Agile keyword.</summary>
+        public SkillDefInfo(string skillName, string skillNameToken, string skillDescriptionToken, Sprite skillIcon,
+            SerializableEntityStateType activationState, string activationStateMachineName, bool agile)
+        {
+            this.skillName = skillName;
+            this.skillNameToken = skillNameToken;
+            this.skillDescriptionToken = skillDescriptionToken;
+            this.skillIcon = skillIcon;
+            this.activationState = activationState;
+            this.activationStateMachineName = activationStateMachineName;
+            baseRechargeInterval = 0f;
+            cancelSprintingOnActivation = !agile;
+            if (agile)
+            {
+                keywordTokens = new[] { "KEYWORD_AGILE" };
+            }
+        }
+    }
+}

@@ -1,0 +1,387 @@
+// Stand-in for the engine's frame loop (UnityEngine): time, script messages (Awake, Start, Update, FixedUpdate,
+// LateUpdate, OnEnable, OnDisable, OnDestroy) on the live objects of the scene, coroutines, destruction and scenes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static float frameTime, fixedClock, realClock, frameDelta, unscaledDelta;
+        internal static bool inFixed;
+        public static float time => inFixed ? fixedClock : frameTime;
+        public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
+        public static float fixedTime => fixedClock;
+        public static float fixedDeltaTime { get; set; } = 1f / 60f;
+        public static float unscaledDeltaTime => unscaledDelta;
+        public static float unscaledTime => realClock;
+        public static float realtimeSinceStartup => realClock;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; internal set; }
+        public static bool inFixedTimeStep => inFixed;
+    }
+
+    public static class Application
+    {
+        public static bool runInBackground { get; set; }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => StandIn.Engine.Output("[Info   :   Unity] " + message);
+        public static void LogWarning(object message) => StandIn.Engine.Output("[Warning:   Unity] " + message);
+        public static void LogError(object message) => StandIn.Engine.Output("[Error  :   Unity] " + message);
+        public static void LogException(Exception e) => StandIn.Engine.Output("[Error  :   Unity] " + e);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object waitingOn;
+        internal float resumeAt;
+        internal int yieldedFrame;
+        internal bool done;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public void Reset() { }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly float until;
+        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
+        public override bool keepWaiting => Time.realtimeSinceStartup < until;
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public bool IsValid() => name != null;
+    }
+
+    public static class SceneManager
+    {
+        public static Scene GetActiveScene() => new Scene { name = StandIn.Engine.sceneName };
+        public static void LoadScene(string name) => StandIn.Engine.LoadScene(name);
+    }
+}
+
+namespace StandIn
+{
+    /// <summary>The engine's side of the stand-in: which objects are live, the frame step and the scene.</summary>
+    public static class Engine
+    {
+        private static readonly HashSet<GameObject> roots = new HashSet<GameObject>();
+        private static readonly HashSet<GameObject> kept = new HashSet<GameObject>();
+        private static readonly HashSet<Component> awoken = new HashSet<Component>();
+        private static readonly HashSet<Component> started = new HashSet<Component>();
+        private static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        private static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
+        private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        private static int prefabMode;
+        private static float fixedDebt;
+        internal static string sceneName = "";
+
+        /// <summary>Runs after every fixed step's FixedUpdate messages (the physics step).</summary>
+        public static event Action<float> physicsStep;
+        /// <summary>Where log lines go; the console by default.</summary>
+        public static Action<string> output = Console.WriteLine;
+
+        internal static void Output(string line) => output(line);
+
+        /// <summary>While the returned scope is open, new game objects are prefabs, not live scene objects.</summary>
+        public static IDisposable BuildingPrefabs()
+        {
+            prefabMode++;
+            return new Scope();
+        }
+
+        private sealed class Scope : IDisposable
+        {
+            public void Dispose() => prefabMode--;
+        }
+
+        /// <summary>Copies a prefab as a new prefab: no message runs on the copy.</summary>
+        public static GameObject CopyPrefab(GameObject original) => (GameObject)Object.Copy(original, false);
+
+        public static bool IsLive(GameObject go) => go && roots.Contains(go.transform.root.gameObject);
+
+        internal static Scene SceneOf(GameObject go) => IsLive(go) ? new Scene { name = kept.Contains(go.transform.root.gameObject) ? "DontDestroyOnLoad" : sceneName } : default;
+
+        internal static void AddRoot(GameObject go, bool live)
+        {
+            if (!live || prefabMode > 0) return;
+            roots.Add(go);
+            Wake(go);
+        }
+
+        internal static void Reparented(GameObject go, bool wasRoot)
+        {
+            if (go.transform.parent == null)
+            {
+                if (prefabMode == 0 && !wasRoot) roots.Add(go);
+            }
+            else roots.Remove(go);
+        }
+
+        internal static void Added(Component c)
+        {
+            if (IsLive(c.gameObject) && c.gameObject.activeInHierarchy) WakeComponent(c);
+        }
+
+        internal static void ActiveChanged(GameObject go, bool wasActive)
+        {
+            if (!IsLive(go) || wasActive == go.activeInHierarchy) return;
+            if (go.activeInHierarchy) Wake(go);
+            else foreach (var b in go.GetComponentsInChildren<Behaviour>(true).Where(x => x.enabled)) Send(b, "OnDisable");
+        }
+
+        internal static void EnabledChanged(Behaviour b)
+        {
+            if (!IsLive(b.gameObject) || !b.gameObject.activeInHierarchy) return;
+            if (!awoken.Contains(b)) WakeComponent(b);
+            else Send(b, b.enabled ? "OnEnable" : "OnDisable");
+        }
+
+        private static void Wake(GameObject go)
+        {
+            foreach (var g in go.transform.Walk(false).ToList())
+                foreach (var c in g.components.ToList())
+                    if (c && !awoken.Contains(c)) WakeComponent(c);
+        }
+
+        private static void WakeComponent(Component c)
+        {
+            awoken.Add(c);
+            Send(c, "Awake");
+            if (c && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy) Send(c, "OnEnable");
+        }
+
+        /// <summary>Calls a script message by name, as the engine does, logging what it throws.</summary>
+        public static void Send(Component c, string message)
+        {
+            var type = c.GetType();
+            if (!messages.TryGetValue((type, message), out var m))
+            {
+                for (var t = type; t != null && m == null; t = t.BaseType)
+                    m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                messages[(type, message)] = m;
+            }
+            if (m == null || !c) return;
+            try
+            {
+                m.Invoke(c, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
+        }
+
+        /// <summary>Every active game object and component of the live scene.</summary>
+        public static IEnumerable<Object> LiveObjects()
+        {
+            foreach (var root in roots.ToList())
+                foreach (var g in root.transform.Walk(false))
+                {
+                    yield return g;
+                    foreach (var c in g.components.ToList())
+                        if (c) yield return c;
+                }
+        }
+
+        private static List<Behaviour> Running() => LiveObjects().OfType<Behaviour>().Where(b => b.enabled && awoken.Contains(b)).ToList();
+
+        private static void Broadcast(string message)
+        {
+            foreach (var b in Running())
+                if (b && b.isActiveAndEnabled) Send(b, message);
+        }
+
+        private static void RunStarts()
+        {
+            foreach (var b in Running())
+                if (b && b.isActiveAndEnabled && started.Add(b)) Send(b, "Start");
+        }
+
+        /// <summary>Runs one frame of dt real seconds: fixed steps, Update, coroutines, LateUpdate, destruction.</summary>
+        public static void Step(float dt)
+        {
+            Time.realClock += dt;
+            Time.unscaledDelta = dt;
+            float scaled = dt * Time.timeScale;
+            RunStarts();
+            fixedDebt += scaled;
+            while (fixedDebt >= Time.fixedDeltaTime * 0.999f)
+            {
+                fixedDebt -= Time.fixedDeltaTime;
+                Time.inFixed = true;
+                Time.fixedClock += Time.fixedDeltaTime;
+                Broadcast("FixedUpdate");
+                physicsStep?.Invoke(Time.fixedDeltaTime);
+                ResumeWhere(y => y is WaitForFixedUpdate);
+                Time.inFixed = false;
+            }
+            Time.frameTime += scaled;
+            Time.frameDelta = scaled;
+            Time.frameCount++;
+            RunStarts();
+            Broadcast("Update");
+            Resume(Ready);
+            Broadcast("LateUpdate");
+            ResumeWhere(y => y is WaitForEndOfFrame);
+            foreach (var d in doomed.Where(d => d.at <= Time.time).ToList())
+            {
+                doomed.Remove(d);
+                DestroyNow(d.obj);
+            }
+        }
+
+        private static bool Ready(Coroutine co)
+        {
+            switch (co.waitingOn)
+            {
+                case null: return Time.frameCount > co.yieldedFrame;
+                case WaitForSeconds _: return Time.time >= co.resumeAt;
+                case CustomYieldInstruction c: return !c.keepWaiting;
+                case Coroutine other: return other.done;
+                case IEnumerator e: return !e.MoveNext();
+                default: return false;
+            }
+        }
+
+        private static void ResumeWhere(Func<object, bool> test) => Resume(co => test(co.waitingOn));
+
+        private static void Resume(Func<Coroutine, bool> ready)
+        {
+            foreach (var co in coroutines.ToList())
+            {
+                if (co.done) continue;
+                if (!co.owner || !co.owner.isActiveAndEnabled) co.done = true;
+                else if (ready(co)) Advance(co);
+            }
+            coroutines.RemoveAll(c => c.done);
+        }
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            var co = new Coroutine { owner = owner };
+            co.stack.Push(routine);
+            coroutines.Add(co);
+            Advance(co);
+            return co;
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner, Coroutine which)
+        {
+            foreach (var co in coroutines.Where(c => c.owner == owner && (which == null || c == which))) co.done = true;
+        }
+
+        private static void Advance(Coroutine co)
+        {
+            while (co.stack.Count > 0)
+            {
+                bool more;
+                try
+                {
+                    more = co.stack.Peek().MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    break;
+                }
+                if (!more)
+                {
+                    co.stack.Pop();
+                    continue;
+                }
+                var y = co.stack.Peek().Current;
+                if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+                {
+                    co.stack.Push(nested);
+                    continue;
+                }
+                co.waitingOn = y;
+                co.yieldedFrame = Time.frameCount;
+                if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
+                return;
+            }
+            co.done = true;
+        }
+
+        internal static void DestroyLater(Object o, float delay) => doomed.Add((o, Time.time + delay));
+
+        internal static void DestroyNow(Object o)
+        {
+            if (!o) return;
+            if (o is GameObject go)
+            {
+                foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
+                foreach (var c in go.components.ToList()) Retire(c);
+                go.transform.parentTransform?.children.Remove(go.transform);
+                go.transform.parentTransform = null;
+                roots.Remove(go);
+                kept.Remove(go);
+                go.destroyed = true;
+            }
+            else if (o is Transform t) DestroyNow(t.gameObject);
+            else if (o is Component c)
+            {
+                Retire(c);
+                c.gameObject.components.Remove(c);
+            }
+            else o.destroyed = true;
+        }
+
+        private static void Retire(Component c)
+        {
+            if (awoken.Remove(c))
+            {
+                if (c is Behaviour b && b.isActiveAndEnabled) Send(c, "OnDisable");
+                Send(c, "OnDestroy");
+            }
+            started.Remove(c);
+            c.destroyed = true;
+        }
+
+        internal static void KeepOnLoad(GameObject go)
+        {
+            if (go) kept.Add(go.transform.root.gameObject);
+        }
+
+        /// <summary>Opens a scene: every live root not kept across loads is destroyed.</summary>
+        public static void LoadScene(string name)
+        {
+            foreach (var root in roots.Where(r => !kept.Contains(r)).ToList()) DestroyNow(root);
+            sceneName = name;
+        }
+    }
+}

@@ -1,0 +1,371 @@
+// Stand-in for the engine's object model (UnityEngine): objects with the engine's "destroyed equals null",
+// game objects with components, transforms, scriptable objects, and copying a prefab with its children.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute
+    {
+        public RequireComponent(Type t) { }
+    }
+
+    public enum Space { World, Self }
+    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+
+    public partial class Object
+    {
+        private static int nextId;
+        private readonly int id = ++nextId;
+        internal bool destroyed;
+        private string objectName = "";
+
+        public virtual string name { get => objectName; set => objectName = value; }
+        public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() => id;
+
+        public static implicit operator bool(Object o) => (object)o != null && !o.destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = !a, bn = !b;
+            return an || bn ? an && bn : ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object o) => o is Object u ? this == u : o == null && !this;
+        public override int GetHashCode() => id;
+        public override string ToString() => name + " (" + GetType().Name + ")";
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Copy(original, true);
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
+        {
+            var copy = Instantiate(original);
+            copy.transform.SetPositionAndRotation(position, rotation);
+            return copy;
+        }
+        public static GameObject Instantiate(GameObject original, Transform parent)
+        {
+            var copy = Instantiate(original);
+            copy.transform.SetParent(parent, false);
+            return copy;
+        }
+
+        /// <summary>Copies an object: a game object with its children and components (live in the scene or
+        /// kept as a prefab); any other object field by field.</summary>
+        internal static Object Copy(Object original, bool live)
+        {
+            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject root = original is Component c ? c.gameObject : original as GameObject;
+            if (root == null)
+            {
+                var clone = (Object)original.MemberwiseClone();
+                clone.destroyed = false;
+                clone.name = original.name + "(Clone)";
+                return clone;
+            }
+            var map = new Dictionary<Object, Object>();
+            var copy = root.CloneTree(null, map);
+            copy.name = root.name + "(Clone)";
+            foreach (var pair in map)
+            {
+                if (pair.Key is Component from && !(from is Transform))
+                    Cloner.CopyFields(from, (Component)pair.Value, map);
+            }
+            StandIn.Engine.AddRoot(copy, live);
+            return map[original];
+        }
+
+        public static void Destroy(Object o) => Destroy(o, 0f);
+        public static void Destroy(Object o, float delay)
+        {
+            if (o) StandIn.Engine.DestroyLater(o, delay);
+        }
+        public static void DestroyImmediate(Object o) => StandIn.Engine.DestroyNow(o);
+        public static void DestroyImmediate(Object o, bool allowAssets) => StandIn.Engine.DestroyNow(o);
+        public static void DontDestroyOnLoad(Object o) => StandIn.Engine.KeepOnLoad(o is Component c ? c.gameObject : o as GameObject);
+
+        public static T[] FindObjectsOfType<T>() where T : Object => StandIn.Engine.LiveObjects().OfType<T>().ToArray();
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        public static ScriptableObject CreateInstance(Type t) => (ScriptableObject)Activator.CreateInstance(t, true);
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        private bool selfActive = true;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] types)
+        {
+            this.name = name;
+            AttachComponent(new Transform());
+            StandIn.Engine.AddRoot(this, true);
+            foreach (var t in types) AddComponent(t);
+        }
+        private GameObject(string name, bool active)
+        {
+            this.name = name;
+            selfActive = active;
+        }
+
+        public Transform transform => (Transform)components[0];
+        public GameObject gameObject => this;
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public bool activeSelf => selfActive;
+        public bool activeInHierarchy => selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public UnityEngine.SceneManagement.Scene scene => StandIn.Engine.SceneOf(this);
+
+        public void SetActive(bool value)
+        {
+            if (selfActive == value) return;
+            bool was = activeInHierarchy;
+            selfActive = value;
+            StandIn.Engine.ActiveChanged(this, was);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type t)
+        {
+            var c = AttachComponent((Component)Activator.CreateInstance(t, true));
+            StandIn.Engine.Added(c);
+            return c;
+        }
+        private Component AttachComponent(Component c)
+        {
+            c.owner = this;
+            components.Add(c);
+            return c;
+        }
+
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(x => (x as Object));
+        public Component GetComponent(Type t) => components.FirstOrDefault(x => x && t.IsInstanceOfType(x));
+        public T[] GetComponents<T>() => components.Where(x => x).OfType<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.Walk(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t; t = t.parent)
+            {
+                var c = t.gameObject.GetComponent<T>();
+                if (c != null) return c;
+            }
+            return default;
+        }
+        public bool CompareTag(string t) => tag == t;
+
+        /// <summary>Copies this object and its children, recording every copied object in map.</summary>
+        internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)
+        {
+            var copy = new GameObject(name, selfActive) { layer = layer, tag = tag };
+            map[this] = copy;
+            foreach (var c in components)
+            {
+                if (!c) continue;
+                var cc = copy.AttachComponent((Component)Activator.CreateInstance(c.GetType(), true));
+                if (c is Behaviour b) ((Behaviour)cc).enabled = b.enabled;
+                map[c] = cc;
+            }
+            var t = copy.transform;
+            t.parentTransform = parent;
+            parent?.children.Add(t);
+            t.localPosition = transform.localPosition;
+            t.localRotation = transform.localRotation;
+            t.localScale = transform.localScale;
+            foreach (var child in transform.children.ToArray()) child.gameObject.CloneTree(t, map);
+            return copy;
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject owner;
+        public GameObject gameObject => owner;
+        public Transform transform => owner?.transform;
+        public override string name { get => owner ? owner.name : base.name; set { if (owner) owner.name = value; } }
+        public string tag => owner.tag;
+        public T GetComponent<T>() => owner.GetComponent<T>();
+        public Component GetComponent(Type t) => owner.GetComponent(t);
+        public bool TryGetComponent<T>(out T c) => (c = owner.GetComponent<T>()) != null;
+        public T[] GetComponents<T>() => owner.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
+        public bool CompareTag(string t) => owner.tag == t;
+    }
+
+    public class Behaviour : Component
+    {
+        private bool isEnabled = true;
+        public bool enabled
+        {
+            get => isEnabled;
+            set
+            {
+                if (isEnabled == value) return;
+                isEnabled = value;
+                StandIn.Engine.EnabledChanged(this);
+            }
+        }
+        public bool isActiveAndEnabled => isEnabled && owner && owner.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine) => StandIn.Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => StandIn.Engine.StopCoroutines(this, routine);
+        public void StopAllCoroutines() => StandIn.Engine.StopCoroutines(this, null);
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentTransform;
+        internal readonly List<Transform> children = new List<Transform>();
+        public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Transform parent { get => parentTransform; set => SetParent(value, true); }
+        public Transform root => parentTransform ? parentTransform.root : this;
+        public int childCount => children.Count;
+        public Transform GetChild(int i) => children[i];
+        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+
+        public Vector3 position
+        {
+            get => parentTransform ? parentTransform.TransformPoint(localPosition) : localPosition;
+            set => localPosition = parentTransform ? parentTransform.InverseTransformPoint(value) : value;
+        }
+        public Quaternion rotation
+        {
+            get => parentTransform ? parentTransform.rotation * localRotation : localRotation;
+            set => localRotation = parentTransform ? Quaternion.Inverse(parentTransform.rotation) * value : value;
+        }
+        public Vector3 lossyScale => parentTransform ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale;
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 right => rotation * Vector3.right;
+
+        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
+            return new Vector3(s.x != 0f ? l.x / s.x : 0f, s.y != 0f ? l.y / s.y : 0f, s.z != 0f ? l.z / s.z : 0f);
+        }
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+
+        public void SetPositionAndRotation(Vector3 p, Quaternion r)
+        {
+            position = p;
+            rotation = r;
+        }
+        public void Rotate(Vector3 euler, Space space = Space.Self)
+        {
+            var q = Quaternion.Euler(euler);
+            if (space == Space.Self) localRotation = localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void LookAt(Vector3 target) => forward = target - position;
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            Vector3 pos = position, scale = lossyScale;
+            Quaternion rot = rotation;
+            bool wasRoot = parentTransform == null;
+            parentTransform?.children.Remove(this);
+            parentTransform = p;
+            p?.children.Add(this);
+            StandIn.Engine.Reparented(gameObject, wasRoot);
+            if (!worldPositionStays) return;
+            position = pos;
+            rotation = rot;
+            Vector3 ps = p ? p.lossyScale : Vector3.one;
+            localScale = new Vector3(ps.x != 0f ? scale.x / ps.x : 0f, ps.y != 0f ? scale.y / ps.y : 0f, ps.z != 0f ? scale.z / ps.z : 0f);
+        }
+
+        public Transform Find(string n)
+        {
+            var parts = n.Split('/');
+            Transform t = this;
+            foreach (var part in parts)
+            {
+                t = t.children.FirstOrDefault(c => c.name == part);
+                if (!t) return null;
+            }
+            return t;
+        }
+
+        /// <summary>This object and every descendant, skipping inactive branches unless asked.</summary>
+        internal IEnumerable<GameObject> Walk(bool includeInactive)
+        {
+            if (!includeInactive && !gameObject.activeInHierarchy) yield break;
+            yield return gameObject;
+            foreach (var c in children.ToArray())
+                foreach (var g in c.Walk(includeInactive))
+                    yield return g;
+        }
+    }
+
+    /// <summary>Copies a component's fields as the engine serializes them (public or [SerializeField]),
+    /// pointing references to objects of the copied tree at their copies.</summary>
+    internal static class Cloner
+    {
+        private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Type[] engineBases = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
+
+        private static FieldInfo[] Fields(Type t)
+        {
+            if (fieldCache.TryGetValue(t, out var f)) return f;
+            var list = new List<FieldInfo>();
+            for (var x = t; x != null && x != typeof(object) && !engineBases.Contains(x); x = x.BaseType)
+                list.AddRange(x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(fi => !fi.IsNotSerialized && !fi.IsInitOnly && (fi.IsPublic || fi.IsDefined(typeof(SerializeField), false))));
+            return fieldCache[t] = list.ToArray();
+        }
+
+        public static void CopyFields(object from, object to, Dictionary<Object, Object> map)
+        {
+            foreach (var f in Fields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
+        }
+
+        private static object CopyValue(object v, Dictionary<Object, Object> map)
+        {
+            switch (v)
+            {
+                case null: return null;
+                case Object o: return map.TryGetValue(o, out var c) ? c : o;
+                case string _: return v;
+                case Array a:
+                    var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                    for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
+                    return na;
+                case IList l when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var nl = (IList)Activator.CreateInstance(v.GetType());
+                    foreach (var e in l) nl.Add(CopyValue(e, map));
+                    return nl;
+            }
+            var t = v.GetType();
+            if (t.IsPrimitive || t.IsEnum || t.Namespace != null && t.Namespace.StartsWith("System")) return v;
+            if (!t.IsValueType && !t.IsSerializable) return v;
+            var copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
+            CopyFields(v, copy, map);
+            return copy;
+        }
+    }
+}

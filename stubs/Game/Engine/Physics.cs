@@ -1,0 +1,240 @@
+// Stand-in for the engine's physics (UnityEngine): colliders (boxes, spheres, capsules taken as boxes), queries
+// against the live colliders of the scene by layer mask, and rigidbodies moved by gravity and forces.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Q = UnityEngine.QueryTriggerInteraction;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    public partial struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) => m.value;
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+    }
+
+    public partial struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform => collider ? collider.transform : null;
+        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
+    }
+
+    /// <summary>A collider; its world shape is a sphere (radius &gt; 0) or an oriented box (centre, rotation, half size).</summary>
+    public abstract partial class Collider : Behaviour
+    {
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal abstract void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float radius);
+
+        public Bounds bounds
+        {
+            get
+            {
+                Shape(out var c, out var r, out var h, out float rad);
+                return rad > 0f ? new Bounds(c, Vector3.one * rad * 2f) : Physics.BoxBounds(c, r, h);
+            }
+        }
+
+        public Vector3 ClosestPoint(Vector3 p)
+        {
+            Shape(out var c, out var r, out var h, out float rad);
+            if (rad > 0f) return (p - c).magnitude <= rad ? p : c + (p - c).normalized * rad;
+            return c + r * Physics.Clamp(Quaternion.Inverse(r) * (p - c), h);
+        }
+
+        /// <summary>The box of local size s on this transform.</summary>
+        internal void Box(Vector3 center, Vector3 s, out Vector3 c, out Quaternion r, out Vector3 h, out float rad)
+        {
+            Vector3 l = Vector3.Scale(s, transform.lossyScale) * 0.5f;
+            c = transform.TransformPoint(center);
+            r = transform.rotation;
+            h = new Vector3(Math.Abs(l.x), Math.Abs(l.y), Math.Abs(l.z));
+            rad = 0f;
+        }
+    }
+
+    public partial class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad) => Box(center, size, out c, out r, out h, out rad);
+    }
+
+    public partial class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad)
+        {
+            Box(center, Vector3.one, out c, out r, out h, out rad);
+            rad = radius * 2f * Math.Max(h.x, Math.Max(h.y, h.z));
+        }
+    }
+
+    /// <summary>A capsule, taken as the box around it (direction 0, 1, 2 = x, y, z).</summary>
+    public partial class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad)
+        {
+            Vector3 s = Vector3.one * radius * 2f;
+            s[direction] = Math.Max(height, radius * 2f);
+            Box(center, s, out c, out r, out h, out rad);
+        }
+    }
+
+    /// <summary>Each physics step, unless kinematic, gravity (when used) and its velocity move its transform.</summary>
+    public partial class Rigidbody : Component
+    {
+        static Rigidbody() { StandIn.Engine.physicsStep += Simulate; }
+
+        public float mass = 1f;
+        public bool useGravity = true, isKinematic, freezeRotation;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void MovePosition(Vector3 p) => position = p;
+
+        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) => velocity += Change(f, mode);
+        /// <summary>Spins by a torque in local axes (the inertia taken as the mass).</summary>
+        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => angularVelocity += Change(rotation * t, mode);
+        private Vector3 Change(Vector3 f, ForceMode mode) => mode == ForceMode.Force ? f * Time.fixedDeltaTime / mass
+            : mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime : mode == ForceMode.Impulse ? f / mass : f;
+
+        private static void Simulate(float dt)
+        {
+            foreach (var rb in StandIn.Engine.LiveObjects().OfType<Rigidbody>().ToList())
+            {
+                if (!rb || rb.isKinematic) continue;
+                if (rb.useGravity) rb.velocity += Physics.gravity * dt;
+                rb.position += rb.velocity * dt;
+                Vector3 w = rb.angularVelocity;
+                if (!rb.freezeRotation && w.sqrMagnitude > 0f) rb.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rb.rotation;
+            }
+        }
+    }
+
+    public partial class Joint : Component
+    {
+        public Rigidbody connectedBody;
+    }
+
+    public partial class CharacterJoint : Joint { }
+
+    /// <summary>Queries against the enabled colliders of live active objects whose layer is in the mask (triggers
+    /// included unless QueryTriggerInteraction.Ignore).</summary>
+    public static partial class Physics
+    {
+        public const int DefaultRaycastLayers = -5, AllLayers = -1;
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        internal static Vector3 Clamp(Vector3 l, Vector3 h) => new Vector3(Mathf.Clamp(l.x, -h.x, h.x), Mathf.Clamp(l.y, -h.y, h.y), Mathf.Clamp(l.z, -h.z, h.z));
+
+        internal static Bounds BoxBounds(Vector3 c, Quaternion r, Vector3 h)
+        {
+            Vector3 a = r * new Vector3(h.x, 0f, 0f), b = r * new Vector3(0f, h.y, 0f), d = r * new Vector3(0f, 0f, h.z);
+            return new Bounds(c, 2f * new Vector3(Math.Abs(a.x) + Math.Abs(b.x) + Math.Abs(d.x), Math.Abs(a.y) + Math.Abs(b.y) + Math.Abs(d.y), Math.Abs(a.z) + Math.Abs(b.z) + Math.Abs(d.z)));
+        }
+
+        private static IEnumerable<Collider> Colliders(int mask, Q q) => StandIn.Engine.LiveObjects().OfType<Collider>().Where(c => c.enabled
+            && (mask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == Q.Ignore));
+
+        /// <summary>The nearest collider the ray (thickened by radius) enters within maxDistance; a ray starting
+        /// inside a collider does not hit it, as in the engine.</summary>
+        private static bool Cast(Vector3 o, Vector3 dir, float radius, float maxDistance, int mask, Q q, out RaycastHit hit)
+        {
+            dir = dir.normalized;
+            hit = new RaycastHit { distance = float.PositiveInfinity };
+            foreach (var col in Colliders(mask, q))
+            {
+                col.Shape(out var c, out var r, out var h, out float rad);
+                float t = -1f;
+                Vector3 n = Vector3.zero;
+                if (rad > 0f)
+                {
+                    float R = rad + radius, b = Vector3.Dot(o - c, dir), cc = (o - c).sqrMagnitude - R * R;
+                    if (cc > 0f && b * b >= cc)
+                    {
+                        t = -b - Mathf.Sqrt(b * b - cc);
+                        n = (o + dir * t - c).normalized;
+                    }
+                }
+                else
+                {
+                    Vector3 lo = Quaternion.Inverse(r) * (o - c), ld = Quaternion.Inverse(r) * dir, hh = h + Vector3.one * radius;
+                    float near = float.NegativeInfinity, far = float.PositiveInfinity;
+                    int axis = -1;
+                    for (int i = 0; i < 3; i++)
+                    {
+                        if (Math.Abs(ld[i]) < 1e-8f)
+                        {
+                            if (Math.Abs(lo[i]) > hh[i]) far = -1f;
+                            continue;
+                        }
+                        float t1 = (-Math.Sign(ld[i]) * hh[i] - lo[i]) / ld[i], t2 = (Math.Sign(ld[i]) * hh[i] - lo[i]) / ld[i];
+                        if (t1 > near)
+                        {
+                            near = t1;
+                            axis = i;
+                        }
+                        far = Math.Min(far, t2);
+                    }
+                    if (axis >= 0 && near <= far && near >= 0f)
+                    {
+                        t = near;
+                        n[axis] = -Math.Sign(ld[axis]);
+                        n = r * n;
+                    }
+                }
+                if (t >= 0f && t <= maxDistance && t < hit.distance) hit = new RaycastHit { distance = t, normal = n, point = o + dir * t - n * radius, collider = col };
+            }
+            return hit.collider;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
+            Cast(origin, direction, 0f, maxDistance, layerMask, q, out _);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
+            Cast(origin, direction, 0f, maxDistance, layerMask, q, out hitInfo);
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
+            Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, q, out _);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
+            Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, q, out hitInfo);
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) => Linecast(start, end, out _, layerMask, q);
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
+            Cast(start, end - start, 0f, (end - start).magnitude, layerMask, q, out hitInfo);
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
+            int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) => Cast(origin, direction, radius, maxDistance, layerMask, q, out hitInfo);
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
+            Cast(ray.origin, ray.direction, radius, maxDistance, layerMask, q, out hitInfo);
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, Q q = Q.UseGlobal) =>
+            Colliders(layerMask, q).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents) => OverlapBox(center, halfExtents, Quaternion.identity);
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, Q q = Q.UseGlobal) =>
+            Colliders(layerMask, q).Where(col =>
+            {
+                col.Shape(out var c, out var r, out var h, out float rad);
+                Vector3 l = Quaternion.Inverse(orientation) * (c - center);
+                return rad > 0f ? (Clamp(l, halfExtents) - l).sqrMagnitude <= rad * rad : BoxesOverlap(center, orientation, halfExtents, c, r, h);
+            }).ToArray();
+
+        /// <summary>Separating-axis test of two oriented boxes.</summary>
+        private static bool BoxesOverlap(Vector3 ca, Quaternion ra, Vector3 ha, Vector3 cb, Quaternion rb, Vector3 hb)
+        {
+            Vector3[] a = { ra * Vector3.right, ra * Vector3.up, ra * Vector3.forward }, b = { rb * Vector3.right, rb * Vector3.up, rb * Vector3.forward };
+            float Extent(Vector3[] u, Vector3 h, Vector3 ax) => Math.Abs(Vector3.Dot(u[0], ax)) * h.x + Math.Abs(Vector3.Dot(u[1], ax)) * h.y + Math.Abs(Vector3.Dot(u[2], ax)) * h.z;
+            return a.Concat(b).Concat(a.SelectMany(x => b.Select(y => Vector3.Cross(x, y)))).Where(ax => ax.sqrMagnitude > 1e-8f)
+                .All(ax => Math.Abs(Vector3.Dot(cb - ca, ax)) <= Extent(a, ha, ax) + Extent(b, hb, ax));
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the engine's random numbers (UnityEngine.Random), seeded per run unless InitState is called.
+namespace UnityEngine
+{
+    public static partial class Random
+    {
+        private static System.Random rng = new System.Random();
+        public static void InitState(int seed) => rng = new System.Random(seed);
+        public static float value => (float)rng.NextDouble();
+        /// <summary>A float in [min, max].</summary>
+        public static float Range(float min, float max) => min + (max - min) * value;
+        /// <summary>An int in [min, max), or min when max &lt;= min.</summary>
+        public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
+    }
+}

@@ -1,0 +1,89 @@
+// Stand-in for R2API (the modding API library for the game): prefab clones, language tokens, modded damage types, sound banks and stat hooks.
+using System;
+using RoR2;
+using UnityEngine;
+
+namespace R2API
+{
+    public static partial class PrefabAPI
+    {
+        /// <summary>A prefab copy of the object, named exactly nameToGive.</summary>
+        public static GameObject InstantiateClone(this GameObject g, string nameToGive, bool registerNetwork = true)
+        {
+            var copy = StandIn.Engine.CopyPrefab(g);
+            copy.name = nameToGive;
+            return copy;
+        }
+    }
+
+    public static partial class LanguageAPI
+    {
+        public static void Add(string key, string value) => Language.SetString("en", key, value);
+        public static void Add(string key, string value, string language) => Language.SetString(language, key, value);
+    }
+
+    public static partial class DamageAPI
+    {
+        public enum ModdedDamageType { }
+
+        private static int reserved;
+
+        /// <summary>A new modded damage type: its bit in DamageTypeCombo.moddedDamageTypes.</summary>
+        public static ModdedDamageType ReserveDamageType() => (ModdedDamageType)reserved++;
+
+        private static ulong Bit(ModdedDamageType t) => 1UL << (int)t;
+        public static void AddModdedDamageType(ref DamageTypeCombo combo, ModdedDamageType t) => combo.moddedDamageTypes |= Bit(t);
+        public static void AddModdedDamageType(this OverlapAttack attack, ModdedDamageType t) => attack.damageType.moddedDamageTypes |= Bit(t);
+        public static void AddModdedDamageType(this BlastAttack attack, ModdedDamageType t) => attack.damageType.moddedDamageTypes |= Bit(t);
+        public static bool HasModdedDamageType(this DamageInfo info, ModdedDamageType t) => (info.damageType.moddedDamageTypes & Bit(t)) != 0;
+    }
+
+    public static partial class SoundAPI
+    {
+        public static partial class SoundBanks
+        {
+            /// <summary>Loads a sound bank file and returns its id.</summary>
+            public static uint Add(string path) => StandIn.Sound.LoadBank(path);
+        }
+    }
+
+    public static partial class RecalculateStatsAPI
+    {
+        public delegate void StatHookEventHandler(CharacterBody sender, StatHookEventArgs args);
+
+        /// <summary>Raised for every body whenever its stats are recalculated.</summary>
+        public static event StatHookEventHandler GetStatCoefficients;
+
+        public partial class StatHookEventArgs
+        {
+            public float armorAdd, baseHealthAdd, baseMoveSpeedAdd, moveSpeedMultAdd, baseDamageAdd, damageMultAdd, attackSpeedMultAdd;
+        }
+
+        /// <summary>Stand-in entry called by CharacterBody.RecalculateStats: what the hooks add to the body's stats.</summary>
+        public static StatHookEventArgs Collect(CharacterBody body)
+        {
+            var args = new StatHookEventArgs();
+            GetStatCoefficients?.Invoke(body, args);
+            return args;
+        }
+    }
+}
+
+namespace R2API.Utils
+{
+    public enum CompatibilityLevel { NoNeedForSync, EveryoneMustHaveMod }
+    public enum VersionStrictness { DifferentModVersionsAreOk, EveryoneNeedSameModVersion }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
+    public partial class NetworkCompatibility : Attribute
+    {
+        public CompatibilityLevel CompatibilityLevel { get; }
+        public VersionStrictness VersionStrictness { get; }
+
+        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.EveryoneNeedSameModVersion)
+        {
+            CompatibilityLevel = compatibility;
+            VersionStrictness = versionStrictness;
+        }
+    }
+}

@@ -1,0 +1,128 @@
+// Stand-in for the game's character models (RoR2): ModelLocator, ChildLocator, CharacterModel, skins, hurtboxes,
+// hitboxes and the ragdoll's parts.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace RoR2;
+
+public partial class ModelLocator : MonoBehaviour
+{
+    public Transform modelTransform, modelBaseTransform;
+}
+
+/// <summary>Named transforms of a model.</summary>
+public partial class ChildLocator : MonoBehaviour
+{
+    [Serializable]
+    public partial struct NameTransformPair
+    {
+        public string name;
+        public Transform transform;
+    }
+
+    public NameTransformPair[] transformPairs = new NameTransformPair[0];
+
+    public int FindChildIndex(string childName) => Array.FindIndex(transformPairs, p => p.name == childName);
+    public Transform FindChild(int index) => index >= 0 && index < transformPairs.Length ? transformPairs[index].transform : null;
+    public Transform FindChild(string childName) => FindChild(FindChildIndex(childName));
+}
+
+/// <summary>The body's model: its renderers with their default materials, applied on Awake and by skins.</summary>
+public partial class CharacterModel : MonoBehaviour
+{
+    [Serializable]
+    public partial struct RendererInfo
+    {
+        public Renderer renderer;
+        public Material defaultMaterial;
+        public ShadowCastingMode defaultShadowCastingMode;
+        public bool ignoreOverlays;
+    }
+
+    public CharacterBody body;
+    public RendererInfo[] baseRendererInfos = new RendererInfo[0];
+    public bool autoPopulateLightInfos;
+
+    private void Awake() => ApplyMaterials();
+
+    public void ApplyMaterials()
+    {
+        foreach (var info in baseRendererInfos)
+            if (info.renderer && info.defaultMaterial) info.renderer.sharedMaterial = info.defaultMaterial;
+    }
+}
+
+public partial class ModelSkinController : MonoBehaviour
+{
+    public SkinDef[] skins = new SkinDef[0];
+    public int currentSkinIndex;
+
+    public void ApplySkin(int skinIndex)
+    {
+        if (skinIndex < 0 || skinIndex >= skins.Length || !skins[skinIndex]) return;
+        skins[skinIndex].Apply(gameObject);
+        currentSkinIndex = skinIndex;
+    }
+}
+
+/// <summary>A skin: materials for the model's renderers, named as the renderers of rootObject.</summary>
+public partial class SkinDef : ScriptableObject
+{
+    public string nameToken;
+    public Sprite icon;
+    public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
+    public GameObject rootObject;
+    public UnlockableDef unlockableDef;
+
+    /// <summary>Puts the skin's renderer infos, matched to this model's renderers by name, into its CharacterModel.</summary>
+    public void Apply(GameObject modelObject)
+    {
+        var renderers = modelObject.GetComponentsInChildren<Renderer>(true);
+        var infos = rendererInfos.Select(i =>
+        {
+            var r = i.renderer;
+            i.renderer = renderers.FirstOrDefault(x => x == r) ?? (r ? renderers.FirstOrDefault(x => x.name == r.name) : null);
+            return i;
+        }).Where(i => i.renderer).ToArray();
+        var model = modelObject.GetComponent<CharacterModel>();
+        if (model) model.baseRendererInfos = infos;
+        foreach (var i in infos)
+            if (i.defaultMaterial) i.renderer.sharedMaterial = i.defaultMaterial;
+    }
+}
+
+public partial class HurtBox : MonoBehaviour
+{
+    public HealthComponent healthComponent;
+    public HurtBoxGroup hurtBoxGroup;
+    public short indexInGroup = -1;
+    public bool isBullseye, isSniperTarget;
+
+    public TeamIndex teamIndex => TeamComponent.GetObjectTeam(healthComponent ? healthComponent.gameObject : null);
+    public Collider collider => GetComponent<Collider>();
+}
+
+public partial class HurtBoxGroup : MonoBehaviour
+{
+    public HurtBox[] hurtBoxes = new HurtBox[0];
+    public HurtBox mainHurtBox;
+}
+
+/// <summary>A box volume (its transform's position, rotation and scale) that a melee attack hits through.</summary>
+public partial class HitBox : MonoBehaviour
+{
+}
+
+public partial class HitBoxGroup : MonoBehaviour
+{
+    public string groupName;
+    public HitBox[] hitBoxes = new HitBox[0];
+}
+
+public partial class RagdollController : MonoBehaviour
+{
+    public Transform[] bones = new Transform[0];
+    public MonoBehaviour[] componentsToDisableOnRagdoll = new MonoBehaviour[0];
+}

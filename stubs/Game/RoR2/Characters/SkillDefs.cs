@@ -1,0 +1,111 @@
+// Stand-in for the game's skill definitions (RoR2.Skills): SkillDef, SteppedSkillDef and SkillFamily.
+using System;
+using EntityStates;
+using UnityEngine;
+
+namespace RoR2.Skills;
+
+/// <summary>A skill: the state it puts on its machine, its stock and recharge.</summary>
+public partial class SkillDef : ScriptableObject
+{
+    public string skillName, skillNameToken, skillDescriptionToken;
+    public string[] keywordTokens = new string[0];
+    public Sprite icon;
+    public SerializableEntityStateType activationState;
+    public string activationStateMachineName = "Weapon";
+    public InterruptPriority interruptPriority = InterruptPriority.Any;
+    public float baseRechargeInterval = 1f;
+    public int baseMaxStock = 1, rechargeStock = 1, requiredStock = 1, stockToConsume = 1;
+    public bool resetCooldownTimerOnUse, fullRestockOnAssign = true, dontAllowPastMaxStocks, beginSkillCooldownOnSkillEnd, mustKeyPress;
+    public bool isCombatSkill = true, canceledFromSprinting, cancelSprintingOnActivation = true, forceSprintDuringState;
+    public int skillIndex = -1;
+
+    public virtual object OnAssigned(GenericSkill skillSlot) => null;
+    public virtual void OnFixedUpdate(GenericSkill skillSlot) { }
+    public virtual bool IsReady(GenericSkill skillSlot) => skillSlot.stock >= requiredStock;
+
+    public virtual bool CanExecute(GenericSkill skillSlot)
+    {
+        var m = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);
+        return IsReady(skillSlot) && m && m.CanInterruptState(interruptPriority);
+    }
+
+    public virtual EntityState InstantiateNextState(GenericSkill skillSlot)
+    {
+        var state = activationState.Instantiate();
+        if (state is ISkillState s) s.activatorSkillSlot = skillSlot;
+        return state;
+    }
+
+    /// <summary>Consumes the stock, then puts the new state on the machine at this skill's interrupt priority.</summary>
+    public virtual void OnExecute(GenericSkill skillSlot)
+    {
+        var m = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);
+        skillSlot.stock -= stockToConsume;
+        if (resetCooldownTimerOnUse) skillSlot.rechargeStopwatch = 0f;
+        if (cancelSprintingOnActivation && skillSlot.characterBody) skillSlot.characterBody.isSprinting = false;
+        m.SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
+    }
+}
+
+/// <summary>A combo skill: each use hands its step to the state and advances; a pause longer than the grace time
+/// after the previous step's state ended starts again at step 0.</summary>
+public partial class SteppedSkillDef : SkillDef
+{
+    public interface IStepSetter
+    {
+        void SetStep(int i);
+    }
+
+    public class InstanceData
+    {
+        public int step;
+        public float idleTime;
+    }
+
+    public int stepCount = 2;
+    public float stepGraceDuration = 0.1f;
+
+    public override object OnAssigned(GenericSkill skillSlot) => new InstanceData();
+
+    public override EntityState InstantiateNextState(GenericSkill skillSlot)
+    {
+        var state = base.InstantiateNextState(skillSlot);
+        if (state is IStepSetter s) s.SetStep(((InstanceData)skillSlot.skillInstanceData).step);
+        return state;
+    }
+
+    public override void OnExecute(GenericSkill skillSlot)
+    {
+        var d = (InstanceData)skillSlot.skillInstanceData;
+        base.OnExecute(skillSlot);
+        d.step = (d.step + 1) % Math.Max(1, stepCount);
+        d.idleTime = 0f;
+    }
+
+    public override void OnFixedUpdate(GenericSkill skillSlot)
+    {
+        var d = (InstanceData)skillSlot.skillInstanceData;
+        var m = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);
+        if (m && m.state?.GetType() == activationState.stateType) d.idleTime = 0f;
+        else d.idleTime += Time.fixedDeltaTime;
+        if (d.idleTime > stepGraceDuration) d.step = 0;
+    }
+}
+
+public partial class SkillFamily : ScriptableObject
+{
+    [Serializable]
+    public partial struct Variant
+    {
+        public SkillDef skillDef;
+        public UnlockableDef unlockableDef;
+        public ViewablesCatalog.Node viewableNode;
+    }
+
+    public Variant[] variants = new Variant[0];
+    public uint defaultVariantIndex;
+    public int catalogIndex = -1;
+
+    public SkillDef defaultSkillDef => defaultVariantIndex < variants.Length ? variants[defaultVariantIndex].skillDef : null;
+}

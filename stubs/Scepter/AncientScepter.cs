@@ -1,0 +1,93 @@
+// Stand-in for the scepter mod (AncientScepter): its item, given through the game's content, and the skill upgrades other mods register, put on a body's slot while its master holds the item.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using BepInEx;
+using R2API;
+using RoR2;
+using RoR2.ContentManagement;
+using RoR2.Skills;
+using UnityEngine;
+
+namespace AncientScepter
+{
+    [BepInPlugin("com.DestroyedClone.AncientScepter", "StandaloneAncientScepter", "1.1.1")]
+    [BepInDependency("com.bepis.r2api")]
+    public partial class AncientScepterMain : BaseUnityPlugin, IContentPackProvider
+    {
+        public string identifier => Info.Metadata.GUID;
+
+        private void Awake()
+        {
+            new AncientScepterItem();
+            LanguageAPI.Add(AncientScepterItem.instance.ItemDef.nameToken, "Ancient Scepter");
+            ContentManager.collectContentPackProviders += add => add(this);
+        }
+
+        private void FixedUpdate() => AncientScepterItem.instance.UpdateOverrides();
+
+        public IEnumerator LoadStaticContentAsync(LoadStaticContentAsyncArgs args)
+        {
+            yield break;
+        }
+
+        public IEnumerator GenerateContentPackAsync(GetContentPackAsyncArgs args)
+        {
+            args.output.itemDefs.Add(new[] { AncientScepterItem.instance.ItemDef });
+            yield break;
+        }
+
+        public IEnumerator FinalizeAsync(FinalizeAsyncArgs args)
+        {
+            yield break;
+        }
+    }
+
+    /// <summary>One item of the mod; the single instance is ItemBase&lt;T&gt;.instance.</summary>
+    public abstract partial class ItemBase<T> where T : ItemBase<T>
+    {
+        public static T instance { get; private set; }
+        public ItemDef ItemDef;
+        protected ItemBase() { instance = (T)this; }
+    }
+
+    public partial class AncientScepterItem : ItemBase<AncientScepterItem>
+    {
+        private readonly List<(SkillDef def, string bodyName, SkillSlot slot, int variant)> upgrades = new List<(SkillDef, string, SkillSlot, int)>();
+
+        public AncientScepterItem()
+        {
+            ItemDef = ScriptableObject.CreateInstance<ItemDef>();
+            ItemDef.name = "AncientScepter";
+            ItemDef.nameToken = "ITEM_ANCIENTSCEPTER_NAME";
+        }
+
+        /// <summary>Records that the body's slot, when on that variant, becomes replacingDef with the item; false for a repeat or no skill.</summary>
+        public bool RegisterScepterSkill(SkillDef replacingDef, string targetBodyName, SkillSlot targetSlot, int targetVariant)
+        {
+            if (!replacingDef || targetVariant < 0 || upgrades.Any(u => u.bodyName == targetBodyName && u.slot == targetSlot && u.variant == targetVariant)) return false;
+            upgrades.Add((replacingDef, targetBodyName, targetSlot, targetVariant));
+            return true;
+        }
+
+        /// <summary>Overrides each registered slot of each live body whose master holds the item; takes it back otherwise.</summary>
+        internal void UpdateOverrides()
+        {
+            foreach (var body in CharacterBody.readOnlyInstancesList)
+            {
+                if (!body || !body.skillLocator) continue;
+                string bodyName = BodyCatalog.GetBodyName(body.bodyIndex);
+                bool held = body.master && body.master.inventory.GetItemCount(ItemDef) > 0;
+                foreach (var u in upgrades.Where(u => u.bodyName == bodyName))
+                {
+                    var slot = body.skillLocator.GetSkill(u.slot);
+                    if (!slot) continue;
+                    var variants = slot.skillFamily.variants;
+                    if (held && u.variant < variants.Length && slot.baseSkill == variants[u.variant].skillDef)
+                        slot.SetSkillOverride(this, u.def, GenericSkill.SkillOverridePriority.Upgrade);
+                    else slot.UnsetSkillOverride(this, u.def, GenericSkill.SkillOverridePriority.Upgrade);
+                }
+            }
+        }
+    }
+}
