@@ -6,11 +6,11 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    [AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ClientAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)] public partial class ServerAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)] public partial class ClientAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)] public partial class CommandAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
-    public class SyncVarAttribute : Attribute
+    public partial class SyncVarAttribute : Attribute
     {
         public string hook;
     }
@@ -52,7 +52,6 @@ namespace UnityEngine.Networking
         public bool isClient => true;
         /// <summary>False unless the game marks the object as the local player's.</summary>
         public bool isLocalPlayer { get; set; }
-        public NetworkInstanceId netId => GetComponent<NetworkIdentity>()?.netId ?? default;
     }
 
     public partial class NetworkWriter
@@ -61,11 +60,8 @@ namespace UnityEngine.Networking
         private readonly BinaryWriter w;
         public NetworkWriter() { w = new BinaryWriter(stream, Encoding.UTF8); }
 
-        public short Position => (short)stream.Position;
         public void Write(byte v) => w.Write(v);
         public void Write(int v) => w.Write(v);
-        public void Write(uint v) => w.Write(v);
-        public void Write(ulong v) => w.Write(v);
         public void Write(float v) => w.Write(v);
         public void Write(bool v) => w.Write(v);
         public void Write(string v) => w.Write(v ?? "");
@@ -85,11 +81,8 @@ namespace UnityEngine.Networking
         public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer), Encoding.UTF8); }
         public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
 
-        public uint Position => (uint)r.BaseStream.Position;
         public byte ReadByte() => r.ReadByte();
         public int ReadInt32() => r.ReadInt32();
-        public uint ReadUInt32() => r.ReadUInt32();
-        public ulong ReadUInt64() => r.ReadUInt64();
         public float ReadSingle() => r.ReadSingle();
         public bool ReadBoolean() => r.ReadBoolean();
         public string ReadString() => r.ReadString();

@@ -23,7 +23,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform => collider ? collider.transform : null;
-        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
     }
 
     /// <summary>A collider; its world shape is a sphere (radius &gt; 0) or an oriented box (centre, rotation, half size).</summary>

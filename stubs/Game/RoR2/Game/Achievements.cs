@@ -1,4 +1,4 @@
-// Stand-in for the game's achievements (RoR2, RoR2.Achievements): definitions from [RegisterAchievement], one tracker per local user, body requirements and granting.
+// Stand-in for the game's achievements (RoR2, RoR2.Achievements): definitions from [RegisterAchievement], one tracker per local user with its body requirement, granting.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,100 +10,63 @@ namespace RoR2
     [AttributeUsage(AttributeTargets.Class)]
     public partial class RegisterAchievementAttribute : Attribute
     {
-        public readonly string identifier;
-        public readonly string unlockableRewardIdentifier;
-        public readonly string prerequisiteAchievementIdentifier;
+        public readonly string identifier, unlockableRewardIdentifier, prerequisiteAchievementIdentifier;
         public readonly uint lunarCoinReward;
         public readonly Type serverTrackerType;
 
         public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
         {
-            this.identifier = identifier;
-            this.unlockableRewardIdentifier = unlockableRewardIdentifier;
-            this.prerequisiteAchievementIdentifier = prerequisiteAchievementIdentifier;
-            this.lunarCoinReward = lunarCoinReward;
-            this.serverTrackerType = serverTrackerType;
+            (this.identifier, this.unlockableRewardIdentifier, this.prerequisiteAchievementIdentifier) = (identifier, unlockableRewardIdentifier, prerequisiteAchievementIdentifier);
+            (this.lunarCoinReward, this.serverTrackerType) = (lunarCoinReward, serverTrackerType);
         }
     }
 
     public partial class AchievementDef
     {
-        public string identifier;
-        public string unlockableRewardIdentifier;
-        public string prerequisiteAchievementIdentifier;
-        public string nameToken;
-        public string descriptionToken;
+        public string identifier, unlockableRewardIdentifier, prerequisiteAchievementIdentifier, nameToken, descriptionToken;
         public uint lunarCoinReward;
-        public Type type;
-        public Type serverTrackerType;
+        public Type type, serverTrackerType;
     }
 
     public static partial class AchievementManager
     {
         private static readonly Dictionary<string, AchievementDef> defs = new Dictionary<string, AchievementDef>();
-        private static readonly List<BaseAchievement> installed = new List<BaseAchievement>();
-        public static int achievementCount => defs.Count;
 
         public static AchievementDef GetAchievementDef(string identifier) => identifier != null && defs.TryGetValue(identifier, out var d) ? d : null;
 
-        /// <summary>Stand-in entry: makes a definition for each [RegisterAchievement] class in these assemblies.</summary>
+        /// <summary>Stand-in entry: a definition for each [RegisterAchievement] achievement class of these assemblies.</summary>
         public static void CollectAchievementDefs(IEnumerable<Assembly> assemblies)
         {
-            foreach (var t in assemblies.Distinct().SelectMany(Types).Where(t => t != null && !t.IsAbstract && typeof(BaseAchievement).IsAssignableFrom(t)))
+            foreach (var t in assemblies.Distinct().SelectMany(a => a.GetTypes()).Where(t => !t.IsAbstract && typeof(BaseAchievement).IsAssignableFrom(t)))
             {
                 var a = t.GetCustomAttribute<RegisterAchievementAttribute>();
                 if (a == null) continue;
-                string id = a.identifier.ToUpperInvariant();
+                string token = "ACHIEVEMENT_" + a.identifier.ToUpperInvariant();
                 defs[a.identifier] = new AchievementDef
                 {
-                    identifier = a.identifier,
-                    unlockableRewardIdentifier = a.unlockableRewardIdentifier,
-                    prerequisiteAchievementIdentifier = a.prerequisiteAchievementIdentifier,
-                    nameToken = "ACHIEVEMENT_" + id + "_NAME",
-                    descriptionToken = "ACHIEVEMENT_" + id + "_DESCRIPTION",
-                    lunarCoinReward = a.lunarCoinReward,
-                    type = t,
-                    serverTrackerType = a.serverTrackerType,
+                    identifier = a.identifier, unlockableRewardIdentifier = a.unlockableRewardIdentifier, prerequisiteAchievementIdentifier = a.prerequisiteAchievementIdentifier,
+                    nameToken = token + "_NAME", descriptionToken = token + "_DESCRIPTION", lunarCoinReward = a.lunarCoinReward, type = t, serverTrackerType = a.serverTrackerType,
                 };
             }
         }
 
-        private static IEnumerable<Type> Types(Assembly a)
-        {
-            try
-            {
-                return a.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                return e.Types;
-            }
-        }
-
-        /// <summary>Starts tracking, for this user, every achievement its profile does not have yet.</summary>
+        /// <summary>Starts tracking, for this user, each achievement its profile does not have yet.</summary>
         internal static void OnLocalUserAdded(LocalUser user)
         {
             foreach (var def in defs.Values.Where(d => !user.userProfile.HasAchievement(d.identifier)))
             {
                 var a = (BaseAchievement)Activator.CreateInstance(def.type);
-                a.achievementDef = def;
-                a.localUser = user;
-                a.userProfile = user.userProfile;
-                installed.Add(a);
+                (a.achievementDef, a.localUser, a.userProfile) = (def, user, user.userProfile);
                 a.Install();
             }
-        }
-
-        internal static void Uninstall(BaseAchievement a)
-        {
-            if (installed.Remove(a)) a.Uninstall();
         }
     }
 }
 
 namespace RoR2.Achievements
 {
-    /// <summary>One achievement tracked for one local user.</summary>
+    /// <summary>One achievement tracked for one local user. With a required body, OnBodyRequirementMet runs once the user's
+    /// body is of it, and OnBodyRequirementBroken once it becomes another (a destroyed body changes nothing).</summary>
     public abstract partial class BaseAchievement
     {
         public LocalUser localUser;
@@ -111,11 +74,14 @@ namespace RoR2.Achievements
         public AchievementDef achievementDef;
         protected BodyIndex requiredBodyIndex = BodyIndex.None;
         protected bool meetsBodyRequirement { get; private set; }
+        private bool installed;
 
-        internal void Install() => OnInstall();
-        internal void Uninstall() => OnUninstall();
+        internal void Install()
+        {
+            installed = true;
+            OnInstall();
+        }
 
-        /// <summary>Looks up the required body and follows the user's body changes when there is one.</summary>
         protected virtual void OnInstall()
         {
             requiredBodyIndex = LookUpRequiredBodyIndex();
@@ -127,9 +93,7 @@ namespace RoR2.Achievements
         protected virtual void OnUninstall()
         {
             localUser.onBodyChanged -= UpdateBodyRequirement;
-            if (!meetsBodyRequirement) return;
-            meetsBodyRequirement = false;
-            OnBodyRequirementBroken();
+            if (meetsBodyRequirement) SetMeets(false);
         }
 
         protected virtual BodyIndex LookUpRequiredBodyIndex() => BodyIndex.None;
@@ -139,18 +103,23 @@ namespace RoR2.Achievements
         private void UpdateBodyRequirement()
         {
             bool meets = localUser.cachedBody && localUser.cachedBody.bodyIndex == requiredBodyIndex;
-            if (meets == meetsBodyRequirement) return;
+            if (meets != meetsBodyRequirement) SetMeets(meets);
+        }
+
+        private void SetMeets(bool meets)
+        {
             meetsBodyRequirement = meets;
             if (meets) OnBodyRequirementMet();
             else OnBodyRequirementBroken();
         }
 
-        /// <summary>Gives the achievement (and its unlockable) to the profile and stops tracking it.</summary>
+        /// <summary>Gives the achievement and its unlockable to the profile, and stops tracking it.</summary>
         public void Grant()
         {
-            if (userProfile.HasAchievement(achievementDef.identifier)) return;
+            if (!installed) return;
+            installed = false;
             userProfile.AddAchievement(achievementDef.identifier, true);
-            AchievementManager.Uninstall(this);
+            OnUninstall();
         }
     }
 }

@@ -9,9 +9,7 @@ namespace RoR2
     public partial struct BlendableVector3
     {
         public Vector3 value;
-        public float alpha;
-        public BlendableVector3(Vector3 value) { this.value = value; alpha = 1f; }
-        public static implicit operator BlendableVector3(Vector3 value) => new BlendableVector3(value);
+        public static implicit operator BlendableVector3(Vector3 value) => new BlendableVector3 { value = value };
     }
 
     public partial struct CharacterCameraParamsData

@@ -100,16 +100,11 @@ namespace RoR2
             effectDefs = defs;
             for (int i = 0; i < defs.Length; i++) defs[i].index = (EffectIndex)i;
         }
-
-        public static EffectDef GetEffectDef(EffectIndex i) => CatalogUtil.At(effectDefs, (int)i);
-        public static EffectIndex FindEffectIndexFromPrefab(GameObject prefab) => effectDefs.FirstOrDefault(d => d.prefab == prefab)?.index ?? EffectIndex.Invalid;
     }
 
     public static partial class ProjectileCatalog
     {
         public static GameObject[] projectilePrefabs = new GameObject[0];
-        public static GameObject GetProjectilePrefab(int i) => CatalogUtil.At(projectilePrefabs, i);
-        public static int FindProjectileIndex(string name) => Array.FindIndex(projectilePrefabs, p => p.name == name);
     }
 
     public partial class NetworkSoundEventDef : ScriptableObject
@@ -155,7 +150,6 @@ namespace RoR2
             for (int i = 0; i < defs.Length; i++) defs[i].itemIndex = (ItemIndex)i;
         }
 
-        public static ItemDef GetItemDef(ItemIndex i) => CatalogUtil.At(itemDefs, (int)i);
         public static ItemIndex FindItemIndex(string name) => itemDefs.FirstOrDefault(d => d.name == name)?.itemIndex ?? ItemIndex.None;
     }
 
@@ -167,7 +161,6 @@ namespace RoR2
 
         public int GetItemCount(ItemIndex i) => counts.TryGetValue(i, out int n) ? n : 0;
         public int GetItemCount(ItemDef def) => def ? GetItemCount(def.itemIndex) : 0;
-        public void RemoveItem(ItemIndex i, int count = 1) => GiveItem(i, -count);
 
         public void GiveItem(ItemIndex i, int count = 1)
         {

@@ -16,33 +16,33 @@ namespace RoR2.ContentManagement
         IEnumerator FinalizeAsync(FinalizeAsyncArgs args);
     }
 
-    public partial class LoadStaticContentAsyncArgs
+    /// <summary>What a provider's step gets: a place to report its progress (0..1).</summary>
+    public abstract partial class ContentLoadArgs
     {
         public float progress;
         public void ReportProgress(float fraction) => progress = fraction;
     }
 
-    public partial class GetContentPackAsyncArgs
+    public partial class LoadStaticContentAsyncArgs : ContentLoadArgs { }
+    public partial class FinalizeAsyncArgs : ContentLoadArgs { }
+    public partial class GetContentPackAsyncArgs : ContentLoadArgs
     {
-        public float progress;
         public ContentPack output = new ContentPack();
-        public void ReportProgress(float fraction) => progress = fraction;
-    }
-
-    public partial class FinalizeAsyncArgs
-    {
-        public float progress;
-        public void ReportProgress(float fraction) => progress = fraction;
     }
 
     /// <summary>A list of assets of one kind in a content pack.</summary>
-    public partial class NamedAssetCollection<T> : IEnumerable<T>
+    public partial class NamedAssetCollection<T> : IEnumerable<T>, ICopyable
     {
         private readonly List<T> items = new List<T>();
         public void Add(T[] assets) => items.AddRange(assets);
         public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
-        internal void CopyTo(NamedAssetCollection<T> dest) => dest.Add(items.ToArray());
+        void ICopyable.CopyTo(object dest) => ((NamedAssetCollection<T>)dest).Add(items.ToArray());
+    }
+
+    internal interface ICopyable
+    {
+        void CopyTo(object dest);
     }
 
     public partial class ContentPack
@@ -65,18 +65,8 @@ namespace RoR2.ContentManagement
         public static void Copy(ContentPack src, ContentPack dest)
         {
             dest.identifier = src.identifier;
-            src.bodyPrefabs.CopyTo(dest.bodyPrefabs);
-            src.masterPrefabs.CopyTo(dest.masterPrefabs);
-            src.projectilePrefabs.CopyTo(dest.projectilePrefabs);
-            src.survivorDefs.CopyTo(dest.survivorDefs);
-            src.unlockableDefs.CopyTo(dest.unlockableDefs);
-            src.skillDefs.CopyTo(dest.skillDefs);
-            src.skillFamilies.CopyTo(dest.skillFamilies);
-            src.entityStateTypes.CopyTo(dest.entityStateTypes);
-            src.buffDefs.CopyTo(dest.buffDefs);
-            src.effectDefs.CopyTo(dest.effectDefs);
-            src.networkSoundEventDefs.CopyTo(dest.networkSoundEventDefs);
-            src.itemDefs.CopyTo(dest.itemDefs);
+            foreach (var f in typeof(ContentPack).GetFields().Where(f => typeof(ICopyable).IsAssignableFrom(f.FieldType)))
+                ((ICopyable)f.GetValue(src)).CopyTo(f.GetValue(dest));
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's start and its developer console (RoR2.Console): booting with the loader, the title scene, and the plain commands that play a run.
+// Stand-in for the game's start and its developer console (RoR2.Console): boot with the loader, the title scene, and the plain commands that play a run.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace RoR2
 {
-    /// <summary>The game's console; commands run at once, a bad command or argument throws.</summary>
+    /// <summary>The game's console: commands run at once; a bad command or argument throws.</summary>
     public partial class Console : MonoBehaviour
     {
         public static Console instance { get; private set; }
@@ -28,13 +28,22 @@ namespace RoR2
             switch (a[0])
             {
                 case "loadout_set_skill_variant":
-                    SetSkillVariant(user, a[1], int.Parse(a[2]));
+                    int slot = int.TryParse(a[1], out int n) ? n : Array.IndexOf(StandIn.Game.slotNames, a[1]);
+                    var skill = StandIn.Game.Slots(BodyCatalog.GetBodyPrefab(user.bodyIndexPreference)?.GetComponent<SkillLocator>())[slot];
+                    int variant = int.Parse(a[2]);
+                    if (!skill || variant < 0 || variant >= skill.skillFamily.variants.Length) throw new ArgumentException($"no variant {variant} in slot {a[1]}");
+                    user.localUser.userProfile.skillVariants[slot] = variant;
                     break;
                 case "run_begin":
                     StandIn.Game.BeginRun(F(1));
                     break;
                 case "spawn_enemy":
-                    SpawnEnemy(a[1], V(2));
+                    var prefab = MasterCatalog.FindMasterPrefab(a[1]);
+                    if (!prefab) throw new ArgumentException("no master " + a[1]);
+                    var master = Instantiate(prefab).GetComponent<CharacterMaster>();
+                    master.teamIndex = TeamIndex.Monster;
+                    var body = master.SpawnBody(V(2), Quaternion.identity);
+                    if (F(3) > 0f && body.characterMotor) body.characterMotor.useGravity = false;
                     break;
                 case "spawn_wall":
                     var wall = new GameObject("Wall") { layer = LayerIndex.world.intVal };
@@ -46,61 +55,39 @@ namespace RoR2
                     break;
                 case "give_item":
                     var item = ItemCatalog.FindItemIndex(a[1]);
-                    if (item == ItemIndex.None) throw new ArgumentException("no item " + a[1]);
-                    if (!user.master) throw new InvalidOperationException("no run");
-                    user.master.GetComponent<Inventory>().GiveItem(item, a.Length > 2 ? int.Parse(a[2]) : 1);
+                    if (item == ItemIndex.None || !user.master) throw new ArgumentException(item == ItemIndex.None ? "no item " + a[1] : "no run");
+                    user.master.inventory.GiveItem(item, a.Length > 2 ? int.Parse(a[2]) : 1);
                     break;
                 case "run_end":
-                    var ending = a[1] == "win" ? RoR2Content.GameEndings.MainEnding : a[1] == "obliterate" ? RoR2Content.GameEndings.ObliterationEnding
-                        : a[1] == "lose" ? RoR2Content.GameEndings.StandardLoss : throw new ArgumentException("ending: win, obliterate or lose");
-                    StandIn.Game.EndRun(ending);
+                    int e = Array.IndexOf(new[] { "win", "obliterate", "lose" }, a[1]);
+                    if (e < 0 || !Run.instance) throw new ArgumentException(e < 0 ? "ending: win, obliterate or lose" : "no run");
+                    StandIn.Game.EndRun(new[] { RoR2Content.GameEndings.MainEnding, RoR2Content.GameEndings.ObliterationEnding, RoR2Content.GameEndings.StandardLoss }[e]);
                     break;
                 default:
                     throw new ArgumentException("unknown command " + a[0]);
             }
-        }
-
-        /// <summary>loadout_set_skill_variant &lt;primary|secondary|utility|special|0..3&gt; &lt;variant&gt;: for the next run.</summary>
-        private static void SetSkillVariant(NetworkUser user, string slotName, int variant)
-        {
-            int slot = int.TryParse(slotName, out int n) ? n : Array.IndexOf(StandIn.Game.slotNames, slotName);
-            var skill = StandIn.Game.Slots(BodyCatalog.GetBodyPrefab(user.bodyIndexPreference)?.GetComponent<SkillLocator>())[slot];
-            if (!skill || variant < 0 || variant >= skill.skillFamily.variants.Length) throw new ArgumentException($"no variant {variant} in slot {slotName}");
-            user.localUser.userProfile.skillVariants[slot] = variant;
-        }
-
-        /// <summary>spawn_enemy &lt;master&gt; &lt;x y z&gt;: a monster-team copy of that master with its body there; above the ground it floats.</summary>
-        private static void SpawnEnemy(string masterName, Vector3 position)
-        {
-            var prefab = MasterCatalog.FindMasterPrefab(masterName);
-            if (!prefab) throw new ArgumentException("no master " + masterName);
-            var master = Instantiate(prefab).GetComponent<CharacterMaster>();
-            master.teamIndex = TeamIndex.Monster;
-            var body = master.SpawnBody(position, Quaternion.identity);
-            if (position.y > 0f && body.characterMotor) body.characterMotor.useGravity = false;
         }
     }
 }
 
 namespace StandIn
 {
-    /// <summary>The game's side of the stand-in: boot, frames, and the run's begin and end.</summary>
+    /// <summary>The game's side of the stand-in: boot, frames, and a run's begin and end.</summary>
     public static partial class Game
     {
         internal static readonly string[] slotNames = { "primary", "secondary", "utility", "special" };
 
         internal static GenericSkill[] Slots(SkillLocator l) => l ? new[] { l.primary, l.secondary, l.utility, l.special } : new GenericSkill[4];
 
-        /// <summary>Starts the game on this folder: loader and plugins, content, achievements, one local user, the title.</summary>
+        /// <summary>Starts the game on this folder: the loader and its plugins, content, achievements, one local user, the title.</summary>
         public static void Boot(string gameDir)
         {
             BepInEx.Paths.SetGameRoot(gameDir);
             Chainloader.Start();
             ContentManager.LoadContent();
             AchievementManager.CollectAchievementDefs(Chainloader.PluginInfos.Values.Where(p => p.Instance).Select(p => p.Instance.GetType().Assembly));
-            var root = new GameObject("GameRoot");
+            var root = new GameObject("GameRoot", typeof(RoR2.Console));
             UnityEngine.Object.DontDestroyOnLoad(root);
-            root.AddComponent<RoR2.Console>();
             LocalUserManager.AddUser("Player");
             OpenTitle();
         }
@@ -110,49 +97,44 @@ namespace StandIn
         private static void OpenTitle()
         {
             Engine.LoadScene("title");
-            new GameObject("MainMenu").AddComponent<MainMenuController>();
+            new GameObject("MainMenu", typeof(MainMenuController));
         }
 
-        /// <summary>Opens the flat stage and starts a run at this difficulty with each local player's chosen survivor, loadout and camera.</summary>
+        /// <summary>Opens the flat stage and starts a run at this difficulty; each local player's chosen survivor comes in
+        /// its pod at the origin with the chosen skill variants, and a camera rig follows it.</summary>
         internal static void BeginRun(float difficultyScaling)
         {
             Engine.LoadScene("stage");
-            var stage = new GameObject("Stage");
-            stage.AddComponent<Stage>();
+            var stage = new GameObject("Stage", typeof(Stage));
             var floor = new GameObject("Floor") { layer = LayerIndex.world.intVal };
             floor.transform.SetParent(stage.transform);
             floor.transform.position = new Vector3(0f, -5f, 0f);
             floor.AddComponent<BoxCollider>().size = new Vector3(4000f, 10f, 4000f);
             new GameObject("Run").AddComponent<Run>().selectedDifficulty = DifficultyCatalog.FindOrAdd(difficultyScaling);
 
-            foreach (var user in RoR2.NetworkUser.readOnlyLocalPlayersList)
+            foreach (var user in NetworkUser.readOnlyLocalPlayersList)
             {
                 var master = new GameObject("PlayerMaster", typeof(Inventory), typeof(CharacterMaster)).GetComponent<CharacterMaster>();
-                master.bodyPrefab = BodyCatalog.GetBodyPrefab(user.bodyIndexPreference);
-                master.teamIndex = TeamIndex.Player;
-                user.master = master;
+                (master.bodyPrefab, master.teamIndex, user.master) = (BodyCatalog.GetBodyPrefab(user.bodyIndexPreference), TeamIndex.Player, master);
                 var body = master.SpawnBody(Vector3.zero, Quaternion.identity);
                 if (body.preferredPodPrefab)
-                    UnityEngine.Object.Instantiate(body.preferredPodPrefab, body.transform.position, body.transform.rotation).GetComponent<VehicleSeat>().AssignPassenger(body.gameObject);
+                    UnityEngine.Object.Instantiate(body.preferredPodPrefab, Vector3.zero, Quaternion.identity).GetComponent<VehicleSeat>().AssignPassenger(body.gameObject);
                 var skills = Slots(body.skillLocator);
                 for (int i = 0; i < 4; i++)
                 {
                     int v = user.localUser.userProfile.skillVariants[i];
                     if (skills[i] && v < skills[i].skillFamily.variants.Length) skills[i].SetBaseSkill(skills[i].skillFamily.variants[v].skillDef);
                 }
-                var rig = new GameObject("CameraRig").AddComponent<CameraRigController>();
-                rig.localUserViewer = user.localUser;
-                rig.target = body.gameObject;
+                var rig = new GameObject("CameraRig", typeof(Camera), typeof(CameraRigController)) { tag = "MainCamera" }.GetComponent<CameraRigController>();
+                (rig.localUserViewer, rig.target, user.localUser.cameraRigController) = (user.localUser, body.gameObject, rig);
                 rig.cameraMode = CameraModePlayerBasic.playerBasic;
-                user.localUser.cameraRigController = rig;
                 Debug.Log($"Run begun at difficulty {difficultyScaling} with {body.name}");
             }
         }
 
-        /// <summary>Ends the run with this ending (every client hears it) and goes back to the title.</summary>
+        /// <summary>Ends the run with this ending, which every client hears of, and goes back to the title.</summary>
         internal static void EndRun(GameEndingDef ending)
         {
-            if (!Run.instance) throw new InvalidOperationException("no run");
             foreach (var user in LocalUserManager.readOnlyLocalUsersList) user.UpdateCachedBody();
             Run.instance.BeginGameOver(ending);
             OpenTitle();

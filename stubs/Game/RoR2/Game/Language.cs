@@ -15,7 +15,6 @@ namespace RoR2
         };
 
         public static string currentLanguageName { get; private set; } = "en";
-        public static IEnumerable<string> languageNames => tables.Keys;
 
         /// <summary>Stand-in entry: sets a token's text in a language (made when new).</summary>
         public static void SetString(string languageName, string token, string text)
@@ -30,7 +29,6 @@ namespace RoR2
             currentLanguageName = languageName;
         }
 
-        public static bool IsTokenInvalid(string token) => GetString(token) == token;
         public static string GetString(string token) => GetString(token, currentLanguageName);
 
         /// <summary>The token's text in that language, else in English, else the token itself.</summary>
@@ -46,16 +44,10 @@ namespace RoR2
 
     public static partial class Util
     {
-        private static readonly System.Random random = new System.Random();
-
         public static uint PlaySound(string soundString, GameObject gameObject) => StandIn.Sound.Play(soundString, gameObject);
 
         public static Quaternion QuaternionSafeLookRotation(Vector3 forward) => QuaternionSafeLookRotation(forward, Vector3.up);
         public static Quaternion QuaternionSafeLookRotation(Vector3 forward, Vector3 upwards) =>
             forward.sqrMagnitude > 1e-10f ? Quaternion.LookRotation(forward, upwards) : Quaternion.identity;
-
-        /// <summary>True with percentChance in 100.</summary>
-        public static bool CheckRoll(float percentChance, float luck = 0f, CharacterMaster effectOriginMaster = null) =>
-            percentChance > 0f && random.NextDouble() * 100.0 < percentChance;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's resources (RoR2.LegacyResourcesAPI) and its own content: the built-in bodies, masters, display, pod, crosshair and buff, built once each from a table.
+// Stand-in for the game's resources (RoR2.LegacyResourcesAPI) and its own content: built-in bodies, masters, display, pod, crosshair, buff and sound.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ using RoR2;
 using RoR2.ContentManagement;
 using RoR2.Skills;
 using UnityEngine;
-using UnityEngine.Rendering;
 using Object = UnityEngine.Object;
 
 namespace RoR2
@@ -23,240 +22,194 @@ namespace RoR2
 
 namespace StandIn
 {
-    /// <summary>The game's resources by path: each built once, as a prefab, on first load; effects and projectiles come from CombatPrefabs.</summary>
+    /// <summary>The game's assets by path, each built once as a prefab on first load; other paths go to CombatPrefabs.</summary>
     public static partial class Resources
     {
         private const string Bodies = "Prefabs/CharacterBodies/", Masters = "Prefabs/CharacterMasters/";
+        private static readonly Color commando = new Color(0.9f, 0.6f, 0.2f), merc = new Color(0.3f, 0.6f, 0.9f);
         private static readonly Dictionary<string, Object> built = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Func<Object>> table = new Dictionary<string, Func<Object>>
         {
-            [Bodies + "CommandoBody"] = () => Body("CommandoBody", "COMMANDO_BODY_NAME", 110f, 12f, 0f, new Color(0.9f, 0.6f, 0.2f), null, true),
-            [Bodies + "MercBody"] = () => Body("MercBody", "MERC_BODY_NAME", 110f, 12f, 20f, new Color(0.3f, 0.6f, 0.9f), "Sword", true),
-            [Bodies + "LemurianBody"] = () => Body("LemurianBody", "LEMURIAN_BODY_NAME", 80f, 11f, 0f, new Color(0.8f, 0.3f, 0.6f), null, false),
-            ["Prefabs/CharacterDisplays/MercDisplay"] = () => Display("MercDisplay", new Color(0.3f, 0.6f, 0.9f)),
+            [Bodies + "CommandoBody"] = () => Body("Commando", 110f, 12f, 0f, commando, null, true),
+            [Bodies + "MercBody"] = () => Body("Merc", 110f, 12f, 20f, merc, "Sword", true),
+            [Bodies + "LemurianBody"] = () => Body("Lemurian", 80f, 11f, 0f, new Color(0.8f, 0.3f, 0.6f), null, false),
+            ["Prefabs/CharacterDisplays/MercDisplay"] = () => Model("MercDisplay", merc, null, null),
             [Masters + "MercMonsterMaster"] = () => Master("MercMonsterMaster", "MercBody"),
             [Masters + "LemurianMaster"] = () => Master("LemurianMaster", "LemurianBody"),
+            [Bodies + "GolemBody"] = () => Body("Golem", 480f, 15f, 0f, new Color(0.5f, 0.5f, 0.4f), null, false),
+            [Masters + "GolemMaster"] = () => Master("GolemMaster", "GolemBody"),
             ["Prefabs/NetworkedObjects/SurvivorPod"] = Pod,
             ["Prefabs/Crosshair/StandardCrosshair"] = () => new GameObject("StandardCrosshair"),
             ["BuffDefs/ArmorBoost"] = ArmorBoost,
-            ["NetworkSoundEventDefs/nseMercSwordImpact"] = () => NetSound("nseMercSwordImpact", "Play_merc_sword_impact"),
+            ["NetworkSoundEventDefs/nseMercSwordImpact"] = () => Def<NetworkSoundEventDef>("nseMercSwordImpact", d => d.eventName = "Play_merc_sword_impact"),
             ["Shaders/Deferred/HGStandard"] = () => Shader.Find("Hopoo Games/Deferred/Standard"),
         };
 
-        /// <summary>The asset at this path (built on first use), or null for an unknown path.</summary>
         public static Object Load(string path)
         {
             if (built.TryGetValue(path, out var o)) return o;
             using (Engine.BuildingPrefabs())
                 o = table.TryGetValue(path, out var make) ? make() : CombatPrefabs.Build(path);
-            if (o) built[path] = o;
-            return o;
+            return o ? built[path] = o : null;
         }
 
         internal static T Load<T>(string path) where T : Object => (T)Load(path);
 
-        private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+        private static T Def<T>(string name, Action<T> set) where T : ScriptableObject
         {
-            var go = new GameObject(name);
+            var def = ScriptableObject.CreateInstance<T>();
+            def.name = name;
+            set(def);
+            return def;
+        }
+
+        private static GameObject Child(GameObject parent, string name, Vector3 localPosition, params Type[] components)
+        {
+            var go = new GameObject(name, components);
             go.transform.SetParent(parent.transform, false);
             go.transform.localPosition = localPosition;
             return go;
         }
 
-        /// <summary>A character model 2 m tall: a skinned renderer on the game's shader, the Merc's animator layers,
-        /// the children the skills look up, a main hurtbox (when a body's health is given) and optionally a hitbox group.</summary>
+        /// <summary>A 2 m tall model: a renderer on the game's shader, the Merc's animator layers, the children the skills
+        /// look up, a default skin, a main hurtbox when it belongs to a body, and a hitbox group if named.</summary>
         private static GameObject Model(string name, Color color, HealthComponent health, string hitBoxGroup)
         {
-            var model = new GameObject("mdl" + name);
+            var model = new GameObject(health ? "mdl" + name : name);
             var animator = model.AddComponent<Animator>();
-            string swings = string.Join(" ", Enumerable.Range(1, 3).Select(i => $"GroundLight{i}:0.6:GroundLight.playbackRate"));
-            foreach (var (layer, states) in new[]
-            {
-                ("Base Layer", "Idle Run Sprint Jump AscendDescend"), ("Gesture, Additive", "BufferEmpty " + swings),
-                ("Gesture, Override", "BufferEmpty " + swings), ("FullBody, Override", $"BufferEmpty {swings} AssaulterLoop EvisLoopExit:0.4"),
-            })
+            string swings = " GroundLight1:0.6:GroundLight.playbackRate GroundLight2:0.6:GroundLight.playbackRate GroundLight3:0.6:GroundLight.playbackRate";
+            foreach (var (layer, states) in new[] { ("Base Layer", "Idle Run Sprint Jump AscendDescend"), ("Gesture, Additive", "BufferEmpty" + swings),
+                ("Gesture, Override", "BufferEmpty" + swings), ("FullBody, Override", "BufferEmpty" + swings + " AssaulterLoop EvisLoopExit:0.4") })
                 animator.layers.Add(new AnimatorLayer { name = layer, states = states.Split(' ').ToList() });
             animator.parameters.AddRange(new[] { "isMoving:bool", "isGrounded:bool=true", "isSprinting:bool", "GroundLight.playbackRate=1", "walkSpeed" });
 
-            var mesh = Child(model, name + "Mesh", new Vector3(0f, 1f, 0f));
+            var mesh = Child(model, name + "Mesh", Vector3.up, typeof(SkinnedMeshRenderer));
             mesh.transform.localScale = new Vector3(0.8f, 2f, 0.5f);
             var tex = new Texture2D(8, 8) { name = "tex" + name };
             for (int i = 0; i < 64; i++) tex.SetPixel(i % 8, i / 8, color);
-            var material = new Material(Shader.Find("Hopoo Games/Deferred/Standard")) { name = "mat" + name };
-            material.SetTexture("_MainTex", tex);
-            var renderer = mesh.AddComponent<SkinnedMeshRenderer>();
-            renderer.sharedMaterial = material;
+            var renderer = mesh.GetComponent<SkinnedMeshRenderer>();
+            renderer.sharedMaterial = new Material(Shader.Find("Hopoo Games/Deferred/Standard")) { name = "mat" + name, mainTexture = tex };
 
-            var pairs = new List<ChildLocator.NameTransformPair>();
-            void Pair(string n, Vector3 p) => pairs.Add(new ChildLocator.NameTransformPair { name = n, transform = Child(model, n, p).transform });
-            Pair("Head", new Vector3(0f, 1.8f, 0f));
-            Pair("Chest", new Vector3(0f, 1.4f, 0f));
-            Pair("Pelvis", new Vector3(0f, 0.9f, 0f));
-            Pair("HandL", new Vector3(-0.5f, 1f, 0.2f));
-            Pair("HandR", new Vector3(0.5f, 1f, 0.2f));
-            for (int i = 1; i <= 3; i++) Pair("GroundLight" + i, new Vector3(0f, 1.1f, 1f));
-            model.AddComponent<ChildLocator>().transformPairs = pairs.ToArray();
+            var pairs = new[] { ("Head", 1.8f, 0f), ("Chest", 1.4f, 0f), ("Pelvis", 0.9f, 0f), ("HandL", 1f, -0.5f), ("HandR", 1f, 0.5f),
+                ("GroundLight1", 1.1f, 0f), ("GroundLight2", 1.1f, 0f), ("GroundLight3", 1.1f, 0f) };
+            model.AddComponent<ChildLocator>().transformPairs = pairs.Select(p => new ChildLocator.NameTransformPair
+            {
+                name = p.Item1, transform = Child(model, p.Item1, new Vector3(p.Item3, p.Item2, p.Item1.StartsWith("G") ? 1f : 0.2f)).transform,
+            }).ToArray();
 
             var characterModel = model.AddComponent<CharacterModel>();
             characterModel.body = health ? health.GetComponent<CharacterBody>() : null;
-            characterModel.baseRendererInfos = new[] { new CharacterModel.RendererInfo { renderer = renderer, defaultMaterial = material, defaultShadowCastingMode = ShadowCastingMode.On } };
-            var skin = ScriptableObject.CreateInstance<SkinDef>();
-            skin.name = skin.nameToken = name.ToUpperInvariant() + "_DEFAULT_SKIN_NAME";
-            skin.rendererInfos = characterModel.baseRendererInfos;
-            skin.rootObject = model;
-            model.AddComponent<ModelSkinController>().skins = new[] { skin };
+            characterModel.baseRendererInfos = new[] { new CharacterModel.RendererInfo { renderer = renderer, defaultMaterial = renderer.sharedMaterial } };
+            model.AddComponent<ModelSkinController>().skins = new[] { Def<SkinDef>(name + "Default", s =>
+            {
+                s.nameToken = "DEFAULT_SKIN";
+                s.rendererInfos = characterModel.baseRendererInfos;
+                s.rootObject = model;
+            }) };
 
             if (health)
             {
-                var box = Child(model, "MainHurtbox", new Vector3(0f, 1f, 0f));
-                box.layer = LayerIndex.entityPrecise.intVal;
-                box.AddComponent<CapsuleCollider>();
+                var hurtBox = Child(model, "MainHurtbox", Vector3.up, typeof(CapsuleCollider), typeof(HurtBox)).GetComponent<HurtBox>();
+                hurtBox.gameObject.layer = LayerIndex.entityPrecise.intVal;
                 var group = model.AddComponent<HurtBoxGroup>();
-                var hurtBox = box.AddComponent<HurtBox>();
-                hurtBox.healthComponent = health;
-                hurtBox.hurtBoxGroup = group;
-                hurtBox.indexInGroup = 0;
-                hurtBox.isBullseye = true;
-                group.hurtBoxes = new[] { hurtBox };
-                group.mainHurtBox = hurtBox;
+                (hurtBox.healthComponent, hurtBox.hurtBoxGroup, hurtBox.indexInGroup, hurtBox.isBullseye) = (health, group, 0, true);
+                group.hurtBoxes = new[] { group.mainHurtBox = hurtBox };
             }
             if (hitBoxGroup != null)
             {
-                var hitBox = Child(model, hitBoxGroup + "Hitbox", new Vector3(0f, 1f, 1.5f));
+                var hitBox = Child(model, hitBoxGroup + "Hitbox", new Vector3(0f, 1f, 1.5f), typeof(HitBox));
                 hitBox.transform.localScale = new Vector3(3f, 2.5f, 3f);
                 var group = model.AddComponent<HitBoxGroup>();
                 group.groupName = hitBoxGroup;
-                group.hitBoxes = new[] { hitBox.AddComponent<HitBox>() };
+                group.hitBoxes = new[] { hitBox.GetComponent<HitBox>() };
             }
             return model;
         }
 
-        /// <summary>A character body: stats, team, health, four skill slots (one variant each), the "Body" and "Weapon"
-        /// state machines, motor, direction, input, camera, and the model under "ModelBase"; survivors come in a pod.</summary>
-        private static GameObject Body(string name, string token, float health, float damage, float armor, Color color, string hitBoxGroup, bool survivor)
+        /// <summary>A body "&lt;name&gt;Body" with its stats, four skill slots of one variant each (the Merc's primary swings, the
+        /// others idle), the "Body" and "Weapon" machines, movement, input and camera parts, and its model under "ModelBase".</summary>
+        private static GameObject Body(string name, float health, float damage, float armor, Color color, string hitBoxGroup, bool survivor)
         {
-            var go = new GameObject(name);
-            var body = go.AddComponent<CharacterBody>();
-            body.baseNameToken = token;
-            body.baseMaxHealth = health;
-            body.baseDamage = damage;
-            body.baseArmor = armor;
-            body.autoCalculateLevelStats = true;
-            body.bestFitRadius = 0.5f;
-            body.bodyColor = color;
+            var go = new GameObject(name + "Body", typeof(CharacterBody), typeof(HealthComponent), typeof(TeamComponent), typeof(CapsuleCollider), typeof(Rigidbody), typeof(SkillLocator));
+            var body = go.GetComponent<CharacterBody>();
+            body.baseNameToken = name.ToUpperInvariant() + "_BODY_NAME";
+            (body.baseMaxHealth, body.baseDamage, body.baseArmor, body.bodyColor, body.autoCalculateLevelStats, body.bestFitRadius) = (health, damage, armor, color, true, 0.5f);
             if (survivor)
             {
                 body.preferredPodPrefab = Load<GameObject>("Prefabs/NetworkedObjects/SurvivorPod");
                 body._defaultCrosshairPrefab = Load<GameObject>("Prefabs/Crosshair/StandardCrosshair");
             }
-            var hc = go.AddComponent<HealthComponent>();
-            go.AddComponent<TeamComponent>();
-            var capsule = go.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 1f, 0f);
-            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.GetComponent<CapsuleCollider>().center = Vector3.up;
+            go.GetComponent<Rigidbody>().isKinematic = true;
 
-            var locator = go.AddComponent<SkillLocator>();
-            var slots = new GenericSkill[4];
-            for (int i = 0; i < 4; i++)
+            var slots = Game.slotNames.Select((slot, i) =>
             {
-                string slotName = Game.slotNames[i];
-                var def = ScriptableObject.CreateInstance<SkillDef>();
-                def.name = def.skillName = name.Replace("Body", "") + char.ToUpper(slotName[0]) + slotName.Substring(1);
+                var def = Def<SkillDef>(name + char.ToUpper(slot[0]) + slot.Substring(1), d => d.skillName = d.name);
                 def.activationState = new SerializableEntityStateType(i == 0 && hitBoxGroup != null ? typeof(EntityStates.Merc.Weapon.GroundLight2) : typeof(Idle));
-                def.baseRechargeInterval = i == 0 ? 0f : 4f;
-                var family = ScriptableObject.CreateInstance<SkillFamily>();
-                family.name = name + slotName + "Family";
-                family.variants = new[] { new SkillFamily.Variant { skillDef = def, viewableNode = new ViewablesCatalog.Node(def.skillName, false) } };
-                slots[i] = go.AddComponent<GenericSkill>();
-                slots[i].skillName = slotName;
-                slots[i]._skillFamily = family;
-            }
+                var skill = go.AddComponent<GenericSkill>();
+                skill.skillName = slot;
+                skill._skillFamily = Def<SkillFamily>(name + slot + "Family", f => f.variants = new[] { new SkillFamily.Variant { skillDef = def, viewableNode = new ViewablesCatalog.Node(def.skillName, false) } });
+                return skill;
+            }).ToArray();
+            var locator = go.GetComponent<SkillLocator>();
             (locator.primary, locator.secondary, locator.utility, locator.special) = (slots[0], slots[1], slots[2], slots[3]);
 
             var main = go.AddComponent<EntityStateMachine>();
-            main.customName = "Body";
-            main.mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
+            (main.customName, main.mainStateType) = ("Body", new SerializableEntityStateType(typeof(GenericCharacterMain)));
             main.initialStateType = new SerializableEntityStateType(survivor ? typeof(SpawnTeleporterState) : typeof(GenericCharacterMain));
             var weapon = go.AddComponent<EntityStateMachine>();
             weapon.customName = "Weapon";
             weapon.mainStateType = weapon.initialStateType = new SerializableEntityStateType(typeof(Idle));
             go.AddComponent<NetworkStateMachine>().stateMachines = new[] { main, weapon };
             var death = go.AddComponent<CharacterDeathBehavior>();
-            death.deathStateMachine = main;
-            death.idleStateMachine = new[] { weapon };
+            (death.deathStateMachine, death.idleStateMachine) = (main, new[] { weapon });
             var hurt = go.AddComponent<SetStateOnHurt>();
-            hurt.targetStateMachine = main;
-            hurt.idleStateMachine = new[] { weapon };
+            (hurt.targetStateMachine, hurt.idleStateMachine) = (main, new[] { weapon });
 
             go.AddComponent<CharacterMotor>();
             go.AddComponent<KinematicCharacterMotor>();
             var direction = go.AddComponent<CharacterDirection>();
             go.AddComponent<InputBankTest>();
-            var camParams = ScriptableObject.CreateInstance<CharacterCameraParams>();
-            camParams.name = "ccpStandard";
-            camParams.data.idealLocalCameraPos = new Vector3(0f, 0f, -10f);
-            go.AddComponent<CameraTargetParams>().cameraParams = camParams;
+            go.AddComponent<CameraTargetParams>().cameraParams = Def<CharacterCameraParams>("ccpStandard", c => c.data.idealLocalCameraPos = new Vector3(0f, 0f, -10f));
             go.AddComponent<SfxLocator>();
 
             var modelBase = Child(go, "ModelBase", Vector3.zero);
-            var model = Model(name.Replace("Body", ""), color, hc, hitBoxGroup);
+            var model = Model(name, color, body.GetComponent<HealthComponent>(), hitBoxGroup);
             model.transform.SetParent(modelBase.transform, false);
             var modelLocator = go.AddComponent<ModelLocator>();
-            modelLocator.modelTransform = model.transform;
-            modelLocator.modelBaseTransform = modelBase.transform;
-            direction.targetTransform = modelBase.transform;
+            (modelLocator.modelTransform, modelLocator.modelBaseTransform, direction.targetTransform) = (model.transform, modelBase.transform, modelBase.transform);
             return go;
-        }
-
-        private static GameObject Display(string name, Color color)
-        {
-            var display = new GameObject(name);
-            Model(name.Replace("Display", ""), color, null, null).transform.SetParent(display.transform, false);
-            return display;
         }
 
         private static GameObject Master(string name, string bodyName)
         {
-            var go = new GameObject(name, typeof(Inventory), typeof(CharacterMaster));
-            var master = go.GetComponent<CharacterMaster>();
-            master.bodyPrefab = Load<GameObject>(Bodies + bodyName);
-            master.teamIndex = TeamIndex.Monster;
-            return go;
+            var master = new GameObject(name, typeof(Inventory), typeof(CharacterMaster)).GetComponent<CharacterMaster>();
+            (master.bodyPrefab, master.teamIndex) = (Load<GameObject>(Bodies + bodyName), TeamIndex.Monster);
+            return master.gameObject;
         }
 
         /// <summary>The survivor pod: a seat that holds its passenger until ejected beside it.</summary>
         private static Object Pod()
         {
-            var pod = new GameObject("SurvivorPod");
-            var seat = pod.AddComponent<VehicleSeat>();
+            var pod = new GameObject("SurvivorPod", typeof(VehicleSeat));
+            var seat = pod.GetComponent<VehicleSeat>();
             seat.seatPosition = Child(pod, "SeatPosition", new Vector3(0f, 0.5f, 0f)).transform;
             seat.exitPosition = Child(pod, "ExitPosition", new Vector3(0f, 0f, 1.5f)).transform;
             return pod;
         }
 
-        private static Object ArmorBoost()
+        private static Object ArmorBoost() => Def<BuffDef>("bdArmorBoost", b =>
         {
-            var buff = ScriptableObject.CreateInstance<BuffDef>();
-            buff.name = "bdArmorBoost";
-            var icon = new Texture2D(32, 32) { name = "texBuffGenericShield" };
-            buff.iconSprite = Sprite.Create(icon, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
-            buff.buffColor = new Color(0.8f, 0.7f, 0.3f);
-            return buff;
-        }
-
-        private static Object NetSound(string name, string eventName)
-        {
-            var def = ScriptableObject.CreateInstance<NetworkSoundEventDef>();
-            def.name = name;
-            def.eventName = eventName;
-            return def;
-        }
+            b.iconSprite = Sprite.Create(new Texture2D(32, 32) { name = "texBuffGenericShield" }, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+            b.buffColor = new Color(0.8f, 0.7f, 0.3f);
+        });
     }
 
-    /// <summary>The game's own content pack: the built-in bodies, masters, survivors, skills, states, buff and sound.</summary>
+    /// <summary>The game's own content pack: built-in bodies, masters, survivors, skills, states, buff, sound and names.</summary>
     internal sealed class GameContent : IContentPackProvider
     {
         public string identifier => "RoR2.BaseContent";
+
         public IEnumerator LoadStaticContentAsync(LoadStaticContentAsyncArgs args)
         {
             yield break;
@@ -265,33 +218,29 @@ namespace StandIn
         public IEnumerator GenerateContentPackAsync(GetContentPackAsyncArgs args)
         {
             var p = args.output;
-            var bodies = new[] { "CommandoBody", "MercBody", "LemurianBody" }.Select(n => Resources.Load<GameObject>("Prefabs/CharacterBodies/" + n)).ToArray();
+            var bodies = new[] { "Commando", "Merc", "Lemurian", "Golem" }.Select(n => Resources.Load<GameObject>("Prefabs/CharacterBodies/" + n + "Body")).ToArray();
             p.bodyPrefabs.Add(bodies);
-            p.masterPrefabs.Add(new[] { "MercMonsterMaster", "LemurianMaster" }.Select(n => Resources.Load<GameObject>("Prefabs/CharacterMasters/" + n)).ToArray());
-            p.survivorDefs.Add(new[] { ("Commando", 10f), ("Merc", 70f) }.Select(s => Survivor(s.Item1, s.Item2)).ToArray());
-            var skills = bodies.SelectMany(b => b.GetComponents<GenericSkill>()).ToArray();
-            p.skillFamilies.Add(skills.Select(s => s.skillFamily).ToArray());
-            p.skillDefs.Add(skills.Select(s => s.skillFamily.variants[0].skillDef).ToArray());
+            p.masterPrefabs.Add(new[] { "MercMonsterMaster", "LemurianMaster", "GolemMaster" }.Select(n => Resources.Load<GameObject>("Prefabs/CharacterMasters/" + n)).ToArray());
+            p.survivorDefs.Add(bodies.Take(2).Select((b, i) => Survivor(b, i == 1 ? Resources.Load<GameObject>("Prefabs/CharacterDisplays/MercDisplay") : null)).ToArray());
+            var families = bodies.SelectMany(b => b.GetComponents<GenericSkill>()).Select(s => s.skillFamily).ToArray();
+            p.skillFamilies.Add(families);
+            p.skillDefs.Add(families.Select(f => f.variants[0].skillDef).ToArray());
             p.entityStateTypes.Add(new[] { typeof(Idle), typeof(GenericCharacterMain), typeof(SpawnTeleporterState), typeof(StunState), typeof(GenericCharacterDeath), typeof(EntityStates.Merc.Weapon.GroundLight2) });
             p.buffDefs.Add(new[] { Resources.Load<BuffDef>("BuffDefs/ArmorBoost") });
             p.networkSoundEventDefs.Add(new[] { Resources.Load<NetworkSoundEventDef>("NetworkSoundEventDefs/nseMercSwordImpact") });
-            Language.SetString("en", "COMMANDO_BODY_NAME", "Commando");
-            Language.SetString("en", "MERC_BODY_NAME", "Mercenary");
-            Language.SetString("en", "LEMURIAN_BODY_NAME", "Lemurian");
-            Language.SetString("pt-BR", "COMMANDO_BODY_NAME", "Comando");
-            Language.SetString("pt-BR", "MERC_BODY_NAME", "Mercenário");
-            Language.SetString("pt-BR", "LEMURIAN_BODY_NAME", "Lemuriano");
+            foreach (var (token, en, pt) in new[] { ("COMMANDO", "Commando", "Comando"), ("MERC", "Mercenary", "Mercenário"), ("LEMURIAN", "Lemurian", "Lemuriano"), ("GOLEM", "Stone Golem", "Golem de Pedra") })
+            {
+                Language.SetString("en", token + "_BODY_NAME", en);
+                Language.SetString("pt-BR", token + "_BODY_NAME", pt);
+            }
             yield break;
         }
 
-        private static SurvivorDef Survivor(string name, float sort)
+        private static SurvivorDef Survivor(GameObject body, GameObject display)
         {
             var def = ScriptableObject.CreateInstance<SurvivorDef>();
-            def.name = def.cachedName = name;
-            def.bodyPrefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/" + name + "Body");
-            def.displayPrefab = name == "Merc" ? Resources.Load<GameObject>("Prefabs/CharacterDisplays/MercDisplay") : null;
-            def.displayNameToken = name.ToUpperInvariant() + "_BODY_NAME";
-            def.desiredSortPosition = sort;
+            def.name = def.cachedName = body.name.Replace("Body", "");
+            (def.bodyPrefab, def.displayPrefab, def.displayNameToken) = (body, display, body.GetComponent<CharacterBody>().baseNameToken);
             return def;
         }
 

@@ -12,11 +12,7 @@ namespace RoR2
     {
         public readonly float scalingValue;
         public readonly string nameToken;
-        public DifficultyDef(float scalingValue, string nameToken)
-        {
-            this.scalingValue = scalingValue;
-            this.nameToken = nameToken;
-        }
+        public DifficultyDef(float scalingValue, string nameToken) => (this.scalingValue, this.nameToken) = (scalingValue, nameToken);
     }
 
     public static partial class DifficultyCatalog
@@ -94,10 +90,7 @@ namespace RoR2
         }
 
         private void Awake() => instance = this;
-        private void OnDestroy()
-        {
-            if (instance == this) instance = null;
-        }
+        private void OnDestroy() => instance = instance == this ? null : instance;
 
         /// <summary>The game's difficulty clock: grows with minutes played times the difficulty's scaling, and per stage cleared.</summary>
         private void FixedUpdate()
@@ -106,8 +99,6 @@ namespace RoR2
             float scaling = DifficultyCatalog.GetDifficultyDef(selectedDifficulty).scalingValue;
             difficultyCoefficient = (1f + 0.0506f * scaling * time / 60f) * Mathf.Pow(1.15f, stageClearCount);
         }
-
-        public float GetRunStopwatch() => time;
 
         /// <summary>Ends the run with this ending: every client hears of it with the run's report.</summary>
         public void BeginGameOver(GameEndingDef gameEndingDef)
@@ -124,9 +115,6 @@ namespace RoR2
     {
         public static Stage instance { get; private set; }
         private void Awake() => instance = this;
-        private void OnDestroy()
-        {
-            if (instance == this) instance = null;
-        }
+        private void OnDestroy() => instance = instance == this ? null : instance;
     }
 }

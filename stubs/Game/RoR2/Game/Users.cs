@@ -7,37 +7,19 @@ using UnityEngine;
 
 namespace RoR2
 {
-    /// <summary>A player in the session; lives across scenes.</summary>
+    /// <summary>A player in the session, kept across scenes.</summary>
     public partial class NetworkUser : MonoBehaviour
     {
-        private static readonly List<NetworkUser> instances = new List<NetworkUser>();
-        private static readonly List<NetworkUser> localPlayers = new List<NetworkUser>();
-        public static readonly ReadOnlyCollection<NetworkUser> readOnlyInstancesList = instances.AsReadOnly();
+        internal static readonly List<NetworkUser> localPlayers = new List<NetworkUser>();
         public static readonly ReadOnlyCollection<NetworkUser> readOnlyLocalPlayersList = localPlayers.AsReadOnly();
 
         public LocalUser localUser;
         public BodyIndex bodyIndexPreference = BodyIndex.None;
         public CharacterMaster master { get; internal set; }
-        public string userName => localUser?.userProfile.name ?? name;
-        public bool isLocalPlayer => localUser != null;
-
-        private void Awake() => instances.Add(this);
-        private void OnDestroy()
-        {
-            instances.Remove(this);
-            localPlayers.Remove(this);
-        }
-
-        internal void SetLocalUser(LocalUser user)
-        {
-            localUser = user;
-            user.currentNetworkUser = this;
-            localPlayers.Add(this);
-        }
 
         public void CallCmdSetBodyPreference(BodyIndex newBodyIndexPreference) => bodyIndexPreference = newBodyIndexPreference;
         public CharacterBody GetCurrentBody() => master ? master.GetBody() : null;
-
+        private void OnDestroy() => localPlayers.Remove(this);
         private void Update() => localUser?.UpdateCachedBody();
     }
 
@@ -47,9 +29,8 @@ namespace RoR2
         public UserProfile userProfile;
         public NetworkUser currentNetworkUser;
         public CameraRigController cameraRigController;
-        public int id;
 
-        /// <summary>The last body this user controlled; kept when it is destroyed, replaced when another body comes.</summary>
+        /// <summary>The last body this user had: kept when destroyed, replaced when another comes.</summary>
         public CharacterBody cachedBody { get; private set; }
         public event Action onBodyChanged;
 
@@ -69,41 +50,39 @@ namespace RoR2
 
         public static LocalUser GetFirstLocalUser() => localUsers.FirstOrDefault();
 
-        /// <summary>Stand-in entry: signs in a local user with a new profile and its network user (on a kept object).</summary>
+        /// <summary>Stand-in entry: signs in a local user with a new profile and a network user preferring the first survivor.</summary>
         public static LocalUser AddUser(string profileName)
         {
-            var user = new LocalUser { id = localUsers.Count, userProfile = new UserProfile { name = profileName } };
             var go = new GameObject("NetworkUser " + profileName);
             UnityEngine.Object.DontDestroyOnLoad(go);
-            var nu = go.AddComponent<NetworkUser>();
-            nu.bodyIndexPreference = SurvivorCatalog.GetBodyIndexFromSurvivorIndex(0);
-            nu.SetLocalUser(user);
+            var user = new LocalUser { userProfile = new UserProfile { name = profileName }, currentNetworkUser = go.AddComponent<NetworkUser>() };
+            user.currentNetworkUser.localUser = user;
+            user.currentNetworkUser.bodyIndexPreference = SurvivorCatalog.GetBodyIndexFromSurvivorIndex(0);
+            NetworkUser.localPlayers.Add(user.currentNetworkUser);
             localUsers.Add(user);
             AchievementManager.OnLocalUserAdded(user);
             return user;
         }
     }
 
-    /// <summary>A player's saved progress: unlockables, achievements and the loadout (skill variant per slot).</summary>
+    /// <summary>A player's progress: unlockables, achievements, and the loadout (skill variant per slot, primary to special).</summary>
     public partial class UserProfile
     {
         public string name;
         public readonly List<UnlockableDef> unlockables = new List<UnlockableDef>();
         public readonly List<string> achievementsList = new List<string>();
-        /// <summary>Stand-in for the loadout: the chosen variant of each skill slot (primary..special) for the next run.</summary>
         public readonly int[] skillVariants = new int[4];
 
-        public bool HasUnlockable(UnlockableDef def) => def != null && unlockables.Contains(def);
+        public bool HasUnlockable(UnlockableDef def) => def && unlockables.Contains(def);
         public bool HasAchievement(string identifier) => achievementsList.Contains(identifier);
+        public void AddUnlockToken(string unlockableName) => GrantUnlockable(UnlockableCatalog.GetUnlockableDef(unlockableName));
 
         public void GrantUnlockable(UnlockableDef def)
         {
-            if (def == null || HasUnlockable(def)) return;
+            if (!def || HasUnlockable(def)) return;
             unlockables.Add(def);
             Debug.Log($"Profile {name}: unlocked {def.cachedName}");
         }
-
-        public void AddUnlockToken(string unlockableName) => GrantUnlockable(UnlockableCatalog.GetUnlockableDef(unlockableName));
 
         /// <summary>Records the achievement and grants its reward unlockable.</summary>
         public void AddAchievement(string identifier, bool isExternal)
@@ -111,8 +90,8 @@ namespace RoR2
             if (HasAchievement(identifier)) return;
             achievementsList.Add(identifier);
             Debug.Log($"Profile {name}: achievement {identifier} granted");
-            var def = AchievementManager.GetAchievementDef(identifier);
-            if (def?.unlockableRewardIdentifier != null) AddUnlockToken(def.unlockableRewardIdentifier);
+            string reward = AchievementManager.GetAchievementDef(identifier)?.unlockableRewardIdentifier;
+            if (reward != null) AddUnlockToken(reward);
         }
     }
 }
@@ -123,9 +102,6 @@ namespace RoR2.UI.MainMenu
     {
         public static MainMenuController instance { get; private set; }
         private void Awake() => instance = this;
-        private void OnDestroy()
-        {
-            if (instance == this) instance = null;
-        }
+        private void OnDestroy() => instance = instance == this ? null : instance;
     }
 }
