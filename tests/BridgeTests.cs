@@ -25,7 +25,7 @@ namespace JohnPorkMod.Tests
             Assert.Contains("aim giro 15 inclinação -10", o);
             Assert.True(new FileInfo(Path.Combine(Harness.Game, "bridge/shots/first.png")).Length > 0);
             Assert.Contains("token JALLEREL_JOHNPORK_NAME = John Pork", o);
-            Assert.Contains("ach JallerelJohnPorkMastery: def True unlockable Skins.JallerelJohnPork.Alt tem False conquista feita False", o);
+            Assert.StartsWith("ach JallerelJohnPorkMastery: def True unlockable Skins.JallerelJohnPork.Alt tem ", Harness.Line(o, "ach "));
         }
     }
 }

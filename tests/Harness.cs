@@ -49,20 +49,22 @@ namespace JohnPorkMod.Tests
             return Path.Combine(Repo, project, "bin", config, tfm, file);
         }
 
-        /// <summary>The game of this test process: booted once, with the plug-in and its bundle installed.</summary>
+        /// <summary>The game of this test process: booted once, with the plug-in, its bundle and the scepter mod installed.</summary>
         public static string Game
         {
             get
             {
                 if (game == null)
                 {
-                    game = Install();
+                    game = Install(scepter: true);
                     StandIn.Game.Boot(game);
                     Bridge("waitready");
                 }
                 return game;
             }
         }
+
+        public static RoR2.CharacterBody Player => RoR2.NetworkUser.readOnlyLocalPlayersList[0].master.GetBody();
 
         public static void Frames(int n)
         {
@@ -117,6 +119,13 @@ namespace JohnPorkMod.Tests
                     return lines.Skip(seen).Select(l => l.Substring(l.IndexOf(']') + 2)).Where(l => !l.Contains(marker.Substring(6))).ToArray();
             }
             throw new TimeoutException("a ponte não respondeu: " + string.Join(" | ", commands));
+        }
+
+        /// <summary>Each state answer: the player's line, then one line per living enemy.</summary>
+        public static string[][] States(string[] lines)
+        {
+            var all = lines.Select((l, i) => (l, i)).Where(x => x.l.StartsWith("player ")).Select(x => x.i).ToArray();
+            return all.Select(i => lines.Skip(i).TakeWhile((l, j) => j == 0 || l.StartsWith("  ")).ToArray()).ToArray();
         }
 
         /// <summary>The first answer line that starts with prefix.</summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BepInEx;
-using R2API;
 using RoR2;
 using RoR2.ContentManagement;
 using RoR2.Skills;
@@ -20,7 +19,6 @@ namespace AncientScepter
         private void Awake()
         {
             new AncientScepterItem();
-            LanguageAPI.Add(AncientScepterItem.instance.ItemDef.nameToken, "Ancient Scepter");
             ContentManager.collectContentPackProviders += add => add(this);
         }
 
@@ -43,7 +41,6 @@ namespace AncientScepter
         }
     }
 
-    /// <summary>One item of the mod; the single instance is ItemBase&lt;T&gt;.instance.</summary>
     public abstract partial class ItemBase<T> where T : ItemBase<T>
     {
         public static T instance { get; private set; }
@@ -59,10 +56,9 @@ namespace AncientScepter
         {
             ItemDef = ScriptableObject.CreateInstance<ItemDef>();
             ItemDef.name = "AncientScepter";
-            ItemDef.nameToken = "ITEM_ANCIENTSCEPTER_NAME";
         }
 
-        /// <summary>Records that the body's slot, when on that variant, becomes replacingDef with the item; false for a repeat or no skill.</summary>
+        /// <summary>With the item, that slot on that variant becomes replacingDef; false for a repeat.</summary>
         public bool RegisterScepterSkill(SkillDef replacingDef, string targetBodyName, SkillSlot targetSlot, int targetVariant)
         {
             if (!replacingDef || targetVariant < 0 || upgrades.Any(u => u.bodyName == targetBodyName && u.slot == targetSlot && u.variant == targetVariant)) return false;
@@ -70,7 +66,6 @@ namespace AncientScepter
             return true;
         }
 
-        /// <summary>Overrides each registered slot of each live body whose master holds the item; takes it back otherwise.</summary>
         internal void UpdateOverrides()
         {
             foreach (var body in CharacterBody.readOnlyInstancesList)

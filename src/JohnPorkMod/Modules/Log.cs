@@ -7,22 +7,10 @@ namespace JohnPorkMod
     {
         private static ManualLogSource logSource;
 
-        /// <summary>Sets the log source that the other methods write to.</summary>
-        public static void Init(ManualLogSource source)
-        {
-            logSource = source;
-        }
-
-        /// <summary>Writes an info line.</summary>
+        public static void Init(ManualLogSource source) => logSource = source;
         public static void Info(object data) => logSource.LogInfo(data);
-
-        /// <summary>Writes a warning line.</summary>
         public static void Warning(object data) => logSource.LogWarning(data);
-
-        /// <summary>Writes an error line.</summary>
         public static void Error(object data) => logSource.LogError(data);
-
-        /// <summary>Writes a debug line.</summary>
         public static void Debug(object data) => logSource.LogDebug(data);
     }
 }

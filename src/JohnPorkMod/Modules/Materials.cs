@@ -1,44 +1,25 @@
-using System.Collections.Generic;
 using RoR2;
 using UnityEngine;
 
 namespace JohnPorkMod.Modules
 {
-    /// <summary>Moves materials made with the engine's default shader to the game's shader.</summary>
     public static class Materials
     {
-        private static Shader hgStandard;
-
-        /// <summary>Swaps a "Standard" material to HGStandard, keeping its textures and colours; returns the same material.</summary>
+        /// <summary>Swaps a "Standard" material to HGStandard in place, keeping its values.</summary>
         public static Material ConvertDefaultShaderToHopoo(Material material)
         {
             if (material.shader.name != "Standard")
             {
                 return material;
             }
-            if (!hgStandard)
-            {
-                hgStandard = LegacyResourcesAPI.Load<Shader>("Shaders/Deferred/HGStandard");
-            }
-
-            // lê os valores antes da troca, com os nomes que o HGStandard usa
-            var textures = new Dictionary<string, Texture>();
-            var colors = new Dictionary<string, Color>();
-            if (material.HasProperty("_MainTex")) textures["_MainTex"] = material.GetTexture("_MainTex");
-            if (material.HasProperty("_BumpMap")) textures["_NormalTex"] = material.GetTexture("_BumpMap");
-            if (material.HasProperty("_EmissionMap")) textures["_EmTex"] = material.GetTexture("_EmissionMap");
-            if (material.HasProperty("_Color")) colors["_Color"] = material.GetColor("_Color");
-            if (material.HasProperty("_EmissionColor")) colors["_EmColor"] = material.GetColor("_EmissionColor");
-
-            material.shader = hgStandard;
-            foreach (var texture in textures)
-            {
-                material.SetTexture(texture.Key, texture.Value);
-            }
-            foreach (var color in colors)
-            {
-                material.SetColor(color.Key, color.Value);
-            }
+            // a cor e a textura principal têm o mesmo nome nos dois shaders; estes três mudam de nome
+            Texture normalTexture = material.GetTexture("_BumpMap");
+            Texture emissionTexture = material.GetTexture("_EmissionMap");
+            Color emissionColor = material.GetColor("_EmissionColor");
+            material.shader = LegacyResourcesAPI.Load<Shader>("Shaders/Deferred/HGStandard");
+            material.SetTexture("_NormalTex", normalTexture);
+            material.SetTexture("_EmTex", emissionTexture);
+            material.SetColor("_EmColor", emissionColor);
             return material;
         }
     }

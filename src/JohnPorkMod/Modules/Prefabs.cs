@@ -9,10 +9,10 @@ using UnityEngine.Rendering;
 
 namespace JohnPorkMod.Modules
 {
-    /// <summary>Builds the body, its character model, master and entity state machines.</summary>
+    /// <summary>Builds the body, its model, master and state machines.</summary>
     public static class Prefabs
     {
-        /// <summary>Clones a game body, swaps its model for the given one and sets it up from bodyInfo.</summary>
+        /// <summary>Clones a game body and puts the model in place of its own.</summary>
         public static GameObject CreateBodyPrefab(GameObject model, BodyInfo bodyInfo)
         {
             GameObject clone = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/" + bodyInfo.bodyNameToClone + "Body"), bodyInfo.bodyName, true);
@@ -20,13 +20,10 @@ namespace JohnPorkMod.Modules
             // troca o modelo do corpo clonado pelo nosso
             ModelLocator modelLocator = clone.GetComponent<ModelLocator>();
             UnityEngine.Object.DestroyImmediate(modelLocator.modelTransform.gameObject);
-            Transform modelBase = clone.transform.Find("ModelBase") ?? clone.transform;
-            model.transform.SetParent(modelBase, false);
+            model.transform.SetParent(modelLocator.modelBaseTransform, false);
             model.transform.localPosition = Vector3.zero;
             model.transform.localRotation = Quaternion.identity;
             modelLocator.modelTransform = model.transform;
-            modelLocator.modelBaseTransform = modelBase;
-
             CharacterBody body = clone.GetComponent<CharacterBody>();
             body.baseNameToken = bodyInfo.bodyNameToken;
             body.subtitleNameToken = bodyInfo.subtitleNameToken;
@@ -34,12 +31,10 @@ namespace JohnPorkMod.Modules
             body.bodyColor = bodyInfo.bodyColor;
             body._defaultCrosshairPrefab = bodyInfo.crosshair;
             body.preferredPodPrefab = bodyInfo.podPrefab;
-
-            // cópia dos parâmetros de câmera, para não mexer nos do corpo original
+            // cópia, para não mexer nos parâmetros do corpo original
             CameraTargetParams cameraTargetParams = clone.GetComponent<CameraTargetParams>();
             cameraTargetParams.cameraParams = UnityEngine.Object.Instantiate(cameraTargetParams.cameraParams);
             cameraTargetParams.cameraParams.data.idealLocalCameraPos = new Vector3(0f, 0f, bodyInfo.cameraParamsDepth);
-
             ChildLocator childLocator = model.GetComponent<ChildLocator>();
             HealthComponent healthComponent = clone.GetComponent<HealthComponent>();
             HurtBoxGroup hurtBoxGroup = model.AddComponent<HurtBoxGroup>();
@@ -49,17 +44,12 @@ namespace JohnPorkMod.Modules
             headHurtBox.isSniperTarget = true;
             hurtBoxGroup.hurtBoxes = new[] { mainHurtBox, headHurtBox };
             hurtBoxGroup.mainHurtBox = mainHurtBox;
-
             Content.AddCharacterBodyPrefab(clone);
             return clone;
         }
 
         private static HurtBox AddHurtBox(Transform transform, HealthComponent healthComponent, HurtBoxGroup hurtBoxGroup, short index)
         {
-            if (!transform.GetComponent<Collider>())
-            {
-                transform.gameObject.AddComponent<CapsuleCollider>();
-            }
             // camada que os ataques do jogo acertam
             transform.gameObject.layer = LayerIndex.entityPrecise.intVal;
             HurtBox hurtBox = transform.gameObject.AddComponent<HurtBox>();
@@ -69,35 +59,27 @@ namespace JohnPorkMod.Modules
             return hurtBox;
         }
 
-        /// <summary>Adds (or reuses) the CharacterModel on the body's model, with the given renderers.</summary>
+        /// <summary>Adds (or reuses) the CharacterModel; renderers get the game's shader.</summary>
         public static CharacterModel SetupCharacterModel(GameObject bodyPrefab, CustomRendererInfo[] customInfos)
         {
             Transform model = bodyPrefab.GetComponent<ModelLocator>().modelTransform;
             CharacterModel characterModel = model.GetComponent<CharacterModel>() ?? model.gameObject.AddComponent<CharacterModel>();
             characterModel.body = bodyPrefab.GetComponent<CharacterBody>();
-
             ChildLocator childLocator = model.GetComponent<ChildLocator>();
             characterModel.baseRendererInfos = customInfos.Select(info =>
             {
                 Renderer renderer = childLocator.FindChild(info.childName).GetComponent<Renderer>();
-                Material material = info.material ?? renderer.sharedMaterial;
-                if (!info.dontHotpoo)
-                {
-                    material = Materials.ConvertDefaultShaderToHopoo(material);
-                }
                 return new CharacterModel.RendererInfo
                 {
                     renderer = renderer,
-                    defaultMaterial = material,
+                    defaultMaterial = Materials.ConvertDefaultShaderToHopoo(renderer.sharedMaterial),
                     defaultShadowCastingMode = ShadowCastingMode.On,
-                    ignoreOverlays = info.ignoreOverlays,
                 };
             }).ToArray();
             characterModel.autoPopulateLightInfos = true;
             return characterModel;
         }
 
-        /// <summary>Clones a game monster master as the AI master for the body.</summary>
         public static void CloneDopplegangerMaster(GameObject bodyPrefab, string masterName, string masterToCopy)
         {
             GameObject master = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/" + masterToCopy + "MonsterMaster"), masterName, true);
@@ -105,22 +87,18 @@ namespace JohnPorkMod.Modules
             Content.AddMasterPrefab(master);
         }
 
-        /// <summary>Removes every entity state machine of the body and the references to them.</summary>
         public static void ClearEntityStateMachines(GameObject bodyPrefab)
         {
             foreach (EntityStateMachine esm in bodyPrefab.GetComponents<EntityStateMachine>())
             {
                 UnityEngine.Object.DestroyImmediate(esm);
             }
-            foreach (NetworkStateMachine nsm in bodyPrefab.GetComponents<NetworkStateMachine>())
-            {
-                UnityEngine.Object.DestroyImmediate(nsm);
-            }
+            bodyPrefab.GetComponent<NetworkStateMachine>().stateMachines = new EntityStateMachine[0];
             bodyPrefab.GetComponent<CharacterDeathBehavior>().idleStateMachine = new EntityStateMachine[0];
             bodyPrefab.GetComponent<SetStateOnHurt>().idleStateMachine = new EntityStateMachine[0];
         }
 
-        /// <summary>Adds the body's main state machine, the one that death and hurt states run on.</summary>
+        /// <summary>The machine that death and hurt states run on.</summary>
         public static void AddMainEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initalStateType)
         {
             EntityStateMachine esm = AddStateMachine(bodyPrefab, machineName, mainStateType, initalStateType);
@@ -128,19 +106,19 @@ namespace JohnPorkMod.Modules
             bodyPrefab.GetComponent<SetStateOnHurt>().targetStateMachine = esm;
         }
 
-        /// <summary>Adds a state machine; null types mean Idle. It is idled on hurt and death when asked.</summary>
+        /// <summary>Null types mean Idle; idled on hurt and death when asked.</summary>
         public static void AddEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initalStateType, bool addToHurt, bool addToDeath)
         {
             EntityStateMachine esm = AddStateMachine(bodyPrefab, machineName, mainStateType, initalStateType);
             if (addToHurt)
             {
                 SetStateOnHurt setStateOnHurt = bodyPrefab.GetComponent<SetStateOnHurt>();
-                setStateOnHurt.idleStateMachine = Append(setStateOnHurt.idleStateMachine, esm);
+                setStateOnHurt.idleStateMachine = setStateOnHurt.idleStateMachine.Append(esm).ToArray();
             }
             if (addToDeath)
             {
                 CharacterDeathBehavior deathBehavior = bodyPrefab.GetComponent<CharacterDeathBehavior>();
-                deathBehavior.idleStateMachine = Append(deathBehavior.idleStateMachine, esm);
+                deathBehavior.idleStateMachine = deathBehavior.idleStateMachine.Append(esm).ToArray();
             }
         }
 
@@ -150,13 +128,9 @@ namespace JohnPorkMod.Modules
             esm.customName = machineName;
             esm.mainStateType = new SerializableEntityStateType(mainStateType ?? typeof(Idle));
             esm.initialStateType = new SerializableEntityStateType(initalStateType ?? typeof(Idle));
-
-            // a sincronização em rede foi removida junto com as máquinas antigas
-            NetworkStateMachine nsm = bodyPrefab.GetComponent<NetworkStateMachine>() ?? bodyPrefab.AddComponent<NetworkStateMachine>();
-            nsm.stateMachines = Append(nsm.stateMachines, esm);
+            NetworkStateMachine nsm = bodyPrefab.GetComponent<NetworkStateMachine>();
+            nsm.stateMachines = nsm.stateMachines.Append(esm).ToArray();
             return esm;
         }
-
-        private static T[] Append<T>(T[] array, T item) => (array ?? new T[0]).Concat(new[] { item }).ToArray();
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace JohnPorkMod.Modules
 {
-    /// <summary>Values for Skills.CreateSkillDef; unset fields keep a plain SkillDef's defaults.</summary>
+    /// <summary>Values for Skills.CreateSkillDef; defaults as a plain SkillDef.</summary>
     public class SkillDefInfo
     {
         public string skillName;
@@ -11,34 +11,23 @@ namespace JohnPorkMod.Modules
         public string skillDescriptionToken;
         public string[] keywordTokens = new string[0];
         public Sprite skillIcon;
-
         public SerializableEntityStateType activationState;
         public string activationStateMachineName = "Weapon";
         public InterruptPriority interruptPriority = InterruptPriority.Any;
-
         public float baseRechargeInterval = 1f;
         public int baseMaxStock = 1;
-        public int rechargeStock = 1;
-        public int requiredStock = 1;
-        public int stockToConsume = 1;
-
-        public bool resetCooldownTimerOnUse = false;
         public bool fullRestockOnAssign = true;
-        public bool dontAllowPastMaxStocks = false;
-        public bool beginSkillCooldownOnSkillEnd = false;
-        public bool mustKeyPress = false;
-
+        public bool mustKeyPress;
         public bool isCombatSkill = true;
-        public bool canceledFromSprinting = false;
+        public bool canceledFromSprinting;
         public bool cancelSprintingOnActivation = true;
-        public bool forceSprintDuringState = false;
+        public bool forceSprintDuringState;
 
-        /// <summary>Empty info, all defaults.</summary>
         public SkillDefInfo()
         {
         }
 
-        /// <summary>Info for a primary-style skill, with no cooldown; an agile skill keeps sprinting and shows the Agile keyword.</summary>
+        /// <summary>Primary-style: no cooldown; agile keeps sprinting and shows the Agile keyword.</summary>
         public SkillDefInfo(string skillName, string skillNameToken, string skillDescriptionToken, Sprite skillIcon,
             SerializableEntityStateType activationState, string activationStateMachineName, bool agile)
         {

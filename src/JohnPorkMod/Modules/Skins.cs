@@ -6,7 +6,6 @@ namespace JohnPorkMod.Modules
     /// <summary>Creates skin defs.</summary>
     public static class Skins
     {
-        /// <summary>Creates a skin that applies the renderer infos to the model under root.</summary>
         public static SkinDef CreateSkinDef(string skinName, Sprite skinIcon, CharacterModel.RendererInfo[] rendererInfos, GameObject root, UnlockableDef unlockableDef = null)
         {
             SkinDef skinDef = ScriptableObject.CreateInstance<SkinDef>();

@@ -6,27 +6,20 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>One layer of an Animator's configuration.</summary>
     [Serializable]
     public partial class AnimatorLayer
     {
         public string name;
-        /// <summary>States as "Name[:length[:rateParameter[:exitState[:fade]]]]": length in seconds at rate 1 (default 1);
-        /// the rate parameter multiplies its speed; on reaching its end it fades to the exit state over fade seconds
-        /// (default 0.1), else it loops. The first is the default state.</summary>
+        // "Name[:length[:rateParameter[:exitState[:fade]]]]" (1 s, 0.1 s fade); no exit state loops. The first is the default.
         public List<string> states = new List<string>();
-        /// <summary>The starting weight (the base layer's is always 1).</summary>
-        public float weight = 1f;
     }
 
     public partial struct AnimatorStateInfo
     {
-        internal string name, layer;
+        internal string name;
         public int shortNameHash => name == null ? 0 : Animator.StringToHash(name);
-        public int fullPathHash => name == null ? 0 : Animator.StringToHash(layer + "." + name);
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public bool IsName(string n) => n == name || n == layer + "." + name;
     }
 
     public partial struct AnimatorTransitionInfo
@@ -37,10 +30,8 @@ namespace UnityEngine
     public partial class Animator : Behaviour
     {
         public List<AnimatorLayer> layers = new List<AnimatorLayer>();
-        /// <summary>Parameters as "name" (a float), "name:bool", "name:int" or "name:trigger", each with an
-        /// optional "=value" start value. Setting a parameter not listed does nothing, as in the engine.</summary>
+        // "name[:type][=start value]", all held as floats; unlisted names are ignored, as in the engine.
         public List<string> parameters = new List<string>();
-        public float speed = 1f;
 
         private sealed class State
         {
@@ -59,7 +50,7 @@ namespace UnityEngine
         private Layer[] run;
         private Dictionary<string, float> values;
 
-        /// <summary>Stable across runs: 32-bit FNV-1a of the UTF-16 code units.</summary>
+        // Stable across runs: 32-bit FNV-1a.
         public static int StringToHash(string s)
         {
             uint h = 2166136261;
@@ -78,11 +69,11 @@ namespace UnityEngine
             get
             {
                 if (run != null && run.Length == layers.Count) return run;
-                run = layers.Select((l, i) =>
+                run = layers.Select(l =>
                 {
                     var states = l.states.Select(s => s.Split(':')).Select(p => new State { name = p[0], length = p.Length > 1 ? Num(p[1]) : 1f,
                         rate = p.Length > 2 && p[2] != "" ? p[2] : null, exit = p.Length > 3 ? p[3] : null, fade = p.Length > 4 ? Num(p[4]) : 0.1f }).ToArray();
-                    return new Layer { name = l.name, states = states, cur = states.FirstOrDefault(), weight = i == 0 ? 1f : l.weight };
+                    return new Layer { name = l.name, states = states, cur = states.FirstOrDefault(), weight = 1f };
                 }).ToArray();
                 return run;
             }
@@ -119,32 +110,23 @@ namespace UnityEngine
             if (V.ContainsKey(n)) values[n] = v;
         }
         public bool GetBool(string n) => GetFloat(n) != 0f;
-        public void SetBool(string n, bool v) => SetFloat(n, v ? 1f : 0f);
-        public void SetInteger(string n, int v) => SetFloat(n, v);
-        public void SetTrigger(string n) => SetFloat(n, 1f);
-        public void ResetTrigger(string n) => SetFloat(n, 0f);
 
-        private static AnimatorStateInfo Info(Layer l, State s, float t) => s == null ? default : new AnimatorStateInfo { name = s.name, layer = l.name, normalizedTime = t, length = s.length };
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => Info(L[layer], L[layer].cur, L[layer].time);
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => Info(L[layer], L[layer].next, L[layer].nextTime);
+        private static AnimatorStateInfo Info(State s, float t) => s == null ? default : new AnimatorStateInfo { name = s.name, normalizedTime = t, length = s.length };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => Info(L[layer].cur, L[layer].time);
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => Info(L[layer].next, L[layer].nextTime);
         public bool IsInTransition(int layer) => L[layer].next != null;
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layer) =>
             new AnimatorTransitionInfo { normalizedTime = L[layer].next == null ? 0f : L[layer].fade / L[layer].fadeLength };
 
-        /// <summary>The layer (any for -1) holding the state; null, with the engine's warning, when none does.</summary>
-        private Layer Find(string state, int layer, out State s)
+        // At once, or by a fade of duration seconds (finishing a fade under way first).
+        private static void Go(Layer l, string state, float duration)
         {
-            s = null;
-            foreach (var l in L.Where((x, i) => layer < 0 || i == layer))
-                if ((s = l.states.FirstOrDefault(x => x.name == state)) != null) return l;
-            Debug.LogWarning("Animator.GotoState: State could not be found: " + state);
-            return null;
-        }
-
-        /// <summary>Goes to the state at normalized time t: at once, or by a fade of duration seconds (a fade under way is finished first).</summary>
-        private static void Go(Layer l, State s, float duration, float t)
-        {
-            if (l == null || s == null) return;
+            var s = l.states.FirstOrDefault(x => x.name == state);
+            if (s == null)
+            {
+                Debug.LogWarning("Animator.GotoState: State could not be found: " + state);
+                return;
+            }
             if (l.next != null)
             {
                 l.cur = l.next;
@@ -153,34 +135,24 @@ namespace UnityEngine
             l.next = duration > 0f ? s : null;
             l.fade = 0f;
             l.fadeLength = duration;
-            if (l.next != null) l.nextTime = t;
+            if (l.next != null) l.nextTime = 0f;
             else
             {
                 l.cur = s;
-                l.time = t;
+                l.time = 0f;
             }
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Go(Find(stateName, layer, out var s), s, 0f, normalizedTime);
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) => Go(Find(stateName, layer, out var s), s, 0f, fixedTime / (s?.length ?? 1f));
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) =>
-            Go(Find(stateName, layer, out var s), s, fixedTransitionDuration, fixedTimeOffset / (s?.length ?? 1f));
+        public void PlayInFixedTime(string stateName, int layer, float fixedTime) => Go(L[layer], stateName, 0f);
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => Go(L[layer], stateName, fixedTransitionDuration);
 
-        /// <summary>Cross-fade whose duration is a fraction of the current state's length.</summary>
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f)
+        private void Update()
         {
-            var l = Find(stateName, layer, out var s);
-            Go(l, s, normalizedTransitionDuration * ((l?.next ?? l?.cur)?.length ?? 1f), normalizedTimeOffset);
-        }
-
-        /// <summary>Advances every layer's states and fades by dt seconds.</summary>
-        public void Update(float deltaTime)
-        {
-            float dt = deltaTime * speed;
+            float dt = Time.deltaTime;
             foreach (var l in L)
             {
                 if (l.cur != null) l.time += dt * Rate(l.cur);
-                if (l.next == null && l.cur?.exit != null && l.time >= 1f) Go(l, l.states.FirstOrDefault(x => x.name == l.cur.exit), l.cur.fade, 0f);
+                if (l.next == null && l.cur?.exit != null && l.time >= 1f) Go(l, l.cur.exit, l.cur.fade);
                 if (l.next == null) continue;
                 l.nextTime += dt * Rate(l.next);
                 l.fade += dt;
@@ -192,7 +164,5 @@ namespace UnityEngine
         }
 
         private float Rate(State s) => (s.rate != null && V.TryGetValue(s.rate, out var r) ? r : 1f) / s.length;
-
-        private void Update() => Update(Time.deltaTime);
     }
 }

@@ -13,18 +13,15 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float frameTime, fixedClock, realClock, frameDelta, unscaledDelta;
+        internal static float fixedClock, realClock, frameDelta;
         internal static bool inFixed;
-        public static float time => inFixed ? fixedClock : frameTime;
+        public static float time => inFixed ? fixedClock : realClock;
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
         public static float fixedTime => fixedClock;
         public static float fixedDeltaTime { get; set; } = 1f / 60f;
-        public static float unscaledDeltaTime => unscaledDelta;
-        public static float unscaledTime => realClock;
+        public static float unscaledDeltaTime => frameDelta;
         public static float realtimeSinceStartup => realClock;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
-        public static bool inFixedTimeStep => inFixed;
+        internal static int frameCount;
     }
 
     public static class Application
@@ -34,47 +31,32 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => StandIn.Engine.Output("[Info   :   Unity] " + message);
-        public static void LogWarning(object message) => StandIn.Engine.Output("[Warning:   Unity] " + message);
-        public static void LogError(object message) => StandIn.Engine.Output("[Error  :   Unity] " + message);
-        public static void LogException(Exception e) => StandIn.Engine.Output("[Error  :   Unity] " + e);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void Log(object message) => StandIn.Engine.output("[Info   :   Unity] " + message);
+        public static void LogWarning(object message) => StandIn.Engine.output("[Warning:   Unity] " + message);
+        public static void LogError(object message) => StandIn.Engine.output("[Error  :   Unity] " + message);
+        public static void LogException(Exception e) => LogError(e);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
-        internal float resumeAt;
         internal int yieldedFrame;
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
+    public sealed class WaitForFixedUpdate { }
+    public sealed class WaitForEndOfFrame { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
+    // Runs as a nested routine, waiting a frame at a time until the real time has passed.
+    public class WaitForSecondsRealtime : IEnumerator
     {
         private readonly float until;
         public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
+        public object Current => null;
+        public bool MoveNext() => Time.realtimeSinceStartup < until;
+        public void Reset() { }
     }
 }
 
@@ -83,19 +65,17 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { name = StandIn.Engine.sceneName };
-        public static void LoadScene(string name) => StandIn.Engine.LoadScene(name);
     }
 }
 
 namespace StandIn
 {
-    /// <summary>The engine's side of the stand-in: which objects are live, the frame step and the scene.</summary>
+    // The engine's side: live objects, the frame step and the scene.
     public static class Engine
     {
         private static readonly HashSet<GameObject> roots = new HashSet<GameObject>();
@@ -109,14 +89,11 @@ namespace StandIn
         private static float fixedDebt;
         internal static string sceneName = "";
 
-        /// <summary>Runs after every fixed step's FixedUpdate messages (the physics step).</summary>
+        // Runs after each fixed step's FixedUpdate messages.
         public static event Action<float> physicsStep;
-        /// <summary>Where log lines go; the console by default.</summary>
         public static Action<string> output = Console.WriteLine;
 
-        internal static void Output(string line) => output(line);
-
-        /// <summary>While the returned scope is open, new game objects are prefabs, not live scene objects.</summary>
+        // While open, new game objects are prefabs, not live.
         public static IDisposable BuildingPrefabs()
         {
             prefabMode++;
@@ -128,12 +105,10 @@ namespace StandIn
             public void Dispose() => prefabMode--;
         }
 
-        /// <summary>Copies a prefab as a new prefab: no message runs on the copy.</summary>
+        // No message runs on the copy.
         public static GameObject CopyPrefab(GameObject original) => (GameObject)Object.Copy(original, false);
 
         public static bool IsLive(GameObject go) => go && roots.Contains(go.transform.root.gameObject);
-
-        internal static Scene SceneOf(GameObject go) => IsLive(go) ? new Scene { name = kept.Contains(go.transform.root.gameObject) ? "DontDestroyOnLoad" : sceneName } : default;
 
         internal static void AddRoot(GameObject go, bool live)
         {
@@ -184,7 +159,7 @@ namespace StandIn
             if (c && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy) Send(c, "OnEnable");
         }
 
-        /// <summary>Calls a script message by name, as the engine does, logging what it throws.</summary>
+        // Calls a script message by name, logging what it throws.
         public static void Send(Component c, string message)
         {
             var type = c.GetType();
@@ -205,7 +180,6 @@ namespace StandIn
             }
         }
 
-        /// <summary>Every active game object and component of the live scene.</summary>
         public static IEnumerable<Object> LiveObjects()
         {
             foreach (var root in roots.ToList())
@@ -231,14 +205,12 @@ namespace StandIn
                 if (b && b.isActiveAndEnabled && started.Add(b)) Send(b, "Start");
         }
 
-        /// <summary>Runs one frame of dt real seconds: fixed steps, Update, coroutines, LateUpdate, destruction.</summary>
+        // One frame: fixed steps, Update, coroutines, LateUpdate, destruction.
         public static void Step(float dt)
         {
             Time.realClock += dt;
-            Time.unscaledDelta = dt;
-            float scaled = dt * Time.timeScale;
             RunStarts();
-            fixedDebt += scaled;
+            fixedDebt += dt;
             while (fixedDebt >= Time.fixedDeltaTime * 0.999f)
             {
                 fixedDebt -= Time.fixedDeltaTime;
@@ -246,38 +218,22 @@ namespace StandIn
                 Time.fixedClock += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
                 physicsStep?.Invoke(Time.fixedDeltaTime);
-                ResumeWhere(y => y is WaitForFixedUpdate);
+                Resume(co => co.waitingOn is WaitForFixedUpdate);
                 Time.inFixed = false;
             }
-            Time.frameTime += scaled;
-            Time.frameDelta = scaled;
+            Time.frameDelta = dt;
             Time.frameCount++;
             RunStarts();
             Broadcast("Update");
-            Resume(Ready);
+            Resume(co => co.waitingOn == null && Time.frameCount > co.yieldedFrame);
             Broadcast("LateUpdate");
-            ResumeWhere(y => y is WaitForEndOfFrame);
+            Resume(co => co.waitingOn is WaitForEndOfFrame);
             foreach (var d in doomed.Where(d => d.at <= Time.time).ToList())
             {
                 doomed.Remove(d);
                 DestroyNow(d.obj);
             }
         }
-
-        private static bool Ready(Coroutine co)
-        {
-            switch (co.waitingOn)
-            {
-                case null: return Time.frameCount > co.yieldedFrame;
-                case WaitForSeconds _: return Time.time >= co.resumeAt;
-                case CustomYieldInstruction c: return !c.keepWaiting;
-                case Coroutine other: return other.done;
-                case IEnumerator e: return !e.MoveNext();
-                default: return false;
-            }
-        }
-
-        private static void ResumeWhere(Func<object, bool> test) => Resume(co => test(co.waitingOn));
 
         private static void Resume(Func<Coroutine, bool> ready)
         {
@@ -297,11 +253,6 @@ namespace StandIn
             coroutines.Add(co);
             Advance(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine which)
-        {
-            foreach (var co in coroutines.Where(c => c.owner == owner && (which == null || c == which))) co.done = true;
         }
 
         private static void Advance(Coroutine co)
@@ -324,14 +275,13 @@ namespace StandIn
                     continue;
                 }
                 var y = co.stack.Peek().Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+                if (y is IEnumerator nested)
                 {
                     co.stack.Push(nested);
                     continue;
                 }
                 co.waitingOn = y;
                 co.yieldedFrame = Time.frameCount;
-                if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                 return;
             }
             co.done = true;
@@ -377,7 +327,7 @@ namespace StandIn
             if (go) kept.Add(go.transform.root.gameObject);
         }
 
-        /// <summary>Opens a scene: every live root not kept across loads is destroyed.</summary>
+        // Destroys every live root not kept across loads.
         public static void LoadScene(string name)
         {
             foreach (var root in roots.Where(r => !kept.Contains(r)).ToList()) DestroyNow(root);

@@ -11,14 +11,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public RequireComponent(Type t) { }
-    }
-
-    public enum Space { World, Self }
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+    public enum Space { Self }
 
     public partial class Object
     {
@@ -28,8 +21,6 @@ namespace UnityEngine
         private string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
 
         public static implicit operator bool(Object o) => (object)o != null && !o.destroyed;
         public static bool operator ==(Object a, Object b)
@@ -49,18 +40,10 @@ namespace UnityEngine
             copy.transform.SetPositionAndRotation(position, rotation);
             return copy;
         }
-        public static GameObject Instantiate(GameObject original, Transform parent)
-        {
-            var copy = Instantiate(original);
-            copy.transform.SetParent(parent, false);
-            return copy;
-        }
 
-        /// <summary>Copies an object: a game object with its children and components (live in the scene or
-        /// kept as a prefab); any other object field by field.</summary>
+        // A game object with its children (live or a prefab); any other object field by field.
         internal static Object Copy(Object original, bool live)
         {
-            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject root = original is Component c ? c.gameObject : original as GameObject;
             if (root == null)
             {
@@ -87,17 +70,14 @@ namespace UnityEngine
             if (o) StandIn.Engine.DestroyLater(o, delay);
         }
         public static void DestroyImmediate(Object o) => StandIn.Engine.DestroyNow(o);
-        public static void DestroyImmediate(Object o, bool allowAssets) => StandIn.Engine.DestroyNow(o);
         public static void DontDestroyOnLoad(Object o) => StandIn.Engine.KeepOnLoad(o is Component c ? c.gameObject : o as GameObject);
 
         public static T[] FindObjectsOfType<T>() where T : Object => StandIn.Engine.LiveObjects().OfType<T>().ToArray();
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type t) => (ScriptableObject)Activator.CreateInstance(t, true);
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
     public sealed class GameObject : Object
@@ -105,7 +85,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool selfActive = true;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -120,12 +99,10 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public UnityEngine.SceneManagement.Scene scene => StandIn.Engine.SceneOf(this);
 
         public void SetActive(bool value)
         {
@@ -154,18 +131,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.Where(x => x).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.Walk(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
-        public bool CompareTag(string t) => tag == t;
 
-        /// <summary>Copies this object and its children, recording every copied object in map.</summary>
         internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(name, selfActive) { layer = layer, tag = tag };
@@ -194,15 +160,10 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
         public override string name { get => owner ? owner.name : base.name; set { if (owner) owner.name = value; } }
-        public string tag => owner.tag;
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type t) => owner.GetComponent(t);
         public bool TryGetComponent<T>(out T c) => (c = owner.GetComponent<T>()) != null;
         public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public bool CompareTag(string t) => owner.tag == t;
     }
 
     public class Behaviour : Component
@@ -224,9 +185,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => StandIn.Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => StandIn.Engine.StopCoroutines(this, routine);
-        public void StopAllCoroutines() => StandIn.Engine.StopCoroutines(this, null);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -239,8 +197,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
         public Transform root => parentTransform ? parentTransform.root : this;
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 position
@@ -254,11 +210,8 @@ namespace UnityEngine
             set => localRotation = parentTransform ? Quaternion.Inverse(parentTransform.rotation) * value : value;
         }
         public Vector3 lossyScale => parentTransform ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale;
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -266,21 +219,13 @@ namespace UnityEngine
             Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x != 0f ? l.x / s.x : 0f, s.y != 0f ? l.y / s.y : 0f, s.z != 0f ? l.z / s.z : 0f);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r)
         {
             position = p;
             rotation = r;
         }
-        public void Rotate(Vector3 euler, Space space = Space.Self)
-        {
-            var q = Quaternion.Euler(euler);
-            if (space == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void LookAt(Vector3 target) => forward = target - position;
+        public void Rotate(Vector3 euler, Space space) => localRotation = localRotation * Quaternion.Euler(euler.x, euler.y, euler.z);
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -299,19 +244,7 @@ namespace UnityEngine
             localScale = new Vector3(ps.x != 0f ? scale.x / ps.x : 0f, ps.y != 0f ? scale.y / ps.y : 0f, ps.z != 0f ? scale.z / ps.z : 0f);
         }
 
-        public Transform Find(string n)
-        {
-            var parts = n.Split('/');
-            Transform t = this;
-            foreach (var part in parts)
-            {
-                t = t.children.FirstOrDefault(c => c.name == part);
-                if (!t) return null;
-            }
-            return t;
-        }
-
-        /// <summary>This object and every descendant, skipping inactive branches unless asked.</summary>
+        // This object and its descendants, skipping inactive branches unless asked.
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
             if (!includeInactive && !gameObject.activeInHierarchy) yield break;
@@ -322,8 +255,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Copies a component's fields as the engine serializes them (public or [SerializeField]),
-    /// pointing references to objects of the copied tree at their copies.</summary>
+    // Copies serialized fields (public or [SerializeField]), pointing references into the tree at the copies.
     internal static class Cloner
     {
         private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
@@ -350,7 +282,6 @@ namespace UnityEngine
             {
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var c) ? c : o;
-                case string _: return v;
                 case Array a:
                     var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
@@ -361,7 +292,7 @@ namespace UnityEngine
                     return nl;
             }
             var t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || t.Namespace != null && t.Namespace.StartsWith("System")) return v;
+            if (t.IsEnum || t.Namespace != null && t.Namespace.StartsWith("System")) return v;
             if (!t.IsValueType && !t.IsSerializable) return v;
             var copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
             CopyFields(v, copy, map);

@@ -3,12 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Q = UnityEngine.QueryTriggerInteraction;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum QueryTriggerInteraction { Ignore, Collide }
 
     public partial struct LayerMask
     {
@@ -22,24 +20,12 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider ? collider.transform : null;
     }
 
-    /// <summary>A collider; its world shape is a sphere (radius &gt; 0) or an oriented box (centre, rotation, half size).</summary>
+    // World shape: a sphere (radius > 0) or an oriented box (centre, rotation, half size).
     public abstract partial class Collider : Behaviour
     {
-        public bool isTrigger;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         internal abstract void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float radius);
-
-        public Bounds bounds
-        {
-            get
-            {
-                Shape(out var c, out var r, out var h, out float rad);
-                return rad > 0f ? new Bounds(c, Vector3.one * rad * 2f) : Physics.BoxBounds(c, r, h);
-            }
-        }
 
         public Vector3 ClosestPoint(Vector3 p)
         {
@@ -48,7 +34,6 @@ namespace UnityEngine
             return c + r * Physics.Clamp(Quaternion.Inverse(r) * (p - c), h);
         }
 
-        /// <summary>The box of local size s on this transform.</summary>
         internal void Box(Vector3 center, Vector3 s, out Vector3 c, out Quaternion r, out Vector3 h, out float rad)
         {
             Vector3 l = Vector3.Scale(s, transform.lossyScale) * 0.5f;
@@ -61,36 +46,30 @@ namespace UnityEngine
 
     public partial class BoxCollider : Collider
     {
-        public Vector3 center, size = Vector3.one;
-        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad) => Box(center, size, out c, out r, out h, out rad);
+        public Vector3 size = Vector3.one;
+        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad) => Box(Vector3.zero, size, out c, out r, out h, out rad);
     }
 
     public partial class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
         internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad)
         {
-            Box(center, Vector3.one, out c, out r, out h, out rad);
+            Box(Vector3.zero, Vector3.one, out c, out r, out h, out rad);
             rad = radius * 2f * Math.Max(h.x, Math.Max(h.y, h.z));
         }
     }
 
-    /// <summary>A capsule, taken as the box around it (direction 0, 1, 2 = x, y, z).</summary>
+    // An upright capsule, taken as the box around it.
     public partial class CapsuleCollider : Collider
     {
         public Vector3 center;
         public float radius = 0.5f, height = 2f;
-        public int direction = 1;
-        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad)
-        {
-            Vector3 s = Vector3.one * radius * 2f;
-            s[direction] = Math.Max(height, radius * 2f);
-            Box(center, s, out c, out r, out h, out rad);
-        }
+        internal override void Shape(out Vector3 c, out Quaternion r, out Vector3 h, out float rad) =>
+            Box(center, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f), out c, out r, out h, out rad);
     }
 
-    /// <summary>Each physics step, unless kinematic, gravity (when used) and its velocity move its transform.</summary>
+    // Unless kinematic, moved each physics step by gravity and its velocity.
     public partial class Rigidbody : Component
     {
         static Rigidbody() { StandIn.Engine.physicsStep += Simulate; }
@@ -98,16 +77,10 @@ namespace UnityEngine
         public float mass = 1f;
         public bool useGravity = true, isKinematic, freezeRotation;
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => position = p;
+        private Vector3 angularVelocity;
 
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) => velocity += Change(f, mode);
-        /// <summary>Spins by a torque in local axes (the inertia taken as the mass).</summary>
-        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => angularVelocity += Change(rotation * t, mode);
-        private Vector3 Change(Vector3 f, ForceMode mode) => mode == ForceMode.Force ? f * Time.fixedDeltaTime / mass
-            : mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime : mode == ForceMode.Impulse ? f / mass : f;
+        // The inertia taken as the mass.
+        public void AddRelativeTorque(Vector3 t) => angularVelocity += transform.rotation * t * Time.fixedDeltaTime / mass;
 
         private static void Simulate(float dt)
         {
@@ -115,25 +88,22 @@ namespace UnityEngine
             {
                 if (!rb || rb.isKinematic) continue;
                 if (rb.useGravity) rb.velocity += Physics.gravity * dt;
-                rb.position += rb.velocity * dt;
+                var t = rb.transform;
+                t.position += rb.velocity * dt;
                 Vector3 w = rb.angularVelocity;
-                if (!rb.freezeRotation && w.sqrMagnitude > 0f) rb.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rb.rotation;
+                if (!rb.freezeRotation && w.sqrMagnitude > 0f) t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
             }
         }
     }
 
-    public partial class Joint : Component
+    public partial class CharacterJoint : Component
     {
         public Rigidbody connectedBody;
     }
 
-    public partial class CharacterJoint : Joint { }
-
-    /// <summary>Queries against the enabled colliders of live active objects whose layer is in the mask (triggers
-    /// included unless QueryTriggerInteraction.Ignore).</summary>
+    // Queries on live enabled colliders by layer mask; no collider is a trigger.
     public static partial class Physics
     {
-        public const int DefaultRaycastLayers = -5, AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         internal static Vector3 Clamp(Vector3 l, Vector3 h) => new Vector3(Mathf.Clamp(l.x, -h.x, h.x), Mathf.Clamp(l.y, -h.y, h.y), Mathf.Clamp(l.z, -h.z, h.z));
@@ -144,23 +114,22 @@ namespace UnityEngine
             return new Bounds(c, 2f * new Vector3(Math.Abs(a.x) + Math.Abs(b.x) + Math.Abs(d.x), Math.Abs(a.y) + Math.Abs(b.y) + Math.Abs(d.y), Math.Abs(a.z) + Math.Abs(b.z) + Math.Abs(d.z)));
         }
 
-        private static IEnumerable<Collider> Colliders(int mask, Q q) => StandIn.Engine.LiveObjects().OfType<Collider>().Where(c => c.enabled
-            && (mask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == Q.Ignore));
+        private static IEnumerable<Collider> Colliders(int mask) => StandIn.Engine.LiveObjects().OfType<Collider>().Where(c => c.enabled
+            && (mask & (1 << c.gameObject.layer)) != 0);
 
-        /// <summary>The nearest collider the ray (thickened by radius) enters within maxDistance; a ray starting
-        /// inside a collider does not hit it, as in the engine.</summary>
-        private static bool Cast(Vector3 o, Vector3 dir, float radius, float maxDistance, int mask, Q q, out RaycastHit hit)
+        // A ray starting inside a collider does not hit it, as in the engine.
+        public static bool Raycast(Vector3 o, Vector3 direction, out RaycastHit hit, float maxDistance, int mask)
         {
-            dir = dir.normalized;
+            Vector3 dir = direction.normalized;
             hit = new RaycastHit { distance = float.PositiveInfinity };
-            foreach (var col in Colliders(mask, q))
+            foreach (var col in Colliders(mask))
             {
                 col.Shape(out var c, out var r, out var h, out float rad);
                 float t = -1f;
                 Vector3 n = Vector3.zero;
                 if (rad > 0f)
                 {
-                    float R = rad + radius, b = Vector3.Dot(o - c, dir), cc = (o - c).sqrMagnitude - R * R;
+                    float b = Vector3.Dot(o - c, dir), cc = (o - c).sqrMagnitude - rad * rad;
                     if (cc > 0f && b * b >= cc)
                     {
                         t = -b - Mathf.Sqrt(b * b - cc);
@@ -169,17 +138,17 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Vector3 lo = Quaternion.Inverse(r) * (o - c), ld = Quaternion.Inverse(r) * dir, hh = h + Vector3.one * radius;
+                    Vector3 lo = Quaternion.Inverse(r) * (o - c), ld = Quaternion.Inverse(r) * dir;
                     float near = float.NegativeInfinity, far = float.PositiveInfinity;
                     int axis = -1;
                     for (int i = 0; i < 3; i++)
                     {
                         if (Math.Abs(ld[i]) < 1e-8f)
                         {
-                            if (Math.Abs(lo[i]) > hh[i]) far = -1f;
+                            if (Math.Abs(lo[i]) > h[i]) far = -1f;
                             continue;
                         }
-                        float t1 = (-Math.Sign(ld[i]) * hh[i] - lo[i]) / ld[i], t2 = (Math.Sign(ld[i]) * hh[i] - lo[i]) / ld[i];
+                        float t1 = (-Math.Sign(ld[i]) * h[i] - lo[i]) / ld[i], t2 = (Math.Sign(ld[i]) * h[i] - lo[i]) / ld[i];
                         if (t1 > near)
                         {
                             near = t1;
@@ -194,40 +163,27 @@ namespace UnityEngine
                         n = r * n;
                     }
                 }
-                if (t >= 0f && t <= maxDistance && t < hit.distance) hit = new RaycastHit { distance = t, normal = n, point = o + dir * t - n * radius, collider = col };
+                if (t >= 0f && t <= maxDistance && t < hit.distance) hit = new RaycastHit { distance = t, normal = n, point = o + dir * t, collider = col };
             }
             return hit.collider;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
-            Cast(origin, direction, 0f, maxDistance, layerMask, q, out _);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
-            Cast(origin, direction, 0f, maxDistance, layerMask, q, out hitInfo);
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
-            Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, q, out _);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
-            Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, q, out hitInfo);
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) => Linecast(start, end, out _, layerMask, q);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
-            Cast(start, end - start, 0f, (end - start).magnitude, layerMask, q, out hitInfo);
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) => Cast(origin, direction, radius, maxDistance, layerMask, q, out hitInfo);
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, Q q = Q.UseGlobal) =>
-            Cast(ray.origin, ray.direction, radius, maxDistance, layerMask, q, out hitInfo);
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask, QueryTriggerInteraction q) => Linecast(start, end, out _, layerMask, q);
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask, QueryTriggerInteraction q) =>
+            Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, Q q = Q.UseGlobal) =>
-            Colliders(layerMask, q).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction q) =>
+            Colliders(layerMask).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
 
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents) => OverlapBox(center, halfExtents, Quaternion.identity);
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, Q q = Q.UseGlobal) =>
-            Colliders(layerMask, q).Where(col =>
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction q) =>
+            Colliders(layerMask).Where(col =>
             {
                 col.Shape(out var c, out var r, out var h, out float rad);
                 Vector3 l = Quaternion.Inverse(orientation) * (c - center);
                 return rad > 0f ? (Clamp(l, halfExtents) - l).sqrMagnitude <= rad * rad : BoxesOverlap(center, orientation, halfExtents, c, r, h);
             }).ToArray();
 
-        /// <summary>Separating-axis test of two oriented boxes.</summary>
+        // Separating-axis test.
         private static bool BoxesOverlap(Vector3 ca, Quaternion ra, Vector3 ha, Vector3 cb, Quaternion rb, Vector3 hb)
         {
             Vector3[] a = { ra * Vector3.right, ra * Vector3.up, ra * Vector3.forward }, b = { rb * Vector3.right, rb * Vector3.up, rb * Vector3.forward };

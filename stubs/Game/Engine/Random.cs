@@ -6,9 +6,8 @@ namespace UnityEngine
         private static System.Random rng = new System.Random();
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static float value => (float)rng.NextDouble();
-        /// <summary>A float in [min, max].</summary>
         public static float Range(float min, float max) => min + (max - min) * value;
-        /// <summary>An int in [min, max), or min when max &lt;= min.</summary>
+        // In [min, max), or min when max <= min.
         public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
     }
 }

@@ -1,60 +1,48 @@
-// Stand-in for the game's entity states (EntityStates): EntityState, BaseState, BaseSkillState and the plain states.
+// Stand-in for the game's entity states (EntityStates): EntityState, BaseState, BaseSkillState, the plain states.
 using System;
 using System.Linq;
 using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
-using Object = UnityEngine.Object;
 
 namespace EntityStates;
 
-public enum InterruptPriority { Any, Skill, PrioritySkill, Pain, Stun, Frozen, Vehicle, Death }
+public enum InterruptPriority { Any, Skill, PrioritySkill, Stun, Frozen, Death }
 
 [Serializable]
 public partial struct SerializableEntityStateType
 {
-    [SerializeField] private Type type;
+    public Type stateType;
 
-    public SerializableEntityStateType(Type stateType) => type = stateType;
-    public Type stateType { get => type; set => type = value; }
+    public SerializableEntityStateType(Type stateType) => this.stateType = stateType;
 
-    public EntityState Instantiate() => type != null ? (EntityState)Activator.CreateInstance(type) : null;
+    public EntityState Instantiate() => stateType != null ? (EntityState)Activator.CreateInstance(stateType) : null;
 }
 
-public interface ISkillState
-{
-    GenericSkill activatorSkillSlot { get; set; }
-}
-
-/// <summary>A state on an EntityStateMachine; the body's parts are found on the machine's object.</summary>
+/// <summary>A state on an EntityStateMachine, whose object holds the body's parts.</summary>
 public partial class EntityState
 {
     public EntityStateMachine outer;
     public float fixedAge { get; protected set; }
-    public float age { get; protected set; }
 
     protected GameObject gameObject => outer.gameObject;
     protected Transform transform => outer.transform;
     protected bool isAuthority => true;
     protected CharacterBody characterBody => GetComponent<CharacterBody>();
     protected HealthComponent healthComponent => GetComponent<HealthComponent>();
-    protected SkillLocator skillLocator => GetComponent<SkillLocator>();
     protected CharacterMotor characterMotor => GetComponent<CharacterMotor>();
     protected CharacterDirection characterDirection => GetComponent<CharacterDirection>();
     protected InputBankTest inputBank => GetComponent<InputBankTest>();
     protected ModelLocator modelLocator => GetComponent<ModelLocator>();
-    protected TeamComponent teamComponent => GetComponent<TeamComponent>();
 
     public virtual void OnEnter() { }
     public virtual void OnExit() { }
     public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
-    public virtual void Update() => age += Time.deltaTime;
     public virtual void OnSerialize(NetworkWriter writer) { }
     public virtual void OnDeserialize(NetworkReader reader) { }
     public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
 
     protected T GetComponent<T>() where T : Component => outer.GetComponent<T>();
-    protected static void Destroy(Object obj) => Object.Destroy(obj);
     protected Transform GetModelTransform() => modelLocator ? modelLocator.modelTransform : null;
 
     protected Animator GetModelAnimator()
@@ -71,13 +59,11 @@ public partial class EntityState
     }
 
     protected void PlayAnimation(string layerName, string stateName) => Play(layerName, stateName, null, 0f, -1f);
-    protected void PlayAnimation(string layerName, string stateName, string playbackRateParam, float duration) =>
-        Play(layerName, stateName, playbackRateParam, duration, -1f);
     protected void PlayCrossfade(string layerName, string stateName, float crossfadeDuration) => Play(layerName, stateName, null, 0f, crossfadeDuration);
     protected void PlayCrossfade(string layerName, string stateName, string playbackRateParam, float duration, float crossfadeDuration) =>
         Play(layerName, stateName, playbackRateParam, duration, crossfadeDuration);
 
-    /// <summary>Plays (cross-fades when crossfade ≥ 0) the state on the model's layer; the rate parameter is set so it lasts duration.</summary>
+    /// <summary>Plays (cross-fades when crossfade ≥ 0) the state on the layer; the rate parameter makes it last duration.</summary>
     private void Play(string layerName, string stateName, string rateParam, float duration, float crossfade)
     {
         var animator = GetModelAnimator();
@@ -92,39 +78,30 @@ public partial class EntityState
     }
 }
 
-/// <summary>A state with the body's stats as it starts.</summary>
+/// <summary>A state with the body's stats at its start.</summary>
 public partial class BaseState : EntityState
 {
-    private static readonly System.Random critRandom = new System.Random(1);
     protected float attackSpeedStat = 1f, damageStat, critStat, moveSpeedStat;
 
     public override void OnEnter()
     {
         base.OnEnter();
         var body = characterBody;
-        if (!body) return;
         attackSpeedStat = body.attackSpeed;
         damageStat = body.damage;
         critStat = body.crit;
         moveSpeedStat = body.moveSpeed;
     }
 
-    protected Ray GetAimRay() => inputBank ? inputBank.GetAimRay() : new Ray(transform.position, transform.forward);
+    protected Ray GetAimRay() => inputBank.GetAimRay();
     protected TeamIndex GetTeam() => TeamComponent.GetObjectTeam(gameObject);
 
-    /// <summary>critStat percent chance, from a seeded random.</summary>
-    protected bool RollCrit() => critStat > 0f && critRandom.NextDouble() * 100.0 < critStat;
+    protected bool RollCrit() => critStat > 0f && UnityEngine.Random.value * 100f < critStat;
 
     protected float GetDeltaTime() => Time.deltaTime;
 
-    /// <summary>The body faces its aim for duration seconds (at once when snap).</summary>
-    protected void StartAimMode(float duration = 2f, bool snap = false)
-    {
-        var direction = characterDirection;
-        if (!direction) return;
-        direction.aimUntil = Time.fixedTime + duration;
-        if (snap && inputBank) direction.forward = inputBank.aimDirection;
-    }
+    /// <summary>The body faces its aim for duration seconds (snap is never asked for).</summary>
+    protected void StartAimMode(float duration = 2f, bool snap = false) => characterDirection.aimUntil = Time.fixedTime + duration;
 
     protected HitBoxGroup FindHitBoxGroup(string groupName)
     {
@@ -133,12 +110,7 @@ public partial class BaseState : EntityState
     }
 }
 
-public partial class BaseSkillState : BaseState, ISkillState
-{
-    public GenericSkill activatorSkillSlot { get; set; }
-}
-
-public partial class Uninitialized : EntityState
+public partial class BaseSkillState : BaseState
 {
 }
 
@@ -146,13 +118,13 @@ public partial class Idle : EntityState
 {
 }
 
-/// <summary>The body's main state: moves and turns along the move input.</summary>
+/// <summary>The body's main state: moves along the move input.</summary>
 public partial class GenericCharacterMain : BaseState
 {
     public override void FixedUpdate()
     {
         base.FixedUpdate();
-        Steer(inputBank ? inputBank.moveVector : Vector3.zero);
+        Steer(inputBank.moveVector);
     }
 
     public override void OnExit()
@@ -163,8 +135,8 @@ public partial class GenericCharacterMain : BaseState
 
     private void Steer(Vector3 move)
     {
-        if (characterMotor) characterMotor.moveDirection = move;
-        if (characterDirection) characterDirection.moveVector = move;
+        characterMotor.moveDirection = move;
+        characterDirection.moveVector = move;
     }
 }
 
@@ -179,19 +151,12 @@ public partial class SpawnTeleporterState : BaseState
     }
 }
 
-/// <summary>Stunned: stands still and can't act for stunDuration.</summary>
+/// <summary>Stunned for stunDuration (the main state stopped the body as it left).</summary>
 public partial class StunState : BaseState
 {
     public float stunDuration = 0.35f;
-    public float duration => stunDuration;
 
     public void ExtendStun(float seconds) => stunDuration = Mathf.Max(stunDuration, fixedAge + seconds);
-
-    public override void OnEnter()
-    {
-        base.OnEnter();
-        if (characterMotor) characterMotor.moveDirection = Vector3.zero;
-    }
 
     public override void FixedUpdate()
     {
@@ -202,15 +167,14 @@ public partial class StunState : BaseState
     public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Frozen;
 }
 
-/// <summary>Dead: stops and plays the death sound.</summary>
+/// <summary>Dead: plays the death sound.</summary>
 public partial class GenericCharacterDeath : BaseState
 {
     public override void OnEnter()
     {
         base.OnEnter();
-        if (characterMotor) characterMotor.moveDirection = Vector3.zero;
         var sfx = GetComponent<SfxLocator>();
-        if (sfx && !string.IsNullOrEmpty(sfx.deathSound)) Util.PlaySound(sfx.deathSound, gameObject);
+        if (sfx) Util.PlaySound(sfx.deathSound, gameObject);
     }
 
     public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;

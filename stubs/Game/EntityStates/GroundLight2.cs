@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace EntityStates.Merc.Weapon;
 
-/// <summary>The Mercenary's ground swing; its constructor sets the swing's effects, sound and hop.</summary>
 public partial class GroundLight2 : BasicMeleeAttack
 {
     public static GameObject comboFinisherSwingEffectPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/Effects/MercSwordFinisherSlash");

@@ -28,7 +28,6 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public partial class BepInDependency : Attribute
     {
-        [Flags]
         public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
 
         public string DependencyGUID { get; }
@@ -46,24 +45,20 @@ namespace BepInEx
         public BepInPlugin Metadata { get; internal set; }
         public BaseUnityPlugin Instance { get; internal set; }
         public string Location { get; internal set; }
-        public IEnumerable<BepInDependency> Dependencies { get; internal set; } = new BepInDependency[0];
         public override string ToString() => $"{Metadata.Name} {Metadata.Version}";
     }
 
-    /// <summary>Where the loader finds its folders, all under the game's root.</summary>
     public static partial class Paths
     {
-        public static string GameRootPath { get; private set; }
         public static string BepInExRootPath { get; private set; }
         public static string PluginPath { get; private set; }
         public static string ConfigPath { get; private set; }
         internal static string LogPath => Path.Combine(BepInExRootPath, "LogOutput.log");
 
-        /// <summary>Stand-in entry: sets the game's folder and the loader's folders under it.</summary>
+        /// <summary>Stand-in entry: sets the game's folder.</summary>
         public static void SetGameRoot(string dir)
         {
-            GameRootPath = Path.GetFullPath(dir);
-            BepInExRootPath = Path.Combine(GameRootPath, "BepInEx");
+            BepInExRootPath = Path.Combine(Path.GetFullPath(dir), "BepInEx");
             PluginPath = Path.Combine(BepInExRootPath, "plugins");
             ConfigPath = Path.Combine(BepInExRootPath, "config");
         }
@@ -78,10 +73,9 @@ namespace BepInEx
         protected BaseUnityPlugin()
         {
             var meta = GetType().GetCustomAttribute<BepInPlugin>();
-            Info = Bootstrap.Chainloader.PluginInfos.TryGetValue(meta.GUID, out var info) ? info
-                : new PluginInfo { Metadata = meta, Location = GetType().Assembly.Location };
+            Info = Bootstrap.Chainloader.PluginInfos[meta.GUID];
             Logger = new ManualLogSource(meta.Name);
-            Config = new ConfigFile(Path.Combine(Paths.ConfigPath, meta.GUID + ".cfg"), false, meta);
+            Config = new ConfigFile(Path.Combine(Paths.ConfigPath, meta.GUID + ".cfg"), meta);
         }
     }
 }
@@ -91,22 +85,18 @@ namespace BepInEx.Bootstrap
     public static partial class Chainloader
     {
         public static Dictionary<string, PluginInfo> PluginInfos { get; } = new Dictionary<string, PluginInfo>();
-        public static GameObject ManagerObject { get; private set; }
         private static readonly ManualLogSource log = new ManualLogSource("BepInEx");
         private static readonly List<Assembly> pluginAssemblies = new List<Assembly>();
 
-        /// <summary>Loads every plugin found in the dlls under Paths.PluginPath, dependencies first, each as a
-        /// component of one live object kept across scenes.</summary>
+        /// <summary>Loads the plugins in the dlls under PluginPath, dependencies first, on one live object.</summary>
         public static void Start()
         {
             Directory.CreateDirectory(Paths.PluginPath);
-            Directory.CreateDirectory(Paths.ConfigPath);
             File.WriteAllText(Paths.LogPath, "");
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) => pluginAssemblies.FirstOrDefault(a => a.GetName().Name == new AssemblyName(e.Name).Name);
-            var game = typeof(Chainloader).Assembly;
-            PluginInfos["com.bepis.r2api"] = new PluginInfo { Metadata = new BepInPlugin("com.bepis.r2api", "R2API", "5.0.0"), Location = game.Location };
+            PluginInfos["com.bepis.r2api"] = new PluginInfo { Metadata = new BepInPlugin("com.bepis.r2api", "R2API", "5.0.0"), Location = typeof(Chainloader).Assembly.Location };
 
-            var found = new Dictionary<string, (Type type, PluginInfo info)>();
+            var found = new Dictionary<string, (Type type, PluginInfo info, BepInDependency[] dependencies)>();
             foreach (var dll in Directory.GetFiles(Paths.PluginPath, "*.dll", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
             {
                 var asm = LoadAssembly(dll);
@@ -114,20 +104,20 @@ namespace BepInEx.Bootstrap
                 {
                     var meta = t.GetCustomAttribute<BepInPlugin>();
                     if (meta == null || found.ContainsKey(meta.GUID)) continue;
-                    found[meta.GUID] = (t, new PluginInfo { Metadata = meta, Location = dll, Dependencies = t.GetCustomAttributes<BepInDependency>().ToArray() });
+                    found[meta.GUID] = (t, new PluginInfo { Metadata = meta, Location = dll }, t.GetCustomAttributes<BepInDependency>().ToArray());
                 }
             }
             log.LogInfo($"{found.Count} plugins to load");
 
-            ManagerObject = new GameObject("BepInEx_Manager");
-            UnityEngine.Object.DontDestroyOnLoad(ManagerObject);
+            var manager = new GameObject("BepInEx_Manager");
+            UnityEngine.Object.DontDestroyOnLoad(manager);
             var visited = new HashSet<string>();
             void Visit(string guid)
             {
                 if (!visited.Add(guid)) return;
-                var (type, info) = found[guid];
-                foreach (var d in info.Dependencies.Where(d => found.ContainsKey(d.DependencyGUID))) Visit(d.DependencyGUID);
-                var missing = info.Dependencies.Where(d => d.Flags.HasFlag(BepInDependency.DependencyFlags.HardDependency) && !PluginInfos.ContainsKey(d.DependencyGUID)).ToList();
+                var (type, info, dependencies) = found[guid];
+                foreach (var d in dependencies.Where(d => found.ContainsKey(d.DependencyGUID))) Visit(d.DependencyGUID);
+                var missing = dependencies.Where(d => d.Flags == BepInDependency.DependencyFlags.HardDependency && !PluginInfos.ContainsKey(d.DependencyGUID)).ToList();
                 if (missing.Count > 0)
                 {
                     log.LogError($"Could not load [{info}] because it has missing dependencies: {string.Join(", ", missing.Select(d => d.DependencyGUID))}");
@@ -135,27 +125,24 @@ namespace BepInEx.Bootstrap
                 }
                 log.LogInfo($"Loading [{info}]");
                 PluginInfos[guid] = info;
-                info.Instance = (BaseUnityPlugin)ManagerObject.AddComponent(type);
+                info.Instance = (BaseUnityPlugin)manager.AddComponent(type);
             }
             foreach (var guid in found.Keys.OrderBy(g => g, StringComparer.Ordinal).ToList()) Visit(guid);
-            log.LogMessage("Chainloader startup complete");
+            log.LogInfo("Chainloader startup complete");
         }
 
-        /// <summary>The plugin's assembly: one of that name already loaded (or loadable by name) is reused.</summary>
+        /// <summary>One of that name already loaded (or loadable by name) is reused.</summary>
         private static Assembly LoadAssembly(string dll)
         {
             var name = AssemblyName.GetAssemblyName(dll);
             var asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name.Name);
-            if (asm == null)
+            try
             {
-                try
-                {
-                    asm = Assembly.Load(name);
-                }
-                catch (FileNotFoundException)
-                {
-                    asm = Assembly.LoadFrom(dll);
-                }
+                asm = asm ?? Assembly.Load(name);
+            }
+            catch (FileNotFoundException)
+            {
+                asm = Assembly.LoadFrom(dll);
             }
             pluginAssemblies.Add(asm);
             return asm;

@@ -7,7 +7,6 @@ namespace R2API
 {
     public static partial class PrefabAPI
     {
-        /// <summary>A prefab copy of the object, named exactly nameToGive.</summary>
         public static GameObject InstantiateClone(this GameObject g, string nameToGive, bool registerNetwork = true)
         {
             var copy = StandIn.Engine.CopyPrefab(g);
@@ -28,7 +27,7 @@ namespace R2API
 
         private static int reserved;
 
-        /// <summary>A new modded damage type: its bit in DamageTypeCombo.moddedDamageTypes.</summary>
+        /// <summary>A new modded damage type: its bit in moddedDamageTypes.</summary>
         public static ModdedDamageType ReserveDamageType() => (ModdedDamageType)reserved++;
 
         private static ulong Bit(ModdedDamageType t) => 1UL << (int)t;
@@ -42,8 +41,7 @@ namespace R2API
     {
         public static partial class SoundBanks
         {
-            /// <summary>Loads a sound bank file and returns its id.</summary>
-            public static uint Add(string path) => StandIn.Sound.LoadBank(path);
+                public static uint Add(string path) => StandIn.Sound.LoadBank(path);
         }
     }
 
@@ -51,7 +49,6 @@ namespace R2API
     {
         public delegate void StatHookEventHandler(CharacterBody sender, StatHookEventArgs args);
 
-        /// <summary>Raised for every body whenever its stats are recalculated.</summary>
         public static event StatHookEventHandler GetStatCoefficients;
 
         public partial class StatHookEventArgs
@@ -59,7 +56,7 @@ namespace R2API
             public float armorAdd, baseHealthAdd, baseMoveSpeedAdd, moveSpeedMultAdd, baseDamageAdd, damageMultAdd, attackSpeedMultAdd;
         }
 
-        /// <summary>Stand-in entry called by CharacterBody.RecalculateStats: what the hooks add to the body's stats.</summary>
+        /// <summary>Stand-in entry for RecalculateStats: what the hooks add.</summary>
         public static StatHookEventArgs Collect(CharacterBody body)
         {
             var args = new StatHookEventArgs();
@@ -71,19 +68,13 @@ namespace R2API
 
 namespace R2API.Utils
 {
-    public enum CompatibilityLevel { NoNeedForSync, EveryoneMustHaveMod }
-    public enum VersionStrictness { DifferentModVersionsAreOk, EveryoneNeedSameModVersion }
+    public enum CompatibilityLevel { EveryoneMustHaveMod }
+    public enum VersionStrictness { EveryoneNeedSameModVersion }
 
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
     public partial class NetworkCompatibility : Attribute
     {
-        public CompatibilityLevel CompatibilityLevel { get; }
-        public VersionStrictness VersionStrictness { get; }
-
-        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.EveryoneNeedSameModVersion)
+        public NetworkCompatibility(CompatibilityLevel compatibility, VersionStrictness versionStrictness)
         {
-            CompatibilityLevel = compatibility;
-            VersionStrictness = versionStrictness;
         }
     }
 }

@@ -3,10 +3,7 @@ using RoR2.Achievements;
 
 namespace JohnPorkMod.Modules.Achievements
 {
-    /// <summary>
-    /// Granted when a run is won or ends in obliteration while playing the required body at the
-    /// required difficulty coefficient or higher.
-    /// </summary>
+    /// <summary>Granted for a win or obliteration as the required body at the required difficulty or higher.</summary>
     public abstract class BaseMasteryAchievement : BaseAchievement
     {
         public abstract string RequiredCharacterBody { get; }
@@ -29,12 +26,8 @@ namespace JohnPorkMod.Modules.Achievements
 
         private void OnClientGameOverGlobal(Run run, RunReport runReport)
         {
-            if (runReport.gameEnding == null)
-            {
-                return;
-            }
-            bool ended = runReport.gameEnding.isWin || runReport.gameEnding == RoR2Content.GameEndings.ObliterationEnding;
-            if (ended && DifficultyCatalog.GetDifficultyDef(runReport.ruleBook.FindDifficulty()).scalingValue >= RequiredDifficultyCoefficient)
+            GameEndingDef ending = runReport.gameEnding;
+            if (ending && (ending.isWin || ending == RoR2Content.GameEndings.ObliterationEnding) && DifficultyCatalog.GetDifficultyDef(runReport.ruleBook.FindDifficulty()).scalingValue >= RequiredDifficultyCoefficient)
             {
                 Grant();
             }

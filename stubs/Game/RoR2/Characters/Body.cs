@@ -1,5 +1,4 @@
-// Stand-in for the game's characters (RoR2): CharacterBody with its stats and buffs, CharacterMaster, teams, SfxLocator.
-using System;
+// Stand-in for the game's characters (RoR2): CharacterBody with stats and buffs, CharacterMaster, teams, SfxLocator.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
@@ -29,7 +28,7 @@ public partial class SfxLocator : MonoBehaviour
     public string deathSound;
 }
 
-/// <summary>A character in the scene: its stats (base + level, plus the stat hooks), buffs and parts.</summary>
+/// <summary>A character in the scene: stats, buffs and parts.</summary>
 public partial class CharacterBody : MonoBehaviour
 {
     private static readonly List<CharacterBody> instances = new List<CharacterBody>();
@@ -42,7 +41,7 @@ public partial class CharacterBody : MonoBehaviour
     public GameObject preferredPodPrefab, _defaultCrosshairPrefab;
 
     public float baseMaxHealth = 100f, levelMaxHealth = 30f, baseRegen = 1f, levelRegen = 0.2f, baseArmor, levelArmor;
-    public float baseDamage = 12f, levelDamage = 2.4f, baseAttackSpeed = 1f, baseCrit;
+    public float baseDamage = 12f, levelDamage = 2.4f, baseCrit;
     public float baseMoveSpeed = 7f;
     public int baseJumpCount = 1;
     public bool autoCalculateLevelStats;
@@ -62,10 +61,10 @@ public partial class CharacterBody : MonoBehaviour
     public bool isSprinting { get; set; }
     public bool hasEffectiveAuthority => true;
 
-    private int[] buffs = new int[0];
+    private readonly Dictionary<BuffIndex, int> buffs = new Dictionary<BuffIndex, int>();
     private HealthComponent cachedHealth;
 
-    // Cached, so that a destroyed body still answers with its (destroyed) health component, as the engine does.
+    // Cached: a destroyed body still answers with its destroyed health component, as in the engine.
     public HealthComponent healthComponent => (object)cachedHealth != null ? cachedHealth : cachedHealth = GetComponent<HealthComponent>();
     public TeamComponent teamComponent => GetComponent<TeamComponent>();
     public SkillLocator skillLocator => GetComponent<SkillLocator>();
@@ -102,10 +101,10 @@ public partial class CharacterBody : MonoBehaviour
     private void OnDestroy()
     {
         instances.Remove(this);
-        if (master && master.GetBody() == this) master.body = null;
+        if (master && master.body == this) master.body = null;
     }
 
-    /// <summary>Base + level × (level − 1), plus what RecalculateStatsAPI's hooks add; tells the health component its max.</summary>
+    /// <summary>Base + level × (level − 1), plus what RecalculateStatsAPI's hooks add.</summary>
     public void RecalculateStats()
     {
         float lv = Mathf.Max(0f, level - 1f);
@@ -114,41 +113,30 @@ public partial class CharacterBody : MonoBehaviour
         regen = baseRegen + levelRegen * lv;
         armor = baseArmor + levelArmor * lv + a.armorAdd;
         damage = (baseDamage + levelDamage * lv + a.baseDamageAdd) * (1f + a.damageMultAdd);
-        attackSpeed = baseAttackSpeed * (1f + a.attackSpeedMultAdd);
+        attackSpeed = 1f + a.attackSpeedMultAdd;
         crit = baseCrit;
         moveSpeed = (baseMoveSpeed + a.baseMoveSpeedAdd) * (1f + a.moveSpeedMultAdd);
         if (healthComponent) healthComponent.fullHealth = maxHealth;
     }
 
-    public int GetBuffCount(BuffIndex i) => i >= 0 && (int)i < buffs.Length ? buffs[(int)i] : 0;
-    public int GetBuffCount(BuffDef def) => def ? GetBuffCount(def.buffIndex) : 0;
-    public bool HasBuff(BuffIndex i) => GetBuffCount(i) > 0;
+    public int GetBuffCount(BuffDef def) => buffs.GetValueOrDefault(def.buffIndex);
     public bool HasBuff(BuffDef def) => GetBuffCount(def) > 0;
+    public void AddBuff(BuffDef def) => SetBuffCount(def.buffIndex, GetBuffCount(def) + 1);
+    public void RemoveBuff(BuffDef def) => SetBuffCount(def.buffIndex, GetBuffCount(def) - 1);
 
-    public void AddBuff(BuffDef def)
-    {
-        if (def) SetBuffCount(def.buffIndex, GetBuffCount(def) + 1);
-    }
-
-    public void RemoveBuff(BuffDef def)
-    {
-        if (def) SetBuffCount(def.buffIndex, GetBuffCount(def) - 1);
-    }
-
-    /// <summary>Sets a buff's stack count (at most 1 for a buff that doesn't stack) and recalculates the stats.</summary>
+    /// <summary>Sets a buff's stacks (at most 1 unless it stacks) and recalculates the stats.</summary>
     public void SetBuffCount(BuffIndex i, int count)
     {
         if (i < 0) return;
         var def = BuffCatalog.GetBuffDef(i);
         count = Mathf.Clamp(count, 0, def && !def.canStack ? 1 : int.MaxValue);
-        if ((int)i >= buffs.Length) Array.Resize(ref buffs, (int)i + 1);
-        if (buffs[(int)i] == count) return;
-        buffs[(int)i] = count;
+        if (buffs.GetValueOrDefault(i) == count) return;
+        buffs[i] = count;
         RecalculateStats();
     }
 }
 
-/// <summary>The character's controller: spawns its body, holds its team and items.</summary>
+/// <summary>The character's controller: spawns its body; holds its team and items.</summary>
 public partial class CharacterMaster : MonoBehaviour
 {
     public GameObject bodyPrefab;
@@ -158,25 +146,15 @@ public partial class CharacterMaster : MonoBehaviour
     public Inventory inventory => GetComponent<Inventory>();
     public CharacterBody GetBody() => body;
 
-    private void Awake()
-    {
-        var inv = inventory ? inventory : gameObject.AddComponent<Inventory>();
-        inv.onInventoryChanged += () =>
-        {
-            if (body) body.RecalculateStats();
-        };
-    }
-
-    /// <summary>Makes a live copy of bodyPrefab at the place, linked to this master, in its team.</summary>
+    /// <summary>A live copy of bodyPrefab, linked to this master, in its team.</summary>
     public CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
     {
         if (body) return null;
         var b = Instantiate(bodyPrefab, position, rotation).GetComponent<CharacterBody>();
         b.master = this;
         body = b;
-        if (b.teamComponent) b.teamComponent.teamIndex = teamIndex;
-        if (b.inputBank) b.inputBank.aimDirection = rotation * Vector3.forward;
-        if (b.characterDirection) b.characterDirection.forward = rotation * Vector3.forward;
+        b.teamComponent.teamIndex = teamIndex;
+        b.inputBank.aimDirection = b.characterDirection.forward = rotation * Vector3.forward;
         b.RecalculateStats();
         return b;
     }

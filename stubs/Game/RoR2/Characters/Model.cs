@@ -1,5 +1,4 @@
-// Stand-in for the game's character models (RoR2): ModelLocator, ChildLocator, CharacterModel, skins, hurtboxes,
-// hitboxes and the ragdoll's parts.
+// Stand-in for the game's character models (RoR2): locators, CharacterModel, skins, hurtboxes, hitboxes, ragdoll.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -12,7 +11,6 @@ public partial class ModelLocator : MonoBehaviour
     public Transform modelTransform, modelBaseTransform;
 }
 
-/// <summary>Named transforms of a model.</summary>
 public partial class ChildLocator : MonoBehaviour
 {
     [Serializable]
@@ -24,12 +22,10 @@ public partial class ChildLocator : MonoBehaviour
 
     public NameTransformPair[] transformPairs = new NameTransformPair[0];
 
-    public int FindChildIndex(string childName) => Array.FindIndex(transformPairs, p => p.name == childName);
-    public Transform FindChild(int index) => index >= 0 && index < transformPairs.Length ? transformPairs[index].transform : null;
-    public Transform FindChild(string childName) => FindChild(FindChildIndex(childName));
+    public Transform FindChild(string childName) => transformPairs.FirstOrDefault(p => p.name == childName).transform;
 }
 
-/// <summary>The body's model: its renderers with their default materials, applied on Awake and by skins.</summary>
+/// <summary>The body's model: its renderers with their materials.</summary>
 public partial class CharacterModel : MonoBehaviour
 {
     [Serializable]
@@ -45,9 +41,7 @@ public partial class CharacterModel : MonoBehaviour
     public RendererInfo[] baseRendererInfos = new RendererInfo[0];
     public bool autoPopulateLightInfos;
 
-    private void Awake() => ApplyMaterials();
-
-    public void ApplyMaterials()
+    private void Awake()
     {
         foreach (var info in baseRendererInfos)
             if (info.renderer && info.defaultMaterial) info.renderer.sharedMaterial = info.defaultMaterial;
@@ -57,17 +51,14 @@ public partial class CharacterModel : MonoBehaviour
 public partial class ModelSkinController : MonoBehaviour
 {
     public SkinDef[] skins = new SkinDef[0];
-    public int currentSkinIndex;
 
     public void ApplySkin(int skinIndex)
     {
-        if (skinIndex < 0 || skinIndex >= skins.Length || !skins[skinIndex]) return;
-        skins[skinIndex].Apply(gameObject);
-        currentSkinIndex = skinIndex;
+        if (skinIndex >= 0 && skinIndex < skins.Length) skins[skinIndex].Apply(gameObject);
     }
 }
 
-/// <summary>A skin: materials for the model's renderers, named as the renderers of rootObject.</summary>
+/// <summary>A skin: materials for the renderers, matched by name to the model's.</summary>
 public partial class SkinDef : ScriptableObject
 {
     public string nameToken;
@@ -76,7 +67,6 @@ public partial class SkinDef : ScriptableObject
     public GameObject rootObject;
     public UnlockableDef unlockableDef;
 
-    /// <summary>Puts the skin's renderer infos, matched to this model's renderers by name, into its CharacterModel.</summary>
     public void Apply(GameObject modelObject)
     {
         var renderers = modelObject.GetComponentsInChildren<Renderer>(true);
@@ -100,7 +90,7 @@ public partial class HurtBox : MonoBehaviour
     public short indexInGroup = -1;
     public bool isBullseye, isSniperTarget;
 
-    public TeamIndex teamIndex => TeamComponent.GetObjectTeam(healthComponent ? healthComponent.gameObject : null);
+    public TeamIndex teamIndex => TeamComponent.GetObjectTeam(healthComponent.gameObject);
     public Collider collider => GetComponent<Collider>();
 }
 
@@ -110,7 +100,7 @@ public partial class HurtBoxGroup : MonoBehaviour
     public HurtBox mainHurtBox;
 }
 
-/// <summary>A box volume (its transform's position, rotation and scale) that a melee attack hits through.</summary>
+/// <summary>A box volume (its transform) that melee attacks hit through.</summary>
 public partial class HitBox : MonoBehaviour
 {
 }

@@ -1,12 +1,10 @@
-// Stand-in for the game's character movement (RoR2): CharacterMotor (a plain mover with gravity, ground and walls),
-// CharacterDirection, InputBankTest and VehicleSeat.
+// Stand-in for the game's character movement (RoR2): CharacterMotor, CharacterDirection, InputBankTest, VehicleSeat.
 using KinematicCharacterController;
 using UnityEngine;
 
 namespace RoR2;
 
-/// <summary>Moves the body by rootMotion + velocity × dt each fixed step: steers toward moveDirection × move speed,
-/// falls off the ground, lands on world colliders and stops at walls.</summary>
+/// <summary>Moves by rootMotion + velocity × dt toward moveDirection × move speed, with gravity, ground and walls.</summary>
 public partial class CharacterMotor : MonoBehaviour
 {
     public Vector3 velocity, rootMotion, moveDirection;
@@ -14,13 +12,12 @@ public partial class CharacterMotor : MonoBehaviour
     public bool useGravity = true, disableAirControlUntilCollision;
     public bool isGrounded { get; private set; }
 
-    private KinematicCharacterMotor motor;
-    public KinematicCharacterMotor Motor => motor ? motor : motor = GetComponent<KinematicCharacterMotor>() ?? gameObject.AddComponent<KinematicCharacterMotor>();
+    public KinematicCharacterMotor Motor => GetComponent<KinematicCharacterMotor>();
 
     private void FixedUpdate()
     {
         var body = GetComponent<CharacterBody>();
-        if (body && body.currentVehicle)
+        if (body.currentVehicle)
         {
             velocity = rootMotion = Vector3.zero;
             return;
@@ -31,7 +28,7 @@ public partial class CharacterMotor : MonoBehaviour
 
         float control = isGrounded ? 1f : disableAirControlUntilCollision ? 0f : airControl;
         Vector3 flatV = new Vector3(velocity.x, 0f, velocity.z);
-        Vector3 toTarget = new Vector3(moveDirection.x, 0f, moveDirection.z) * (body ? body.moveSpeed : 0f) - flatV;
+        Vector3 toTarget = new Vector3(moveDirection.x, 0f, moveDirection.z) * body.moveSpeed - flatV;
         float step = acceleration * control * dt;
         flatV += toTarget.magnitude <= step ? toTarget : toTarget.normalized * step;
         velocity = new Vector3(flatV.x, velocity.y, flatV.z);
@@ -66,7 +63,7 @@ public partial class CharacterMotor : MonoBehaviour
     }
 }
 
-/// <summary>Which way the character faces: turns targetTransform (or the body) about the vertical axis.</summary>
+/// <summary>Turns targetTransform (or the body) about the vertical axis.</summary>
 public partial class CharacterDirection : MonoBehaviour
 {
     public Transform targetTransform;
@@ -87,13 +84,12 @@ public partial class CharacterDirection : MonoBehaviour
 
     private void FixedUpdate()
     {
-        var input = GetComponent<InputBankTest>();
-        if (Time.fixedTime < aimUntil && input) forward = input.aimDirection;
+        if (Time.fixedTime < aimUntil) forward = GetComponent<InputBankTest>().aimDirection;
         else if (moveVector.sqrMagnitude > 1e-4f) forward = moveVector;
     }
 }
 
-/// <summary>What the character's controller asks: aim and movement.</summary>
+/// <summary>The controller's aim and movement.</summary>
 public partial class InputBankTest : MonoBehaviour
 {
     private Vector3 aim = Vector3.forward;
@@ -110,35 +106,32 @@ public partial class InputBankTest : MonoBehaviour
     private void Awake() => aim = transform.forward;
 }
 
-/// <summary>A seat a body rides in (the survivor pod): the passenger follows it and can't move until ejected.</summary>
+/// <summary>A seat (the survivor pod): the passenger rides it until ejected.</summary>
 public partial class VehicleSeat : MonoBehaviour
 {
     public Transform seatPosition, exitPosition;
-    public CharacterBody currentPassengerBody { get; private set; }
+    private CharacterBody currentPassengerBody;
 
     public void AssignPassenger(GameObject bodyObject)
     {
-        var body = bodyObject ? bodyObject.GetComponent<CharacterBody>() : null;
-        if (!body || currentPassengerBody) return;
-        currentPassengerBody = body;
-        body.currentVehicle = this;
+        currentPassengerBody = bodyObject.GetComponent<CharacterBody>();
+        currentPassengerBody.currentVehicle = this;
         Follow();
     }
 
-    /// <summary>Puts the passenger at the exit position, free to move.</summary>
     public void EjectPassenger(GameObject bodyObject)
     {
         var body = currentPassengerBody;
         if (!body || body.gameObject != bodyObject) return;
         currentPassengerBody = null;
         body.currentVehicle = null;
-        body.transform.position = (exitPosition ? exitPosition : transform).position;
-        if (body.characterMotor) body.characterMotor.velocity = Vector3.zero;
+        body.transform.position = exitPosition.position;
+        body.characterMotor.velocity = Vector3.zero;
     }
 
     private void Follow()
     {
-        if (currentPassengerBody) currentPassengerBody.transform.position = (seatPosition ? seatPosition : transform).position;
+        if (currentPassengerBody) currentPassengerBody.transform.position = seatPosition.position;
     }
 
     private void FixedUpdate() => Follow();

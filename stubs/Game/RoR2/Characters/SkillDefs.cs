@@ -15,41 +15,30 @@ public partial class SkillDef : ScriptableObject
     public string activationStateMachineName = "Weapon";
     public InterruptPriority interruptPriority = InterruptPriority.Any;
     public float baseRechargeInterval = 1f;
-    public int baseMaxStock = 1, rechargeStock = 1, requiredStock = 1, stockToConsume = 1;
-    public bool resetCooldownTimerOnUse, fullRestockOnAssign = true, dontAllowPastMaxStocks, beginSkillCooldownOnSkillEnd, mustKeyPress;
-    public bool isCombatSkill = true, canceledFromSprinting, cancelSprintingOnActivation = true, forceSprintDuringState;
-    public int skillIndex = -1;
+    public int baseMaxStock = 1;
+    public bool fullRestockOnAssign = true, mustKeyPress, isCombatSkill = true, canceledFromSprinting, cancelSprintingOnActivation = true, forceSprintDuringState;
 
     public virtual object OnAssigned(GenericSkill skillSlot) => null;
     public virtual void OnFixedUpdate(GenericSkill skillSlot) { }
-    public virtual bool IsReady(GenericSkill skillSlot) => skillSlot.stock >= requiredStock;
 
-    public virtual bool CanExecute(GenericSkill skillSlot)
+    public bool CanExecute(GenericSkill skillSlot)
     {
         var m = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);
-        return IsReady(skillSlot) && m && m.CanInterruptState(interruptPriority);
+        return skillSlot.stock > 0 && m && m.CanInterruptState(interruptPriority);
     }
 
-    public virtual EntityState InstantiateNextState(GenericSkill skillSlot)
-    {
-        var state = activationState.Instantiate();
-        if (state is ISkillState s) s.activatorSkillSlot = skillSlot;
-        return state;
-    }
+    public virtual EntityState InstantiateNextState(GenericSkill skillSlot) => activationState.Instantiate();
 
-    /// <summary>Consumes the stock, then puts the new state on the machine at this skill's interrupt priority.</summary>
+    /// <summary>Takes a stock and puts the new state on the machine at this skill's interrupt priority.</summary>
     public virtual void OnExecute(GenericSkill skillSlot)
     {
-        var m = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);
-        skillSlot.stock -= stockToConsume;
-        if (resetCooldownTimerOnUse) skillSlot.rechargeStopwatch = 0f;
-        if (cancelSprintingOnActivation && skillSlot.characterBody) skillSlot.characterBody.isSprinting = false;
-        m.SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
+        skillSlot.stock--;
+        if (cancelSprintingOnActivation) skillSlot.characterBody.isSprinting = false;
+        EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName).SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
     }
 }
 
-/// <summary>A combo skill: each use hands its step to the state and advances; a pause longer than the grace time
-/// after the previous step's state ended starts again at step 0.</summary>
+/// <summary>A combo: each use hands its step to the state; a pause past the grace time starts again at step 0.</summary>
 public partial class SteppedSkillDef : SkillDef
 {
     public interface IStepSetter
@@ -79,7 +68,7 @@ public partial class SteppedSkillDef : SkillDef
     {
         var d = (InstanceData)skillSlot.skillInstanceData;
         base.OnExecute(skillSlot);
-        d.step = (d.step + 1) % Math.Max(1, stepCount);
+        d.step = (d.step + 1) % stepCount;
         d.idleTime = 0f;
     }
 
@@ -87,7 +76,7 @@ public partial class SteppedSkillDef : SkillDef
     {
         var d = (InstanceData)skillSlot.skillInstanceData;
         var m = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);
-        if (m && m.state?.GetType() == activationState.stateType) d.idleTime = 0f;
+        if (m.state?.GetType() == activationState.stateType) d.idleTime = 0f;
         else d.idleTime += Time.fixedDeltaTime;
         if (d.idleTime > stepGraceDuration) d.step = 0;
     }
@@ -104,8 +93,6 @@ public partial class SkillFamily : ScriptableObject
     }
 
     public Variant[] variants = new Variant[0];
-    public uint defaultVariantIndex;
-    public int catalogIndex = -1;
 
-    public SkillDef defaultSkillDef => defaultVariantIndex < variants.Length ? variants[defaultVariantIndex].skillDef : null;
+    public SkillDef defaultSkillDef => variants.Length > 0 ? variants[0].skillDef : null;
 }

@@ -22,14 +22,13 @@ public partial class SkillLocator : MonoBehaviour
     public GenericSkill primary, secondary, utility, special;
     public PassiveSkill passiveSkill;
 
-    public GenericSkill GetSkill(SkillSlot slot) =>
-        slot == SkillSlot.Primary ? primary : slot == SkillSlot.Secondary ? secondary : slot == SkillSlot.Utility ? utility : slot == SkillSlot.Special ? special : null;
+    public GenericSkill GetSkill(SkillSlot slot) => slot == SkillSlot.None ? null : new[] { primary, secondary, utility, special }[(int)slot];
 }
 
-/// <summary>A skill slot of a body: the current skill def (the base skill unless an override wins), its stock and recharge.</summary>
+/// <summary>A skill slot: its skill def (the base skill unless an override wins), stock and recharge.</summary>
 public partial class GenericSkill : MonoBehaviour
 {
-    public enum SkillOverridePriority { Default, Loadout, Upgrade, Replacement, Contextual, Network }
+    public enum SkillOverridePriority { Default, Upgrade, Contextual }
 
     public string skillName;
     public SkillFamily _skillFamily;
@@ -42,19 +41,18 @@ public partial class GenericSkill : MonoBehaviour
     public SkillDef skillDef { get; private set; }
     public object skillInstanceData { get; private set; }
     public int stock { get; set; }
-    public float rechargeStopwatch { get; set; }
+    private float rechargeStopwatch;
     public int maxStock => skillDef ? skillDef.baseMaxStock : 0;
     public float finalRechargeInterval => skillDef ? skillDef.baseRechargeInterval : 0f;
     public float cooldownRemaining => stock >= maxStock ? 0f : Mathf.Max(0f, finalRechargeInterval - rechargeStopwatch);
     public CharacterBody characterBody => GetComponent<CharacterBody>();
-    public EntityStateMachine stateMachine => skillDef ? EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName) : null;
 
     private void Awake()
     {
         if (!baseSkill && skillFamily) SetBaseSkill(skillFamily.defaultSkillDef);
     }
 
-    /// <summary>Stand-in for the loadout: the family variant this slot uses (what character select chooses).</summary>
+    /// <summary>Stand-in for the loadout: the variant this slot uses.</summary>
     public void SetBaseSkill(SkillDef def)
     {
         baseSkill = def;
@@ -73,11 +71,9 @@ public partial class GenericSkill : MonoBehaviour
         if (overrides.Remove((source, def, priority))) PickCurrent();
     }
 
-    public bool CanExecute() => skillDef && skillDef.CanExecute(this);
-
     public bool ExecuteIfReady()
     {
-        if (!CanExecute()) return false;
+        if (!skillDef || !skillDef.CanExecute(this)) return false;
         skillDef.OnExecute(this);
         return true;
     }
@@ -91,7 +87,7 @@ public partial class GenericSkill : MonoBehaviour
         skillDef = top;
         skillInstanceData = top ? top.OnAssigned(this) : null;
         rechargeStopwatch = 0f;
-        // A def assigned without full restock gets back the stock it had when it was last replaced here.
+        // Without full restock, a def gets back the stock it had when it was replaced.
         stock = top && !top.fullRestockOnAssign && keptStock.TryGetValue(top, out int kept) ? kept : maxStock;
     }
 
@@ -100,13 +96,11 @@ public partial class GenericSkill : MonoBehaviour
         if (!skillDef) return;
         if (stock < maxStock)
         {
-            var m = stateMachine;
-            if (!skillDef.beginSkillCooldownOnSkillEnd || !m || m.state?.GetType() != skillDef.activationState.stateType)
-                rechargeStopwatch += Time.fixedDeltaTime;
+            rechargeStopwatch += Time.fixedDeltaTime;
             if (rechargeStopwatch >= finalRechargeInterval)
             {
                 rechargeStopwatch -= finalRechargeInterval;
-                stock = Mathf.Min(maxStock, stock + skillDef.rechargeStock);
+                stock++;
             }
         }
         skillDef.OnFixedUpdate(this);

@@ -1,12 +1,11 @@
-// Stand-in for the game's entity state machines (RoR2): EntityStateMachine, NetworkStateMachine, CharacterDeathBehavior
-// and SetStateOnHurt.
+// Stand-in for the game's state machines (RoR2): EntityStateMachine, NetworkStateMachine, CharacterDeathBehavior, SetStateOnHurt.
 using System.Linq;
 using EntityStates;
 using UnityEngine;
 
 namespace RoR2;
 
-/// <summary>Runs one entity state at a time: a new state's OnEnter runs as it is set, after the old state's OnExit.</summary>
+/// <summary>Runs one state at a time; setting one runs the old OnExit, then the new OnEnter.</summary>
 public partial class EntityStateMachine : MonoBehaviour
 {
     public string customName;
@@ -16,11 +15,9 @@ public partial class EntityStateMachine : MonoBehaviour
     public static EntityStateMachine FindByCustomName(GameObject go, string name) =>
         go ? go.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == name) : null;
 
-    private void Awake() => state = new Uninitialized { outer = this };
-
     private void Start()
     {
-        if (state is Uninitialized) SetNextState(initialStateType.Instantiate() ?? mainStateType.Instantiate() ?? new Idle());
+        if (state == null) SetNextState(initialStateType.Instantiate() ?? mainStateType.Instantiate() ?? new Idle());
     }
 
     public void SetNextState(EntityState newState)
@@ -43,7 +40,6 @@ public partial class EntityStateMachine : MonoBehaviour
     }
 
     private void FixedUpdate() => state?.FixedUpdate();
-    private void Update() => state?.Update();
 }
 
 public partial class NetworkStateMachine : MonoBehaviour
@@ -51,40 +47,33 @@ public partial class NetworkStateMachine : MonoBehaviour
     public EntityStateMachine[] stateMachines = new EntityStateMachine[0];
 }
 
-/// <summary>When the body's health runs out: the death state on deathStateMachine, Idle on the others.</summary>
+/// <summary>At death: the death state on deathStateMachine, Idle on the others.</summary>
 public partial class CharacterDeathBehavior : MonoBehaviour
 {
     public EntityStateMachine deathStateMachine;
-    public SerializableEntityStateType deathState = new SerializableEntityStateType(typeof(GenericCharacterDeath));
     public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
     private bool dead;
 
     private void FixedUpdate()
     {
         var hc = GetComponent<HealthComponent>();
-        if (!dead && hc && hc.fullHealth > 0f && !hc.alive) OnDeath();
-    }
-
-    public void OnDeath()
-    {
-        if (dead) return;
+        if (dead || hc.fullHealth <= 0f || hc.alive) return;
         dead = true;
-        if (deathStateMachine) deathStateMachine.SetNextState(deathState.Instantiate() ?? new GenericCharacterDeath());
+        deathStateMachine.SetNextState(new GenericCharacterDeath());
         foreach (var m in idleStateMachine)
             if (m) m.SetNextState(new Idle());
     }
 }
 
-/// <summary>Stuns the body: StunState on targetStateMachine (if its state allows), Idle on the others.</summary>
+/// <summary>Stuns: StunState on targetStateMachine (if its state allows), Idle on the others.</summary>
 public partial class SetStateOnHurt : MonoBehaviour
 {
     public EntityStateMachine targetStateMachine;
     public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
-    public bool canBeStunned = true;
 
     public void SetStun(float duration)
     {
-        if (!canBeStunned || !targetStateMachine) return;
+        if (!targetStateMachine) return;
         if (targetStateMachine.state is StunState stun) stun.ExtendStun(duration);
         else if (!targetStateMachine.SetInterruptState(new StunState { stunDuration = duration }, InterruptPriority.Stun)) return;
         foreach (var m in idleStateMachine)

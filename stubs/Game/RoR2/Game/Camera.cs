@@ -27,7 +27,6 @@ namespace RoR2
         public CharacterCameraParams cameraParams;
     }
 
-    /// <summary>A camera following a target; with a local user viewing, its camera mode turns the user's look into the target's aim.</summary>
     public partial class CameraRigController : MonoBehaviour
     {
         private static readonly List<CameraRigController> instances = new List<CameraRigController>();
@@ -35,10 +34,10 @@ namespace RoR2
 
         public LocalUser localUserViewer;
         public GameObject target;
-        private CameraModeBase mode;
-        internal object cameraModeInstanceData;
+        private CameraModePlayerBasic mode;
+        internal CameraModePlayerBasic.InstanceData cameraModeInstanceData;
 
-        public CameraModeBase cameraMode
+        public CameraModePlayerBasic cameraMode
         {
             get => mode;
             set
@@ -59,15 +58,8 @@ namespace RoR2
 
 namespace RoR2.CameraModes
 {
-    public abstract partial class CameraModeBase
-    {
-        public object DebugGetInstanceData(CameraRigController rig) => rig.cameraMode == this ? rig.cameraModeInstanceData : null;
-        internal abstract object CreateInstanceData(CameraRigController rig);
-        internal abstract void Update(CameraRigController rig, object instanceData);
-    }
-
-    /// <summary>The player's camera: behind the target at its ideal local position, looking where the user looks; the look is the body's aim.</summary>
-    public partial class CameraModePlayerBasic : CameraModeBase
+    /// <summary>The player's camera: behind the target, looking where the user looks, which is the body's aim.</summary>
+    public partial class CameraModePlayerBasic
     {
         public static readonly CameraModePlayerBasic playerBasic = new CameraModePlayerBasic();
 
@@ -84,23 +76,22 @@ namespace RoR2.CameraModes
             }
         }
 
-        internal override object CreateInstanceData(CameraRigController rig)
+        public object DebugGetInstanceData(CameraRigController rig) => rig.cameraModeInstanceData;
+
+        internal InstanceData CreateInstanceData(CameraRigController rig)
         {
             var data = new InstanceData();
-            if (rig.target) data.SetPitchYawFromLookVector(rig.target.transform.forward);
+            data.SetPitchYawFromLookVector(rig.target.transform.forward);
             return data;
         }
 
-        internal override void Update(CameraRigController rig, object instanceData)
+        internal void Update(CameraRigController rig, InstanceData data)
         {
-            var data = (InstanceData)instanceData;
             var look = data.lookVector;
             var body = rig.target.GetComponent<CharacterBody>();
-            if (body && body.inputBank) body.inputBank.aimDirection = look;
-            var camParams = rig.target.GetComponent<CameraTargetParams>()?.cameraParams;
-            var offset = camParams ? camParams.data.idealLocalCameraPos.value : new Vector3(0f, 0f, -10f);
+            body.inputBank.aimDirection = look;
             var rotation = Quaternion.LookRotation(look);
-            rig.transform.SetPositionAndRotation((body ? body.corePosition : rig.target.transform.position) + rotation * offset, rotation);
+            rig.transform.SetPositionAndRotation(body.corePosition + rotation * rig.target.GetComponent<CameraTargetParams>().cameraParams.data.idealLocalCameraPos.value, rotation);
         }
     }
 }

@@ -16,7 +16,6 @@ namespace RoR2.ContentManagement
         IEnumerator FinalizeAsync(FinalizeAsyncArgs args);
     }
 
-    /// <summary>What a provider's step gets: a place to report its progress (0..1).</summary>
     public abstract partial class ContentLoadArgs
     {
         public float progress;
@@ -30,19 +29,9 @@ namespace RoR2.ContentManagement
         public ContentPack output = new ContentPack();
     }
 
-    /// <summary>A list of assets of one kind in a content pack.</summary>
-    public partial class NamedAssetCollection<T> : IEnumerable<T>, ICopyable
+    public partial class NamedAssetCollection<T> : List<T>
     {
-        private readonly List<T> items = new List<T>();
-        public void Add(T[] assets) => items.AddRange(assets);
-        public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
-        void ICopyable.CopyTo(object dest) => ((NamedAssetCollection<T>)dest).Add(items.ToArray());
-    }
-
-    internal interface ICopyable
-    {
-        void CopyTo(object dest);
+        public void Add(T[] assets) => AddRange(assets);
     }
 
     public partial class ContentPack
@@ -61,65 +50,56 @@ namespace RoR2.ContentManagement
         public NamedAssetCollection<NetworkSoundEventDef> networkSoundEventDefs = new NamedAssetCollection<NetworkSoundEventDef>();
         public NamedAssetCollection<ItemDef> itemDefs = new NamedAssetCollection<ItemDef>();
 
-        /// <summary>Adds everything in src to dest.</summary>
         public static void Copy(ContentPack src, ContentPack dest)
         {
-            dest.identifier = src.identifier;
-            foreach (var f in typeof(ContentPack).GetFields().Where(f => typeof(ICopyable).IsAssignableFrom(f.FieldType)))
-                ((ICopyable)f.GetValue(src)).CopyTo(f.GetValue(dest));
+            foreach (var f in typeof(ContentPack).GetFields().Where(f => f.FieldType != typeof(string)))
+                foreach (var asset in (IList)f.GetValue(src))
+                    ((IList)f.GetValue(dest)).Add(asset);
         }
     }
 
     public static partial class ContentManager
     {
-        public delegate void AddContentPackProviderDelegate(IContentPackProvider contentPackProvider);
-        public delegate void CollectContentPackProvidersDelegate(AddContentPackProviderDelegate addContentPackProvider);
-
         /// <summary>Raised once at load: each subscriber adds its providers.</summary>
-        public static event CollectContentPackProvidersDelegate collectContentPackProviders;
+        public static event Action<Action<IContentPackProvider>> collectContentPackProviders;
 
-        public static ContentPack[] allLoadedContentPacks = new ContentPack[0];
-
-        /// <summary>Collects the providers (the game's own first), runs their three steps to the end and builds the catalogs.</summary>
+        /// <summary>Runs the providers' steps and builds the catalogs from their packs, the game's own first.</summary>
         public static void LoadContent()
         {
-            var providers = new List<IContentPackProvider> { new StandIn.GameContent() };
+            var providers = new List<IContentPackProvider>();
             collectContentPackProviders?.Invoke(providers.Add);
-            var packs = new List<ContentPack>();
+            var packs = new List<ContentPack> { StandIn.Resources.GameContent() };
             foreach (var p in providers) RunToEnd(p.LoadStaticContentAsync(new LoadStaticContentAsyncArgs()));
             foreach (var p in providers)
             {
                 var args = new GetContentPackAsyncArgs();
                 RunToEnd(p.GenerateContentPackAsync(args));
-                args.output.identifier = args.output.identifier ?? p.identifier;
                 packs.Add(args.output);
             }
             foreach (var p in providers) RunToEnd(p.FinalizeAsync(new FinalizeAsyncArgs()));
-            allLoadedContentPacks = packs.ToArray();
 
-            T[] All<T>(Func<ContentPack, NamedAssetCollection<T>> f) => packs.SelectMany(f).ToArray();
-            BuffCatalog.SetBuffDefs(All(p => p.buffDefs));
-            BodyCatalog.SetBodyPrefabs(All(p => p.bodyPrefabs));
+            T[] All<T>(Func<ContentPack, NamedAssetCollection<T>> f, Action<T, int> index = null)
+            {
+                var all = packs.SelectMany(f).ToArray();
+                for (int i = 0; index != null && i < all.Length; i++) index(all[i], i);
+                return all;
+            }
+            BuffCatalog.buffDefs = All(p => p.buffDefs, (d, i) => d.buffIndex = (BuffIndex)i);
+            BodyCatalog.bodyPrefabs = All(p => p.bodyPrefabs, (b, i) => b.GetComponent<CharacterBody>().bodyIndex = (BodyIndex)i);
             MasterCatalog.masterPrefabs = All(p => p.masterPrefabs);
-            SurvivorCatalog.SetSurvivorDefs(All(p => p.survivorDefs));
-            SkillCatalog.SetSkillDefs(All(p => p.skillDefs), All(p => p.skillFamilies));
+            SurvivorCatalog.survivorDefs = All(p => p.survivorDefs, (d, i) => d.survivorIndex = (SurvivorIndex)i);
             EntityStateCatalog.stateTypes = All(p => p.entityStateTypes).Distinct().ToArray();
-            EffectCatalog.SetEffectDefs(All(p => p.effectDefs));
+            EffectCatalog.effectDefs = All(p => p.effectDefs, (d, i) => d.index = (EffectIndex)i);
             ProjectileCatalog.projectilePrefabs = All(p => p.projectilePrefabs);
-            Audio.NetworkSoundEventCatalog.SetNetworkSoundEventDefs(All(p => p.networkSoundEventDefs));
-            UnlockableCatalog.SetUnlockableDefs(All(p => p.unlockableDefs));
-            ItemCatalog.SetItemDefs(All(p => p.itemDefs));
+            Audio.NetworkSoundEventCatalog.networkSoundEventDefs = All(p => p.networkSoundEventDefs, (d, i) => d.index = (Audio.NetworkSoundEventIndex)i);
+            UnlockableCatalog.unlockableDefs = All(p => p.unlockableDefs);
+            ItemCatalog.itemDefs = All(p => p.itemDefs);
         }
 
-        /// <summary>Runs a coroutine to its end at once, nested IEnumerators included.</summary>
         private static void RunToEnd(IEnumerator routine)
         {
-            var stack = new Stack<IEnumerator>();
-            stack.Push(routine);
-            while (stack.Count > 0)
+            while (routine.MoveNext())
             {
-                if (!stack.Peek().MoveNext()) stack.Pop();
-                else if (stack.Peek().Current is IEnumerator nested) stack.Push(nested);
             }
         }
     }

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace RoR2
 {
-    /// <summary>The game's console: commands run at once; a bad command or argument throws.</summary>
+    /// <summary>The game's console: a bad command or argument throws.</summary>
     public partial class Console : MonoBehaviour
     {
         public static Console instance { get; private set; }
@@ -54,8 +54,8 @@ namespace RoR2
                     Language.SetCurrentLanguage(a[1]);
                     break;
                 case "give_item":
-                    var item = ItemCatalog.FindItemIndex(a[1]);
-                    if (item == ItemIndex.None || !user.master) throw new ArgumentException(item == ItemIndex.None ? "no item " + a[1] : "no run");
+                    var item = ItemCatalog.itemDefs.FirstOrDefault(d => d.name == a[1]);
+                    if (!item || !user.master) throw new ArgumentException(!item ? "no item " + a[1] : "no run");
                     user.master.inventory.GiveItem(item, a.Length > 2 ? int.Parse(a[2]) : 1);
                     break;
                 case "run_end":
@@ -72,22 +72,21 @@ namespace RoR2
 
 namespace StandIn
 {
-    /// <summary>The game's side of the stand-in: boot, frames, and a run's begin and end.</summary>
+    /// <summary>The game's side of the stand-in: boot, frames, a run's begin and end.</summary>
     public static partial class Game
     {
         internal static readonly string[] slotNames = { "primary", "secondary", "utility", "special" };
 
         internal static GenericSkill[] Slots(SkillLocator l) => l ? new[] { l.primary, l.secondary, l.utility, l.special } : new GenericSkill[4];
 
-        /// <summary>Starts the game on this folder: the loader and its plugins, content, achievements, one local user, the title.</summary>
+        /// <summary>Starts the game on this folder, up to the title with one local user.</summary>
         public static void Boot(string gameDir)
         {
             BepInEx.Paths.SetGameRoot(gameDir);
             Chainloader.Start();
             ContentManager.LoadContent();
             AchievementManager.CollectAchievementDefs(Chainloader.PluginInfos.Values.Where(p => p.Instance).Select(p => p.Instance.GetType().Assembly));
-            var root = new GameObject("GameRoot", typeof(RoR2.Console));
-            UnityEngine.Object.DontDestroyOnLoad(root);
+            UnityEngine.Object.DontDestroyOnLoad(new GameObject("GameRoot", typeof(RoR2.Console)));
             LocalUserManager.AddUser("Player");
             OpenTitle();
         }
@@ -100,17 +99,14 @@ namespace StandIn
             new GameObject("MainMenu", typeof(MainMenuController));
         }
 
-        /// <summary>Opens the flat stage and starts a run at this difficulty; each local player's chosen survivor comes in
-        /// its pod at the origin with the chosen skill variants, and a camera rig follows it.</summary>
+        /// <summary>Opens the flat stage; each player's survivor comes in its pod, a camera following it.</summary>
         internal static void BeginRun(float difficultyScaling)
         {
             Engine.LoadScene("stage");
-            var stage = new GameObject("Stage", typeof(Stage));
             var floor = new GameObject("Floor") { layer = LayerIndex.world.intVal };
-            floor.transform.SetParent(stage.transform);
             floor.transform.position = new Vector3(0f, -5f, 0f);
             floor.AddComponent<BoxCollider>().size = new Vector3(4000f, 10f, 4000f);
-            new GameObject("Run").AddComponent<Run>().selectedDifficulty = DifficultyCatalog.FindOrAdd(difficultyScaling);
+            new GameObject("Run").AddComponent<Run>().ruleBook.difficulty = DifficultyCatalog.FindOrAdd(difficultyScaling);
 
             foreach (var user in NetworkUser.readOnlyLocalPlayersList)
             {
@@ -126,13 +122,12 @@ namespace StandIn
                     if (skills[i] && v < skills[i].skillFamily.variants.Length) skills[i].SetBaseSkill(skills[i].skillFamily.variants[v].skillDef);
                 }
                 var rig = new GameObject("CameraRig", typeof(Camera), typeof(CameraRigController)) { tag = "MainCamera" }.GetComponent<CameraRigController>();
-                (rig.localUserViewer, rig.target, user.localUser.cameraRigController) = (user.localUser, body.gameObject, rig);
+                (rig.localUserViewer, rig.target) = (user.localUser, body.gameObject);
                 rig.cameraMode = CameraModePlayerBasic.playerBasic;
                 Debug.Log($"Run begun at difficulty {difficultyScaling} with {body.name}");
             }
         }
 
-        /// <summary>Ends the run with this ending, which every client hears of, and goes back to the title.</summary>
         internal static void EndRun(GameEndingDef ending)
         {
             foreach (var user in LocalUserManager.readOnlyLocalUsersList) user.UpdateCachedBody();

@@ -1,6 +1,5 @@
 // Stand-in for the game's resources (RoR2.LegacyResourcesAPI) and its own content: built-in bodies, masters, display, pod, crosshair, buff and sound.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EntityStates;
@@ -15,22 +14,21 @@ namespace RoR2
 {
     public static partial class LegacyResourcesAPI
     {
-        /// <summary>The game's asset at this path, or null when there is none of that type.</summary>
         public static T Load<T>(string path) where T : Object => StandIn.Resources.Load(path) as T;
     }
 }
 
 namespace StandIn
 {
-    /// <summary>The game's assets by path, each built once as a prefab on first load; other paths go to CombatPrefabs.</summary>
+    /// <summary>The game's assets by path, each built once as a prefab; other paths go to CombatPrefabs.</summary>
     public static partial class Resources
     {
         private const string Bodies = "Prefabs/CharacterBodies/", Masters = "Prefabs/CharacterMasters/";
-        private static readonly Color commando = new Color(0.9f, 0.6f, 0.2f), merc = new Color(0.3f, 0.6f, 0.9f);
+        private static readonly Color merc = new Color(0.3f, 0.6f, 0.9f);
         private static readonly Dictionary<string, Object> built = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Func<Object>> table = new Dictionary<string, Func<Object>>
         {
-            [Bodies + "CommandoBody"] = () => Body("Commando", 110f, 12f, 0f, commando, null, true),
+            [Bodies + "CommandoBody"] = () => Body("Commando", 110f, 12f, 0f, new Color(0.9f, 0.6f, 0.2f), null, true),
             [Bodies + "MercBody"] = () => Body("Merc", 110f, 12f, 20f, merc, "Sword", true),
             [Bodies + "LemurianBody"] = () => Body("Lemurian", 80f, 11f, 0f, new Color(0.8f, 0.3f, 0.6f), null, false),
             ["Prefabs/CharacterDisplays/MercDisplay"] = () => Model("MercDisplay", merc, null, null),
@@ -71,8 +69,7 @@ namespace StandIn
             return go;
         }
 
-        /// <summary>A 2 m tall model: a renderer on the game's shader, the Merc's animator layers, the children the skills
-        /// look up, a default skin, a main hurtbox when it belongs to a body, and a hitbox group if named.</summary>
+        /// <summary>A 2 m model with the Merc's animator layers, and a hurtbox for a body.</summary>
         private static GameObject Model(string name, Color color, HealthComponent health, string hitBoxGroup)
         {
             var model = new GameObject(health ? "mdl" + name : name);
@@ -81,7 +78,7 @@ namespace StandIn
             foreach (var (layer, states) in new[] { ("Base Layer", "Idle Run Sprint Jump AscendDescend"), ("Gesture, Additive", "BufferEmpty" + swings),
                 ("Gesture, Override", "BufferEmpty" + swings), ("FullBody, Override", "BufferEmpty" + swings + " AssaulterLoop EvisLoopExit:0.4") })
                 animator.layers.Add(new AnimatorLayer { name = layer, states = states.Split(' ').ToList() });
-            animator.parameters.AddRange(new[] { "isMoving:bool", "isGrounded:bool=true", "isSprinting:bool", "GroundLight.playbackRate=1", "walkSpeed" });
+            animator.parameters.AddRange(new[] { "isMoving:bool", "isGrounded:bool=true", "GroundLight.playbackRate=1" });
 
             var mesh = Child(model, name + "Mesh", Vector3.up, typeof(SkinnedMeshRenderer));
             mesh.transform.localScale = new Vector3(0.8f, 2f, 0.5f);
@@ -126,14 +123,15 @@ namespace StandIn
             return model;
         }
 
-        /// <summary>A body "&lt;name&gt;Body" with its stats, four skill slots of one variant each (the Merc's primary swings, the
-        /// others idle), the "Body" and "Weapon" machines, movement, input and camera parts, and its model under "ModelBase".</summary>
+        /// <summary>A body with four one-variant skills (the Merc's primary swings) and its model.</summary>
         private static GameObject Body(string name, float health, float damage, float armor, Color color, string hitBoxGroup, bool survivor)
         {
             var go = new GameObject(name + "Body", typeof(CharacterBody), typeof(HealthComponent), typeof(TeamComponent), typeof(CapsuleCollider), typeof(Rigidbody), typeof(SkillLocator));
             var body = go.GetComponent<CharacterBody>();
             body.baseNameToken = name.ToUpperInvariant() + "_BODY_NAME";
             (body.baseMaxHealth, body.baseDamage, body.baseArmor, body.bodyColor, body.autoCalculateLevelStats, body.bestFitRadius) = (health, damage, armor, color, true, 0.5f);
+            // Plain enemies do not regenerate, so damage taken reads whole.
+            body.baseRegen = survivor ? 1f : 0f;
             if (survivor)
             {
                 body.preferredPodPrefab = Load<GameObject>("Prefabs/NetworkedObjects/SurvivorPod");
@@ -148,7 +146,7 @@ namespace StandIn
                 def.activationState = new SerializableEntityStateType(i == 0 && hitBoxGroup != null ? typeof(EntityStates.Merc.Weapon.GroundLight2) : typeof(Idle));
                 var skill = go.AddComponent<GenericSkill>();
                 skill.skillName = slot;
-                skill._skillFamily = Def<SkillFamily>(name + slot + "Family", f => f.variants = new[] { new SkillFamily.Variant { skillDef = def, viewableNode = new ViewablesCatalog.Node(def.skillName, false) } });
+                skill._skillFamily = Def<SkillFamily>(name + slot + "Family", f => f.variants = new[] { new SkillFamily.Variant { skillDef = def } });
                 return skill;
             }).ToArray();
             var locator = go.GetComponent<SkillLocator>();
@@ -188,7 +186,6 @@ namespace StandIn
             return master.gameObject;
         }
 
-        /// <summary>The survivor pod: a seat that holds its passenger until ejected beside it.</summary>
         private static Object Pod()
         {
             var pod = new GameObject("SurvivorPod", typeof(VehicleSeat));
@@ -203,50 +200,28 @@ namespace StandIn
             b.iconSprite = Sprite.Create(new Texture2D(32, 32) { name = "texBuffGenericShield" }, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
             b.buffColor = new Color(0.8f, 0.7f, 0.3f);
         });
-    }
 
-    /// <summary>The game's own content pack: built-in bodies, masters, survivors, skills, states, buff, sound and names.</summary>
-    internal sealed class GameContent : IContentPackProvider
-    {
-        public string identifier => "RoR2.BaseContent";
-
-        public IEnumerator LoadStaticContentAsync(LoadStaticContentAsyncArgs args)
+        /// <summary>The game's own content pack.</summary>
+        internal static ContentPack GameContent()
         {
-            yield break;
-        }
-
-        public IEnumerator GenerateContentPackAsync(GetContentPackAsyncArgs args)
-        {
-            var p = args.output;
-            var bodies = new[] { "Commando", "Merc", "Lemurian", "Golem" }.Select(n => Resources.Load<GameObject>("Prefabs/CharacterBodies/" + n + "Body")).ToArray();
+            var p = new ContentPack();
+            var bodies = new[] { "Commando", "Merc", "Lemurian", "Golem" }.Select(n => Load<GameObject>(Bodies + n + "Body")).ToArray();
             p.bodyPrefabs.Add(bodies);
-            p.masterPrefabs.Add(new[] { "MercMonsterMaster", "LemurianMaster", "GolemMaster" }.Select(n => Resources.Load<GameObject>("Prefabs/CharacterMasters/" + n)).ToArray());
-            p.survivorDefs.Add(bodies.Take(2).Select((b, i) => Survivor(b, i == 1 ? Resources.Load<GameObject>("Prefabs/CharacterDisplays/MercDisplay") : null)).ToArray());
-            var families = bodies.SelectMany(b => b.GetComponents<GenericSkill>()).Select(s => s.skillFamily).ToArray();
-            p.skillFamilies.Add(families);
-            p.skillDefs.Add(families.Select(f => f.variants[0].skillDef).ToArray());
+            p.masterPrefabs.Add(new[] { "MercMonsterMaster", "LemurianMaster", "GolemMaster" }.Select(n => Load<GameObject>(Masters + n)).ToArray());
+            p.survivorDefs.Add(bodies.Take(2).Select((b, i) => Def<SurvivorDef>(b.name.Replace("Body", ""), d =>
+            {
+                d.cachedName = d.name;
+                (d.bodyPrefab, d.displayPrefab) = (b, i == 1 ? Load<GameObject>("Prefabs/CharacterDisplays/MercDisplay") : null);
+            })).ToArray());
             p.entityStateTypes.Add(new[] { typeof(Idle), typeof(GenericCharacterMain), typeof(SpawnTeleporterState), typeof(StunState), typeof(GenericCharacterDeath), typeof(EntityStates.Merc.Weapon.GroundLight2) });
-            p.buffDefs.Add(new[] { Resources.Load<BuffDef>("BuffDefs/ArmorBoost") });
-            p.networkSoundEventDefs.Add(new[] { Resources.Load<NetworkSoundEventDef>("NetworkSoundEventDefs/nseMercSwordImpact") });
+            p.buffDefs.Add(new[] { Load<BuffDef>("BuffDefs/ArmorBoost") });
+            p.networkSoundEventDefs.Add(new[] { Load<NetworkSoundEventDef>("NetworkSoundEventDefs/nseMercSwordImpact") });
             foreach (var (token, en, pt) in new[] { ("COMMANDO", "Commando", "Comando"), ("MERC", "Mercenary", "Mercenário"), ("LEMURIAN", "Lemurian", "Lemuriano"), ("GOLEM", "Stone Golem", "Golem de Pedra") })
             {
                 Language.SetString("en", token + "_BODY_NAME", en);
                 Language.SetString("pt-BR", token + "_BODY_NAME", pt);
             }
-            yield break;
-        }
-
-        private static SurvivorDef Survivor(GameObject body, GameObject display)
-        {
-            var def = ScriptableObject.CreateInstance<SurvivorDef>();
-            def.name = def.cachedName = body.name.Replace("Body", "");
-            (def.bodyPrefab, def.displayPrefab, def.displayNameToken) = (body, display, body.GetComponent<CharacterBody>().baseNameToken);
-            return def;
-        }
-
-        public IEnumerator FinalizeAsync(FinalizeAsyncArgs args)
-        {
-            yield break;
+            return p;
         }
     }
 }
