@@ -82,5 +82,15 @@ namespace JohnPorkMod.Tests
             Assert.Contains("a ligação finalmente atendida", texts[2]);
             Assert.Contains("Dano = 4", File.ReadAllText(Path.Combine(dir, "BepInEx/config/com.jallerel.JohnPork.cfg")));
         }
+    
+        [Fact]
+        public void BridgeTurnedOffCreatesNothing()
+        {
+            string dir = Harness.Install(extraConfig: "");
+            File.WriteAllText(Path.Combine(dir, "BepInEx/config/com.jallerel.JohnPork.cfg"), "[9. Dev]\nPasta da ponte = " + Path.Combine(dir, "bridge") + "\n");
+            Harness.Start(dir);
+            Assert.False(Directory.Exists(Path.Combine(dir, "bridge")));
+            Assert.Contains("Ponte de testes = false", File.ReadAllText(Path.Combine(dir, "BepInEx/config/com.jallerel.JohnPork.cfg")));
+        }
     }
 }

@@ -80,7 +80,8 @@ namespace JohnPorkMod.Tests
             return Drive(dir, commands, () => Frames(5));
         }
 
-        /// <summary>Starts the game's own start program on a game folder, runs bridge commands, and stops it.</summary>
+        /// <summary>Starts the game's own start program on a game folder, runs bridge commands (none: waits for the
+        /// loader to finish), and stops it.</summary>
         public static string[] Start(string dir, params string[] commands)
         {
             var p = Process.Start(new ProcessStartInfo("dotnet", $"\"{Built("stubs/Start", "net10.0", "Start.dll")}\" \"{dir}\"")
@@ -88,12 +89,14 @@ namespace JohnPorkMod.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             });
-            p.OutputDataReceived += (s, e) => { };
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
             try
             {
-                return Drive(Path.Combine(dir, "bridge"), commands.Prepend("waitready").ToArray(), () => Thread.Sleep(100));
+                if (commands.Length > 0) return Drive(Path.Combine(dir, "bridge"), commands.Prepend("waitready").ToArray(), () => Thread.Sleep(100));
+                string log = Path.Combine(dir, "BepInEx/LogOutput.log");
+                while (!File.Exists(log) || !File.ReadAllText(log).Contains("Chainloader startup complete")) Thread.Sleep(100);
+                return new string[0];
             }
             finally
             {

@@ -48,17 +48,12 @@ public partial class CharacterBody : MonoBehaviour
     public float level = 1f;
     public float bestFitRadius = 1f;
 
-    public float maxHealth { get; private set; }
-    public float regen { get; private set; }
-    public float armor { get; private set; }
-    public float damage { get; private set; }
-    public float attackSpeed { get; private set; }
-    public float crit { get; private set; }
-    public float moveSpeed { get; private set; }
+    /// <summary>The stats, set by RecalculateStats.</summary>
+    public float maxHealth, regen, armor, damage, attackSpeed, crit, moveSpeed;
 
-    public CharacterMaster master { get; internal set; }
-    public VehicleSeat currentVehicle { get; set; }
-    public bool isSprinting { get; set; }
+    public CharacterMaster master;
+    public VehicleSeat currentVehicle;
+    public bool isSprinting;
     public bool hasEffectiveAuthority => true;
 
     private readonly Dictionary<BuffIndex, int> buffs = new Dictionary<BuffIndex, int>();
