@@ -20,6 +20,7 @@ namespace JohnPorkMod.Tests
             Assert.EndsWith("escala modelo (1.30, 1.30, 1.30)", Harness.Line(o, "size JohnPorkBody"));
             Assert.Contains("skin 1 de 2: JALLEREL_JOHNPORK_ALT_SKIN_NAME", o);
             Assert.Contains("mat matJohnPorkAlt shader Hopoo Games/Deferred/Standard", Harness.Line(o, "matdump JohnPorkBody[0]"));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Harness.Game, "bridge/ref/JohnPorkBody_0_MainTex.png")));
             Assert.Equal("badshaders fim", o[o.ToList().IndexOf("> badshaders") + 1]);
             var gesture = o.Where(l => l.StartsWith("anim [1] Gesture, Override")).ToArray();
             Assert.StartsWith("anim [1] Gesture, Override peso 0.00 estado BufferEmpty", gesture[0]);

@@ -37,6 +37,7 @@ namespace JohnPorkMod.Tests
             Assert.Equal((480f - 3.5f * 12f, 1), (Enemies(o, 1)[0].hp, Enemies(o, 1)[0].stacks));
             Assert.Equal((480f, 0), (Enemies(o, 1)[1].hp, Enemies(o, 1)[1].stacks));
             Assert.True(Enemies(o, 1)[0].dist < 8f);
+            Assert.NotNull(Harness.Player.modelLocator.modelTransform.GetComponent<EmergePop>());
             Assert.Contains("u JohnPorkCallForwardTeleport", s[2][0]);
             Assert.Contains("u JohnPorkCallForward ", s[3][0]);
         }

@@ -40,9 +40,9 @@ namespace JohnPorkMod.Tests
         [Fact]
         public void MasteryIsGrantedOnlyForAWinOrObliterationAtMonsoonAsJohnPork()
         {
+            _ = Harness.Game;
             var user = NetworkUser.readOnlyLocalPlayersList[0];
             string Ach() => Harness.Line(Harness.Bridge("ach JallerelJohnPorkMastery"), "ach ");
-            _ = Harness.Game;
             Harness.Bridge("select", "console run_begin 2", "console run_end win", "select", "console run_begin 3", "console run_end lose");
             user.CallCmdSetBodyPreference(BodyCatalog.FindBodyIndex("CommandoBody"));
             Harness.Bridge("console run_begin 3", "console run_end win");

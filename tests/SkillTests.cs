@@ -37,6 +37,16 @@ namespace JohnPorkMod.Tests
         }
 
         [Fact]
+        public void HoofSlapStepTravelsThroughSerialization()
+        {
+            var writer = new UnityEngine.Networking.NetworkWriter();
+            new Survivors.JohnPork.SkillStates.HoofSlap { step = 2 }.OnSerialize(writer);
+            var copy = new Survivors.JohnPork.SkillStates.HoofSlap();
+            copy.OnDeserialize(new UnityEngine.Networking.NetworkReader(writer));
+            Assert.Equal(2, copy.step);
+        }
+
+        [Fact]
         public void HogRushDashesThroughAndArmorsOnlyWhileRushing()
         {
             var o = Harness.Bridge("select", "console loadout_set_skill_variant utility 1", "console run_begin 1", "exitpod",

@@ -43,18 +43,12 @@ public partial class EntityState
     public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
 
     protected T GetComponent<T>() where T : Component => outer.GetComponent<T>();
-    protected Transform GetModelTransform() => modelLocator ? modelLocator.modelTransform : null;
-
-    protected Animator GetModelAnimator()
-    {
-        var model = GetModelTransform();
-        return model ? model.GetComponent<Animator>() : null;
-    }
+    protected Transform GetModelTransform() => modelLocator.modelTransform;
+    protected Animator GetModelAnimator() => GetModelTransform().GetComponent<Animator>();
 
     protected Transform FindModelChild(string childName)
     {
-        var model = GetModelTransform();
-        var locator = model ? model.GetComponent<ChildLocator>() : null;
+        var locator = GetModelTransform().GetComponent<ChildLocator>();
         return locator ? locator.FindChild(childName) : null;
     }
 
@@ -63,11 +57,11 @@ public partial class EntityState
     protected void PlayCrossfade(string layerName, string stateName, string playbackRateParam, float duration, float crossfadeDuration) =>
         Play(layerName, stateName, playbackRateParam, duration, crossfadeDuration);
 
-    /// <summary>Plays (cross-fades when crossfade ≥ 0) the state on the layer; the rate parameter makes it last duration.</summary>
+    /// <summary>Plays (cross-fades when crossfade ≥ 0) the state; the rate parameter makes it last duration.</summary>
     private void Play(string layerName, string stateName, string rateParam, float duration, float crossfade)
     {
         var animator = GetModelAnimator();
-        int layer = animator ? animator.GetLayerIndex(layerName) : -1;
+        int layer = animator.GetLayerIndex(layerName);
         if (layer < 0) return;
         if (rateParam != null) animator.SetFloat(rateParam, 1f);
         if (crossfade >= 0f) animator.CrossFadeInFixedTime(stateName, crossfade, layer);
@@ -87,10 +81,7 @@ public partial class BaseState : EntityState
     {
         base.OnEnter();
         var body = characterBody;
-        attackSpeedStat = body.attackSpeed;
-        damageStat = body.damage;
-        critStat = body.crit;
-        moveSpeedStat = body.moveSpeed;
+        (attackSpeedStat, damageStat, critStat, moveSpeedStat) = (body.attackSpeed, body.damage, body.crit, body.moveSpeed);
     }
 
     protected Ray GetAimRay() => inputBank.GetAimRay();
@@ -100,14 +91,11 @@ public partial class BaseState : EntityState
 
     protected float GetDeltaTime() => Time.deltaTime;
 
-    /// <summary>The body faces its aim for duration seconds (snap is never asked for).</summary>
+    /// <summary>The body faces its aim for duration seconds (snap unused).</summary>
     protected void StartAimMode(float duration = 2f, bool snap = false) => characterDirection.aimUntil = Time.fixedTime + duration;
 
-    protected HitBoxGroup FindHitBoxGroup(string groupName)
-    {
-        var model = GetModelTransform();
-        return model ? model.GetComponents<HitBoxGroup>().FirstOrDefault(g => g.groupName == groupName) : null;
-    }
+    protected HitBoxGroup FindHitBoxGroup(string groupName) =>
+        GetModelTransform().GetComponents<HitBoxGroup>().FirstOrDefault(g => g.groupName == groupName);
 }
 
 public partial class BaseSkillState : BaseState

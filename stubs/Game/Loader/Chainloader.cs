@@ -10,7 +10,6 @@ using UnityEngine;
 
 namespace BepInEx
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public partial class BepInPlugin : Attribute
     {
         public string GUID { get; }

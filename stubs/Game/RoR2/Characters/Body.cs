@@ -18,7 +18,7 @@ public partial class TeamComponent : MonoBehaviour
 
     public static TeamIndex GetObjectTeam(GameObject go)
     {
-        var t = go ? go.GetComponent<TeamComponent>() : null;
+        var t = go.GetComponent<TeamComponent>();
         return t ? t.teamIndex : TeamIndex.None;
     }
 }
@@ -59,7 +59,7 @@ public partial class CharacterBody : MonoBehaviour
     private readonly Dictionary<BuffIndex, int> buffs = new Dictionary<BuffIndex, int>();
     private HealthComponent cachedHealth;
 
-    // Cached: a destroyed body still answers with its destroyed health component, as in the engine.
+    // Kept after destruction, as in the engine.
     public HealthComponent healthComponent => (object)cachedHealth != null ? cachedHealth : cachedHealth = GetComponent<HealthComponent>();
     public TeamComponent teamComponent => GetComponent<TeamComponent>();
     public SkillLocator skillLocator => GetComponent<SkillLocator>();
@@ -99,7 +99,7 @@ public partial class CharacterBody : MonoBehaviour
         if (master && master.body == this) master.body = null;
     }
 
-    /// <summary>Base + level × (level − 1), plus what RecalculateStatsAPI's hooks add.</summary>
+    /// <summary>Base + level stats, plus RecalculateStatsAPI's hooks.</summary>
     public void RecalculateStats()
     {
         float lv = Mathf.Max(0f, level - 1f);
@@ -111,7 +111,7 @@ public partial class CharacterBody : MonoBehaviour
         attackSpeed = 1f + a.attackSpeedMultAdd;
         crit = baseCrit;
         moveSpeed = (baseMoveSpeed + a.baseMoveSpeedAdd) * (1f + a.moveSpeedMultAdd);
-        if (healthComponent) healthComponent.fullHealth = maxHealth;
+        healthComponent.fullHealth = maxHealth;
     }
 
     public int GetBuffCount(BuffDef def) => buffs.GetValueOrDefault(def.buffIndex);
@@ -119,7 +119,7 @@ public partial class CharacterBody : MonoBehaviour
     public void AddBuff(BuffDef def) => SetBuffCount(def.buffIndex, GetBuffCount(def) + 1);
     public void RemoveBuff(BuffDef def) => SetBuffCount(def.buffIndex, GetBuffCount(def) - 1);
 
-    /// <summary>Sets a buff's stacks (at most 1 unless it stacks) and recalculates the stats.</summary>
+    /// <summary>Sets a buff's stacks (at most 1 unless it stacks).</summary>
     public void SetBuffCount(BuffIndex i, int count)
     {
         if (i < 0) return;

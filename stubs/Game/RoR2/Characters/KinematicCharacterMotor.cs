@@ -7,6 +7,6 @@ public partial class KinematicCharacterMotor : MonoBehaviour
 {
     internal float ungroundTime;
 
-    /// <summary>Keeps the character off the ground (no ground snap) for the given time.</summary>
+    /// <summary>Keeps the character off the ground for the given time.</summary>
     public void ForceUnground(float time = 0.1f) => ungroundTime = time;
 }

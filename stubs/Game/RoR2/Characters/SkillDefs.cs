@@ -29,11 +29,11 @@ public partial class SkillDef : ScriptableObject
 
     public virtual EntityState InstantiateNextState(GenericSkill skillSlot) => activationState.Instantiate();
 
-    /// <summary>Takes a stock and puts the new state on the machine at this skill's interrupt priority.</summary>
+    /// <summary>Takes a stock; puts the state on the machine at the skill's priority.</summary>
     public virtual void OnExecute(GenericSkill skillSlot)
     {
         skillSlot.stock--;
-        if (cancelSprintingOnActivation) skillSlot.characterBody.isSprinting = false;
+        if (cancelSprintingOnActivation) skillSlot.GetComponent<CharacterBody>().isSprinting = false;
         EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName).SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
     }
 }
@@ -94,5 +94,5 @@ public partial class SkillFamily : ScriptableObject
 
     public Variant[] variants = new Variant[0];
 
-    public SkillDef defaultSkillDef => variants.Length > 0 ? variants[0].skillDef : null;
+    public SkillDef defaultSkillDef => variants[0].skillDef;
 }

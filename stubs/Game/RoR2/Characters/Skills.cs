@@ -45,7 +45,6 @@ public partial class GenericSkill : MonoBehaviour
     public int maxStock => skillDef ? skillDef.baseMaxStock : 0;
     public float finalRechargeInterval => skillDef ? skillDef.baseRechargeInterval : 0f;
     public float cooldownRemaining => stock >= maxStock ? 0f : Mathf.Max(0f, finalRechargeInterval - rechargeStopwatch);
-    public CharacterBody characterBody => GetComponent<CharacterBody>();
 
     private void Awake()
     {

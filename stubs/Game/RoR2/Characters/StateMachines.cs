@@ -13,7 +13,7 @@ public partial class EntityStateMachine : MonoBehaviour
     public EntityState state { get; private set; }
 
     public static EntityStateMachine FindByCustomName(GameObject go, string name) =>
-        go ? go.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == name) : null;
+        go.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == name);
 
     private void Start()
     {
@@ -60,8 +60,7 @@ public partial class CharacterDeathBehavior : MonoBehaviour
         if (dead || hc.fullHealth <= 0f || hc.alive) return;
         dead = true;
         deathStateMachine.SetNextState(new GenericCharacterDeath());
-        foreach (var m in idleStateMachine)
-            if (m) m.SetNextState(new Idle());
+        foreach (var m in idleStateMachine) m.SetNextState(new Idle());
     }
 }
 
@@ -73,10 +72,8 @@ public partial class SetStateOnHurt : MonoBehaviour
 
     public void SetStun(float duration)
     {
-        if (!targetStateMachine) return;
         if (targetStateMachine.state is StunState stun) stun.ExtendStun(duration);
         else if (!targetStateMachine.SetInterruptState(new StunState { stunDuration = duration }, InterruptPriority.Stun)) return;
-        foreach (var m in idleStateMachine)
-            if (m) m.SetNextState(new Idle());
+        foreach (var m in idleStateMachine) m.SetNextState(new Idle());
     }
 }

@@ -17,15 +17,23 @@ public partial struct LayerIndex
 
 public enum AttackerFiltering { Default, NeverHitSelf }
 
-/// <summary>What the attacks share: the live enemy hurtboxes among colliders, and dealing a hit.</summary>
 internal static class Combat
 {
+    /// <summary>The live hurtboxes among the colliders on enemies of the team, not the attacker's.</summary>
     public static IEnumerable<HurtBox> Victims(Collider[] colliders, GameObject attacker, TeamIndex team) =>
         colliders.Select(c => c.GetComponent<HurtBox>()).Where(h => h && h.healthComponent && h.healthComponent.alive
             && h.healthComponent.gameObject != attacker && TeamManager.IsTeamEnemy(team, h.teamIndex));
+}
 
-    public static void Deal(HealthComponent victim, GameObject attacker, GameObject inflictor, float damage, bool crit, Vector3 position, Vector3 force,
-        float procCoefficient, DamageTypeCombo damageType)
+/// <summary>What OverlapAttack and BlastAttack share: the attacker's side, and dealing a hit.</summary>
+public abstract partial class Attack
+{
+    public GameObject attacker, inflictor;
+    public TeamIndex teamIndex;
+    public float procCoefficient = 1f;
+    public DamageTypeCombo damageType;
+
+    protected void Deal(HealthComponent victim, float damage, bool crit, Vector3 position, Vector3 force)
     {
         var info = new DamageInfo
         {
@@ -39,15 +47,13 @@ internal static class Combat
 }
 
 /// <summary>Hits through the boxes of a HitBoxGroup, each body once per attack.</summary>
-public partial class OverlapAttack
+public partial class OverlapAttack : Attack
 {
-    public GameObject attacker, inflictor, hitEffectPrefab;
-    public TeamIndex teamIndex;
-    public float damage = 1f, procCoefficient = 1f, pushAwayForce;
+    public GameObject hitEffectPrefab;
+    public float damage = 1f, pushAwayForce;
     public bool isCrit;
     public HitBoxGroup hitBoxGroup;
     public Vector3 forceVector;
-    public DamageTypeCombo damageType;
     public Audio.NetworkSoundEventIndex impactSound = Audio.NetworkSoundEventIndex.Invalid;
     private readonly HashSet<HealthComponent> ignored = new HashSet<HealthComponent>();
 
@@ -66,7 +72,7 @@ public partial class OverlapAttack
                 hitAny = true;
                 Vector3 at = hurtBox.transform.position;
                 Vector3 away = (at - attacker.transform.position).normalized;
-                Combat.Deal(victim, attacker, inflictor, damage, isCrit, at, forceVector + away * pushAwayForce, procCoefficient, damageType);
+                Deal(victim, damage, isCrit, at, forceVector + away * pushAwayForce);
                 if (hitEffectPrefab) EffectManager.SimpleEffect(hitEffectPrefab, at, Quaternion.identity, true);
                 Util.PlaySound(Audio.NetworkSoundEventCatalog.GetEventNameFromNetworkSoundEventIndex(impactSound), victim.gameObject);
             }
@@ -76,17 +82,14 @@ public partial class OverlapAttack
 }
 
 /// <summary>Hits each enemy within radius once, with falloff.</summary>
-public partial class BlastAttack
+public partial class BlastAttack : Attack
 {
     public enum FalloffModel { None, Linear }
 
-    public GameObject attacker, inflictor;
-    public TeamIndex teamIndex;
-    public float baseDamage, baseForce, radius, procCoefficient = 1f;
+    public float baseDamage, baseForce, radius;
     public Vector3 position, bonusForce;
     public FalloffModel falloffModel = FalloffModel.Linear;
     public bool crit;
-    public DamageTypeCombo damageType;
     public AttackerFiltering attackerFiltering; // both values keep the attacker out
 
     public void Fire()
@@ -102,8 +105,7 @@ public partial class BlastAttack
         {
             float falloff = falloffModel == FalloffModel.Linear ? 1f - Mathf.Min(pair.Value.distance, radius) / radius : 1f;
             Vector3 at = pair.Value.box.transform.position;
-            Vector3 force = (at - position).normalized * (baseForce * falloff) + bonusForce;
-            Combat.Deal(pair.Key, attacker, inflictor, baseDamage * falloff, crit, at, force, procCoefficient, damageType);
+            Deal(pair.Key, baseDamage * falloff, crit, at, (at - position).normalized * (baseForce * falloff) + bonusForce);
         }
     }
 }

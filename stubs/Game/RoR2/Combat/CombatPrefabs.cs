@@ -40,11 +40,7 @@ public static partial class CombatPrefabs
         {
             if (path == Grenade) return BuildGrenade();
             var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-            if (spec.sound != null)
-            {
-                root.AddComponent<EffectComponent>().soundName = spec.sound;
-                root.AddComponent<VFXAttributes>().vfxPriority = VFXAttributes.VFXPriority.Medium;
-            }
+            if (spec.sound != null) root.AddComponent<EffectComponent>().soundName = spec.sound;
             var ramp = Ramp(root.name, spec.color);
             foreach (var part in spec.parts.Split(' ')) AddPart(root, part, spec.color, Mat(Remap, spec.color, ramp, root.name));
             return root;

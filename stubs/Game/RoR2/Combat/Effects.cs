@@ -33,7 +33,7 @@ public partial class EffectDef
 
 public partial class VFXAttributes : MonoBehaviour
 {
-    public enum VFXPriority { Medium, Always }
+    public enum VFXPriority { Always }
     public enum VFXIntensity { Medium }
     public VFXPriority vfxPriority;
     public VFXIntensity vfxIntensity;
@@ -60,17 +60,14 @@ public partial class OmniEffect : MonoBehaviour
 
 public static partial class EffectManager
 {
-    /// <summary>A live copy at data.origin, scaled by data.scale, playing its sound, gone after 2 s.</summary>
+    /// <summary>A live copy at data.origin, scaled, playing its sound; gone after 2 s.</summary>
     public static void SpawnEffect(GameObject prefab, EffectData data, bool transmit)
     {
         var fx = Object.Instantiate(prefab, data.origin, data.rotation);
         fx.transform.localScale = prefab.transform.localScale * data.scale;
         var component = fx.GetComponent<EffectComponent>();
-        if (component)
-        {
-            component.effectData = data;
-            Util.PlaySound(component.soundName, fx);
-        }
+        component.effectData = data;
+        Util.PlaySound(component.soundName, fx);
         Object.Destroy(fx, 2f);
     }
 

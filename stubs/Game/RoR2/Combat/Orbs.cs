@@ -12,7 +12,7 @@ public partial class Orb
     public float duration;
     internal float arrivalTime;
 
-    public float distanceToTarget => target ? Vector3.Distance(origin, target.transform.position) : 0f;
+    public float distanceToTarget => Vector3.Distance(origin, target.transform.position);
     public virtual void Begin() { }
     public virtual void OnArrival() { }
 }
@@ -50,8 +50,7 @@ public partial class OrbEffect : MonoBehaviour
 
     private void Update()
     {
-        var data = GetComponent<EffectComponent>()?.effectData;
-        if (data == null) return;
+        var data = GetComponent<EffectComponent>().effectData;
         float t = (age += Time.deltaTime) / Mathf.Max(data.genericFloat, 1e-3f);
         if (data.hurtBoxReference) transform.position = Vector3.Lerp(data.origin, data.hurtBoxReference.transform.position, t);
         if (t < 1f) return;

@@ -77,7 +77,7 @@ public partial class ProjectileController : MonoBehaviour
             Vector3 p = from + dir * d;
             foreach (var box in Combat.Victims(Physics.OverlapSphere(p, radius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide), owner, teamIndex))
             {
-                Impact(new ProjectileImpactInfo { collider = box.GetComponent<Collider>(), estimatedPointOfImpact = p, estimatedImpactNormal = (p - box.transform.position).normalized });
+                Impact(new ProjectileImpactInfo { collider = box.collider, estimatedPointOfImpact = p, estimatedImpactNormal = (p - box.transform.position).normalized });
                 return;
             }
         }

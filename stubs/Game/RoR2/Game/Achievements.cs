@@ -7,7 +7,6 @@ using RoR2.Achievements;
 
 namespace RoR2
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public partial class RegisterAchievementAttribute : Attribute
     {
         public readonly string identifier, unlockableRewardIdentifier;

@@ -213,7 +213,6 @@ namespace StandIn
                 d.cachedName = d.name;
                 (d.bodyPrefab, d.displayPrefab) = (b, i == 1 ? Load<GameObject>("Prefabs/CharacterDisplays/MercDisplay") : null);
             })).ToArray());
-            p.entityStateTypes.Add(new[] { typeof(Idle), typeof(GenericCharacterMain), typeof(SpawnTeleporterState), typeof(StunState), typeof(GenericCharacterDeath), typeof(EntityStates.Merc.Weapon.GroundLight2) });
             p.buffDefs.Add(new[] { Load<BuffDef>("BuffDefs/ArmorBoost") });
             p.networkSoundEventDefs.Add(new[] { Load<NetworkSoundEventDef>("NetworkSoundEventDefs/nseMercSwordImpact") });
             foreach (var (token, en, pt) in new[] { ("COMMANDO", "Commando", "Comando"), ("MERC", "Mercenary", "Mercenário"), ("LEMURIAN", "Lemurian", "Lemuriano"), ("GOLEM", "Stone Golem", "Golem de Pedra") })
