@@ -121,7 +121,7 @@ namespace UnityEngine
         }
         private Component AttachComponent(Component c)
         {
-            c.owner = this;
+            c.host = this;
             components.Add(c);
             return c;
         }
@@ -156,14 +156,14 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        internal GameObject owner;
-        public GameObject gameObject => owner;
-        public Transform transform => owner?.transform;
-        public override string name { get => owner ? owner.name : base.name; set { if (owner) owner.name = value; } }
-        public T GetComponent<T>() => owner.GetComponent<T>();
-        public bool TryGetComponent<T>(out T c) => (c = owner.GetComponent<T>()) != null;
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+        internal GameObject host;
+        public GameObject gameObject => host;
+        public Transform transform => host?.transform;
+        public override string name { get => host ? host.name : base.name; set { if (host) host.name = value; } }
+        public T GetComponent<T>() => host.GetComponent<T>();
+        public bool TryGetComponent<T>(out T c) => (c = host.GetComponent<T>()) != null;
+        public T[] GetComponents<T>() => host.GetComponents<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => host.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -179,7 +179,7 @@ namespace UnityEngine
                 StandIn.Engine.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled => isEnabled && owner && owner.activeInHierarchy;
+        public bool isActiveAndEnabled => isEnabled && host && host.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

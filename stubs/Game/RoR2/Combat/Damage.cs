@@ -24,7 +24,7 @@ public partial struct DamageTypeCombo
     public ulong moddedDamageTypes;
 
     public DamageTypeCombo(DamageType type, DamageTypeExtended extended, DamageSource source) =>
-        (damageType, damageTypeExtended, damageSource, moddedDamageTypes) = (type, extended, source, 0);
+        (damageType, damageTypeExtended, damageSource) = (type, extended, source);
 
     public static implicit operator DamageTypeCombo(DamageType t) => new DamageTypeCombo(t, DamageTypeExtended.Generic, DamageSource.NoneSpecified);
     public bool Has(DamageType t) => (damageType & t) != 0;
