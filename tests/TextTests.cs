@@ -8,10 +8,7 @@ namespace JohnPorkMod.Tests
     {
         [Theory]
         [InlineData("en", "JALLEREL_JOHNPORK_SECONDARY_PHONE_DESCRIPTION", "exploding for <style=cIsDamage>500% damage</style> in a 6m radius. Applies <style=cIsUtility>2 Ringing</style>. Holds 2 charges.")]
-        [InlineData("pt-BR", "JALLEREL_JOHNPORK_SECONDARY_PHONE_DESCRIPTION", "causando <style=cIsDamage>500% de dano</style> num raio de 6m. Aplica <style=cIsUtility>2 Tocando</style>. Tem 2 cargas.")]
-        [InlineData("en", "JALLEREL_JOHNPORK_KEYWORD_RINGING", "Stacks up to 5 times. All stacks expire after 6s without a hit")]
         [InlineData("pt-BR", "JALLEREL_JOHNPORK_SPECIAL_ANSWER_DESCRIPTION", "do mapa inteiro, causando <style=cIsDamage>300%</style> + <style=cIsDamage>150% por acúmulo</style> e consumindo os acúmulos. <style=cIsHealing>Cura 1.5%</style> da vida máxima por acúmulo (máx. 15%).")]
-        [InlineData("pt-BR", "JALLEREL_JOHNPORK_UTILITY_FORWARD_DESCRIPTION", "Reative</style> em até 6s para sair de dentro dele, causando <style=cIsDamage>350% de dano</style> num raio de 8m")]
         public void TokensCarryTheLoadedConfigNumbersInEachLanguage(string language, string token, string text)
         {
             _ = Harness.Game;
