@@ -17,10 +17,7 @@ out=src/bin/Release/netstandard2.1
 plugins=$game/BepInEx/plugins
 rm -rf "$plugins/JohnPork" "$plugins/AncientScepter"
 mkdir -p "$plugins/JohnPork"
-cp "$out/JohnPorkMod.dll" "$plugins/JohnPork/"
-for d in Assets AssetBundles SoundBanks; do
-    if [ -d "$out/$d" ]; then cp -r "$out/$d" "$plugins/JohnPork/"; fi
-done
+cp -r "$out/JohnPorkMod.dll" "$out/Assets" "$out/AssetBundles" "$out/SoundBanks" "$plugins/JohnPork/"
 if [ $scepter = 1 ]; then
     mkdir -p "$plugins/AncientScepter"
     cp stubs/Scepter/bin/Release/netstandard2.1/AncientScepter.dll "$plugins/AncientScepter/"

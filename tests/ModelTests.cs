@@ -55,19 +55,17 @@ namespace JohnPorkMod.Tests
             var popup = CallPopup.Spawn(Harness.Player);
             var sprite = popup.GetComponent<SpriteRenderer>();
             Harness.Seconds(0.5f);
-            Same(Color.white, sprite.color);
+            VfxTests.Same(Color.white, sprite.color);
             popup.Answer();
             Harness.Frames(1);
             Assert.True(sprite.color.g > sprite.color.r + 0.3f);
             Harness.Seconds(0.5f);
-            Same(Color.white, sprite.color);
+            VfxTests.Same(Color.white, sprite.color);
             Harness.Seconds(0.5f);
             Assert.True(popup);
             Harness.Seconds(0.15f);
             Assert.False(popup);
         }
-
-        private static void Same(Color a, Color b) => Assert.True(Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b) < 1e-3f);
 
         [Fact]
         public void FaderWeightFollowsTheTransitionIntoAndOutOfTheEmptyState()

@@ -20,7 +20,7 @@ namespace JohnPorkMod.Tests
             return new Color(Mathf.Lerp(green.r, 1f, lift) * i, green.g * i, Mathf.Lerp(green.b, 1f, lift) * i, c.a);
         }
 
-        private static void Same(Color a, Color b) => Assert.True(Math.Abs(a.r - b.r) + Math.Abs(a.g - b.g) + Math.Abs(a.b - b.b) + Math.Abs(a.a - b.a) < 1e-4f, $"{a} != {b}");
+        internal static void Same(Color a, Color b) => Assert.True(Math.Abs(a.r - b.r) + Math.Abs(a.g - b.g) + Math.Abs(a.b - b.b) + Math.Abs(a.a - b.a) < 1e-4f, $"{a} != {b}");
 
         private static void SameGradient(Gradient a, Gradient b, bool tinted)
         {

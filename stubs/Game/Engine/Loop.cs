@@ -133,9 +133,17 @@ namespace StandIn
         internal static void ActiveChanged(GameObject go, bool wasActive)
         {
             if (!IsLive(go) || wasActive == go.activeInHierarchy) return;
-            if (go.activeInHierarchy) Wake(go);
-            else foreach (var b in go.GetComponentsInChildren<Behaviour>(true).Where(x => x.enabled)) Send(b, "OnDisable");
+            // the objects that turn on or off with go: those woken before get OnEnable or OnDisable again
+            foreach (var g in ActiveBelow(go).ToList())
+                foreach (var c in g.components.ToList())
+                {
+                    if (go.activeInHierarchy && !awoken.Contains(c)) WakeComponent(c);
+                    else if (awoken.Contains(c) && c is Behaviour b && b.enabled) Send(c, go.activeInHierarchy ? "OnEnable" : "OnDisable");
+                }
         }
+
+        private static IEnumerable<GameObject> ActiveBelow(GameObject go) =>
+            new[] { go }.Concat(go.transform.children.Where(t => t.gameObject.activeSelf).SelectMany(t => ActiveBelow(t.gameObject)));
 
         internal static void EnabledChanged(Behaviour b)
         {

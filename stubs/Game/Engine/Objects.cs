@@ -214,11 +214,10 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
-            return new Vector3(s.x != 0f ? l.x / s.x : 0f, s.y != 0f ? l.y / s.y : 0f, s.z != 0f ? l.z / s.z : 0f);
-        }
+        public Vector3 InverseTransformPoint(Vector3 p) => Unscale(Quaternion.Inverse(rotation) * (p - position), lossyScale);
+
+        // v divided by s axis by axis; a zero scale gives 0.
+        private static Vector3 Unscale(Vector3 v, Vector3 s) => new Vector3(s.x != 0f ? v.x / s.x : 0f, s.y != 0f ? v.y / s.y : 0f, s.z != 0f ? v.z / s.z : 0f);
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r)
         {
@@ -240,8 +239,7 @@ namespace UnityEngine
             if (!worldPositionStays) return;
             position = pos;
             rotation = rot;
-            Vector3 ps = p ? p.lossyScale : Vector3.one;
-            localScale = new Vector3(ps.x != 0f ? scale.x / ps.x : 0f, ps.y != 0f ? scale.y / ps.y : 0f, ps.z != 0f ? scale.z / ps.z : 0f);
+            localScale = Unscale(scale, p ? p.lossyScale : Vector3.one);
         }
 
         // This object and its descendants, skipping inactive branches unless asked.

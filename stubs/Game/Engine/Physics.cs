@@ -74,13 +74,8 @@ namespace UnityEngine
     {
         static Rigidbody() { StandIn.Engine.physicsStep += Simulate; }
 
-        public float mass = 1f;
         public bool useGravity = true, isKinematic, freezeRotation;
         public Vector3 velocity { get; set; }
-        private Vector3 angularVelocity;
-
-        // The inertia taken as the mass.
-        public void AddRelativeTorque(Vector3 t) => angularVelocity += transform.rotation * t * Time.fixedDeltaTime / mass;
 
         private static void Simulate(float dt)
         {
@@ -88,10 +83,7 @@ namespace UnityEngine
             {
                 if (!rb || rb.isKinematic) continue;
                 if (rb.useGravity) rb.velocity += Physics.gravity * dt;
-                var t = rb.transform;
-                t.position += rb.velocity * dt;
-                Vector3 w = rb.angularVelocity;
-                if (!rb.freezeRotation && w.sqrMagnitude > 0f) t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
+                rb.transform.position += rb.velocity * dt;
             }
         }
     }

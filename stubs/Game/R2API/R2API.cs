@@ -41,7 +41,7 @@ namespace R2API
     {
         public static partial class SoundBanks
         {
-                public static uint Add(string path) => StandIn.Sound.LoadBank(path);
+            public static uint Add(string path) => StandIn.Sound.LoadBank(path);
         }
     }
 

@@ -93,9 +93,9 @@ public partial class CharacterBody : MonoBehaviour
 
     private void OnDisable() => instances.Remove(this);
 
+    // OnDisable has taken it off the list already.
     private void OnDestroy()
     {
-        instances.Remove(this);
         if (master && master.body == this) master.body = null;
     }
 

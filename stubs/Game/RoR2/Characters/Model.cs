@@ -34,16 +34,18 @@ public partial class CharacterModel : MonoBehaviour
         public Renderer renderer;
         public Material defaultMaterial;
         public ShadowCastingMode defaultShadowCastingMode;
-        public bool ignoreOverlays;
     }
 
     public CharacterBody body;
     public RendererInfo[] baseRendererInfos = new RendererInfo[0];
     public bool autoPopulateLightInfos;
 
-    private void Awake()
+    private void Awake() => ApplyMaterials(baseRendererInfos);
+
+    /// <summary>Puts each renderer's default material on it.</summary>
+    internal static void ApplyMaterials(RendererInfo[] infos)
     {
-        foreach (var info in baseRendererInfos)
+        foreach (var info in infos)
             if (info.renderer && info.defaultMaterial) info.renderer.sharedMaterial = info.defaultMaterial;
     }
 }
@@ -78,8 +80,7 @@ public partial class SkinDef : ScriptableObject
         }).Where(i => i.renderer).ToArray();
         var model = modelObject.GetComponent<CharacterModel>();
         if (model) model.baseRendererInfos = infos;
-        foreach (var i in infos)
-            if (i.defaultMaterial) i.renderer.sharedMaterial = i.defaultMaterial;
+        CharacterModel.ApplyMaterials(infos);
     }
 }
 

@@ -23,8 +23,9 @@ public partial class CharacterMotor : MonoBehaviour
             return;
         }
         float dt = Time.fixedDeltaTime;
-        bool ungrounding = Motor.ungroundTime > 0f;
-        Motor.ungroundTime -= dt;
+        var motor = Motor;
+        bool ungrounding = motor.ungroundTime > 0f;
+        motor.ungroundTime -= dt;
 
         float control = isGrounded ? 1f : disableAirControlUntilCollision ? 0f : airControl;
         Vector3 flatV = new Vector3(velocity.x, 0f, velocity.z);

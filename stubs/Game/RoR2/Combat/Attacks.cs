@@ -19,10 +19,13 @@ public enum AttackerFiltering { Default, NeverHitSelf }
 
 internal static class Combat
 {
-    /// <summary>The live hurtboxes among the colliders on enemies of the team, not the attacker's.</summary>
-    public static IEnumerable<HurtBox> Victims(Collider[] colliders, GameObject attacker, TeamIndex team) =>
-        colliders.Select(c => c.GetComponent<HurtBox>()).Where(h => h && h.healthComponent && h.healthComponent.alive
+    /// <summary>The live hurtboxes among these on enemies of the team, not the attacker's.</summary>
+    public static IEnumerable<HurtBox> Victims(IEnumerable<HurtBox> hurtBoxes, GameObject attacker, TeamIndex team) =>
+        hurtBoxes.Where(h => h && h.healthComponent && h.healthComponent.alive
             && h.healthComponent.gameObject != attacker && TeamManager.IsTeamEnemy(team, h.teamIndex));
+
+    public static IEnumerable<HurtBox> Victims(Collider[] colliders, GameObject attacker, TeamIndex team) =>
+        Victims(colliders.Select(c => c.GetComponent<HurtBox>()), attacker, team);
 }
 
 /// <summary>What OverlapAttack and BlastAttack share: the attacker's side, and dealing a hit.</summary>
@@ -127,7 +130,7 @@ public partial class HuntressTracker : MonoBehaviour
         if (stopwatch < 1f / trackerUpdateFrequency) return;
         stopwatch = 0f;
         Ray aim = GetComponent<InputBankTest>().GetAimRay();
-        var boxes = CharacterBody.readOnlyInstancesList.Where(b => b.mainHurtBox).Select(b => b.mainHurtBox.collider).ToArray();
+        var boxes = CharacterBody.readOnlyInstancesList.Select(b => b.mainHurtBox);
         float best = maxTrackingAngle;
         target = null;
         foreach (var box in Combat.Victims(boxes, gameObject, TeamComponent.GetObjectTeam(gameObject)))

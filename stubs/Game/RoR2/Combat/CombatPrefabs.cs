@@ -41,18 +41,18 @@ public static partial class CombatPrefabs
             if (path == Grenade) return BuildGrenade();
             var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
             if (spec.sound != null) root.AddComponent<EffectComponent>().soundName = spec.sound;
-            var ramp = Ramp(root.name, spec.color);
-            foreach (var part in spec.parts.Split(' ')) AddPart(root, part, spec.color, Mat(Remap, spec.color, ramp, root.name));
+            var remap = Mat(Remap, spec.color, Ramp(root.name, spec.color), root.name);
+            foreach (var part in spec.parts.Split(' ')) AddPart(root, part, spec.color, remap);
             return root;
         }
     }
 
-    /// <summary>A child holding the part; its renderer gets the remap material.</summary>
+    /// <summary>A child holding the part; its renderer gets the effect's remap material.</summary>
     private static void AddPart(GameObject root, string part, Color c, Material remap)
     {
         if (part == "orb")
         {
-            root.AddComponent<OrbEffect>().endEffect = Build(Fx + "ImpactEffects/Hitspark1");
+            root.AddComponent<OrbEffect>().endEffect = LegacyResourcesAPI.Load<GameObject>(Fx + "ImpactEffects/Hitspark1");
             return;
         }
         var go = new GameObject(part);
@@ -65,11 +65,12 @@ public static partial class CombatPrefabs
             case "light": go.AddComponent<Light>().color = c; break;
             case "sprite": go.AddComponent<SpriteRenderer>().color = c; break;
             case "line":
+                var line = go.AddComponent<LineRenderer>();
+                (line.sharedMaterial, line.startColor, line.endColor) = (remap, c, faded);
+                break;
             case "trail":
-                Renderer r = part == "line" ? (Renderer)go.AddComponent<LineRenderer>() : go.AddComponent<TrailRenderer>();
-                r.sharedMaterial = remap;
-                if (r is LineRenderer line) (line.startColor, line.endColor) = (c, faded);
-                if (r is TrailRenderer trail) (trail.startColor, trail.endColor) = (c, faded);
+                var trail = go.AddComponent<TrailRenderer>();
+                (trail.sharedMaterial, trail.startColor, trail.endColor) = (remap, c, faded);
                 break;
             case "omni":
                 var element = new OmniEffect.OmniEffectElement { particleSystem = go.AddComponent<ParticleSystem>(), particleSystemOverrideMaterial = remap };
@@ -139,7 +140,7 @@ public static partial class CombatPrefabs
         var impact = go.AddComponent<ProjectileImpactExplosion>();
         (impact.blastRadius, impact.lifetime, impact.timerAfterImpact, impact.lifetimeAfterImpact) = (11f, 4f, true, 0.5f);
         (impact.detonateOnEnemy, impact.explodeOnLifeTimeExpiration, impact.explosionSoundString) = (true, true, "Play_commando_M2_grenade_explo");
-        impact.explosionEffect = Build(Fx + "OmniEffect/OmniExplosionVFXQuick");
+        impact.explosionEffect = LegacyResourcesAPI.Load<GameObject>(Fx + "OmniEffect/OmniExplosionVFXQuick");
         var antiGravity = go.AddComponent<AntiGravityForce>();
         (antiGravity.rb, antiGravity.antiGravityCoefficient) = (go.GetComponent<Rigidbody>(), 0.2f);
         return go;

@@ -84,6 +84,7 @@ public partial class ProjectileController : MonoBehaviour
         if (info.collider) Impact(info);
     }
 
+    /// <summary>Moves to the point of contact, then tells the impact behaviours.</summary>
     private void Impact(ProjectileImpactInfo info)
     {
         transform.position = info.estimatedPointOfImpact;
@@ -231,7 +232,6 @@ public partial class ProjectileStickOnImpact : MonoBehaviour, IProjectileImpactB
         if (stuck || (box ? ignoreCharacters : ignoreWorld)) return;
         var rb = GetComponent<Rigidbody>();
         (rb.velocity, rb.isKinematic, rb.useGravity) = (Vector3.zero, true, false);
-        transform.position = info.estimatedPointOfImpact;
         if (alignNormals && info.estimatedImpactNormal != Vector3.zero) transform.rotation = Quaternion.LookRotation(info.estimatedImpactNormal);
         (stuck, stuckBody, stuckTransform) = (true, box ? box.healthComponent.body : null, info.collider.transform);
         localPosition = stuckTransform.InverseTransformPoint(transform.position);

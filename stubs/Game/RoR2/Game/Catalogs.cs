@@ -106,14 +106,12 @@ namespace RoR2
     public partial class Inventory : MonoBehaviour
     {
         private readonly Dictionary<ItemDef, int> counts = new Dictionary<ItemDef, int>();
-        public event Action onInventoryChanged;
 
         public int GetItemCount(ItemDef def) => def && counts.TryGetValue(def, out int n) ? n : 0;
 
         public void GiveItem(ItemDef def, int count = 1)
         {
             counts[def] = Math.Max(0, GetItemCount(def) + count);
-            onInventoryChanged?.Invoke();
         }
     }
 

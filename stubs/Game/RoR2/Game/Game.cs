@@ -29,7 +29,8 @@ namespace RoR2
             {
                 case "loadout_set_skill_variant":
                     int slot = int.TryParse(a[1], out int n) ? n : Array.IndexOf(StandIn.Game.slotNames, a[1]);
-                    var skill = StandIn.Game.Slots(BodyCatalog.GetBodyPrefab(user.bodyIndexPreference)?.GetComponent<SkillLocator>())[slot];
+                    var locator = BodyCatalog.GetBodyPrefab(user.bodyIndexPreference)?.GetComponent<SkillLocator>();
+                    var skill = locator ? locator.GetSkill((SkillSlot)slot) : null;
                     int variant = int.Parse(a[2]);
                     if (!skill || variant < 0 || variant >= skill.skillFamily.variants.Length) throw new ArgumentException($"no variant {variant} in slot {a[1]}");
                     user.localUser.userProfile.skillVariants[slot] = variant;
@@ -46,9 +47,7 @@ namespace RoR2
                     if (F(3) > 0f && body.characterMotor) body.characterMotor.useGravity = false;
                     break;
                 case "spawn_wall":
-                    var wall = new GameObject("Wall") { layer = LayerIndex.world.intVal };
-                    wall.transform.position = V(1);
-                    wall.AddComponent<BoxCollider>().size = V(4);
+                    StandIn.Game.AddWorldBox("Wall", V(1), V(4));
                     break;
                 case "language":
                     Language.SetCurrentLanguage(a[1]);
@@ -77,8 +76,6 @@ namespace StandIn
     {
         internal static readonly string[] slotNames = { "primary", "secondary", "utility", "special" };
 
-        internal static GenericSkill[] Slots(SkillLocator l) => l ? new[] { l.primary, l.secondary, l.utility, l.special } : new GenericSkill[4];
-
         /// <summary>Starts the game on this folder, up to the title with one local user.</summary>
         public static void Boot(string gameDir)
         {
@@ -103,9 +100,7 @@ namespace StandIn
         internal static void BeginRun(float difficultyScaling)
         {
             Engine.LoadScene("stage");
-            var floor = new GameObject("Floor") { layer = LayerIndex.world.intVal };
-            floor.transform.position = new Vector3(0f, -5f, 0f);
-            floor.AddComponent<BoxCollider>().size = new Vector3(4000f, 10f, 4000f);
+            AddWorldBox("Floor", new Vector3(0f, -5f, 0f), new Vector3(4000f, 10f, 4000f));
             new GameObject("Run").AddComponent<Run>().ruleBook.difficulty = DifficultyCatalog.FindOrAdd(difficultyScaling);
 
             foreach (var user in NetworkUser.readOnlyLocalPlayersList)
@@ -115,12 +110,13 @@ namespace StandIn
                 var body = master.SpawnBody(Vector3.zero, Quaternion.identity);
                 if (body.preferredPodPrefab)
                     UnityEngine.Object.Instantiate(body.preferredPodPrefab, Vector3.zero, Quaternion.identity).GetComponent<VehicleSeat>().AssignPassenger(body.gameObject);
-                var skills = Slots(body.skillLocator);
                 for (int i = 0; i < 4; i++)
                 {
+                    var skill = body.skillLocator.GetSkill((SkillSlot)i);
                     int v = user.localUser.userProfile.skillVariants[i];
-                    if (skills[i] && v < skills[i].skillFamily.variants.Length) skills[i].SetBaseSkill(skills[i].skillFamily.variants[v].skillDef);
+                    if (skill && v < skill.skillFamily.variants.Length) skill.SetBaseSkill(skill.skillFamily.variants[v].skillDef);
                 }
+                user.localUser.UpdateCachedBody();
                 var rig = new GameObject("CameraRig", typeof(Camera), typeof(CameraRigController)) { tag = "MainCamera" }.GetComponent<CameraRigController>();
                 (rig.localUserViewer, rig.target) = (user.localUser, body.gameObject);
                 rig.cameraMode = CameraModePlayerBasic.playerBasic;
@@ -128,9 +124,16 @@ namespace StandIn
             }
         }
 
+        /// <summary>A box of world geometry: the stage floor or a wall.</summary>
+        internal static void AddWorldBox(string name, Vector3 center, Vector3 size)
+        {
+            var box = new GameObject(name) { layer = LayerIndex.world.intVal };
+            box.transform.position = center;
+            box.AddComponent<BoxCollider>().size = size;
+        }
+
         internal static void EndRun(GameEndingDef ending)
         {
-            foreach (var user in LocalUserManager.readOnlyLocalUsersList) user.UpdateCachedBody();
             Run.instance.BeginGameOver(ending);
             OpenTitle();
         }

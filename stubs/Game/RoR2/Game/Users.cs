@@ -17,7 +17,6 @@ namespace RoR2
         public CharacterMaster master { get; internal set; }
 
         public void CallCmdSetBodyPreference(BodyIndex newBodyIndexPreference) => bodyIndexPreference = newBodyIndexPreference;
-        private void Update() => localUser.UpdateCachedBody();
     }
 
     public partial class LocalUser
