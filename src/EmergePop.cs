@@ -32,7 +32,7 @@ namespace JohnPorkMod.Survivors.JohnPork
             float overshoot = 1.7f;
             // eased is 0 at time 0 and 1 at time 1.
             float eased = 1f + (overshoot + 1f) * Mathf.Pow(time - 1f, 3f) + overshoot * Mathf.Pow(time - 1f, 2f);
-            transform.localScale = baseScale * Mathf.Lerp(0.1f, 1f, eased);
+            transform.localScale = baseScale * Mathf.LerpUnclamped(0.1f, 1f, eased);
             if (time >= 1f)
             {
                 // Snap to the exact base scale and go back to idle.

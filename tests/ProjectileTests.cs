@@ -37,7 +37,17 @@ namespace JohnPorkMod.Tests
             Assert.Equal((480f - 3.5f * 12f, 1), (Enemies(o, 1)[0].hp, Enemies(o, 1)[0].stacks));
             Assert.Equal((480f, 0), (Enemies(o, 1)[1].hp, Enemies(o, 1)[1].stacks));
             Assert.True(Enemies(o, 1)[0].dist < 8f);
-            Assert.NotNull(Harness.Player.modelLocator.modelTransform.GetComponent<EmergePop>());
+            // o pop passa do tamanho do modelo e volta a ele
+            var pop = Harness.Player.modelLocator.modelTransform.GetComponent<EmergePop>();
+            float size = pop.transform.localScale.x, peak = 0f;
+            pop.Play();
+            for (int i = 0; i < 20; i++)
+            {
+                Harness.Frames(1);
+                peak = System.Math.Max(peak, pop.transform.localScale.x);
+            }
+            Assert.True(peak > size * 1.05f, $"{peak} / {size}");
+            Assert.Equal(size, pop.transform.localScale.x);
             Assert.Contains("u JohnPorkCallForwardTeleport", s[2][0]);
             Assert.Contains("u JohnPorkCallForward ", s[3][0]);
         }
