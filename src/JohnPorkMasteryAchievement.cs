@@ -14,7 +14,7 @@ namespace JohnPorkMod.Survivors.JohnPork
         public const string IDENTIFIER = "JallerelJohnPorkMastery";
         public const string UNLOCKABLE_IDENTIFIER = "Skins.JallerelJohnPork.Alt";
 
-        public override string RequiredCharacterBody => "JohnPorkBody";
+        public override string RequiredCharacterBody => JohnPorkSurvivor.BODY_NAME;
 
         public override float RequiredDifficultyCoefficient => 3f;
     }

@@ -38,7 +38,7 @@ namespace JohnPorkMod.Survivors.JohnPork
                 return;
             }
 
-            bool ok = item.RegisterScepterSkill(JohnPorkSurvivor.scepterSkillDef, "JohnPorkBody", SkillSlot.Special, 0);
+            bool ok = item.RegisterScepterSkill(JohnPorkSurvivor.scepterSkillDef, JohnPorkSurvivor.BODY_NAME, SkillSlot.Special, 0);
             Log.Info("Ancient Scepter: especial melhorado registrado = " + ok);
         }
     }

@@ -505,8 +505,8 @@ namespace JohnPorkMod.Survivors.JohnPork
                 // The alternate skin is gated by an unlockable tied to the mastery achievement
                 // name token.
                 altUnlockable = Content.CreateAndAddUnlockbleDef(
-                    "Skins.JallerelJohnPork.Alt",
-                    Modules.Tokens.GetAchievementNameToken("JallerelJohnPorkMastery"),
+                    JohnPorkMasteryAchievement.UNLOCKABLE_IDENTIFIER,
+                    Modules.Tokens.GetAchievementNameToken(JohnPorkMasteryAchievement.IDENTIFIER),
                     altIcon);
 
                 // Every renderer of the alternate skin gets the same single material.

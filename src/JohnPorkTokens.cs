@@ -12,7 +12,7 @@ namespace JohnPorkMod.Survivors.JohnPork
         /// <summary>
         /// Prefix for every token key below. Changing it renames all of those keys at once.
         /// </summary>
-        public const string P = "JALLEREL_JOHNPORK_";
+        public const string P = JohnPorkSurvivor.TOKEN_PREFIX;
 
         public static void Init()
         {
@@ -104,7 +104,7 @@ namespace JohnPorkMod.Survivors.JohnPork
 
             // The name and description keys are both derived from this identifier through Tokens,
             // so they stay paired with it.
-            var mastery = "JallerelJohnPorkMastery";
+            var mastery = JohnPorkMasteryAchievement.IDENTIFIER;
             Add(Tokens.GetAchievementNameToken(mastery), "John Pork: Mastery", "John Pork: Maestria");
             Add(Tokens.GetAchievementDescriptionToken(mastery),
                 "As John Pork, beat the game or obliterate on Monsoon.",

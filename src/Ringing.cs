@@ -125,7 +125,7 @@ namespace JohnPorkMod.Survivors.JohnPork
         private void Update()
         {
             // Skips until the buff has been given a real index.
-            if (Ringing.buff == null || (int)Ringing.buff.buffIndex == -1) return;
+            if (Ringing.buff == null || Ringing.buff.buffIndex == BuffIndex.None) return;
 
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
             {

@@ -48,7 +48,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
 
             // These fields must be set before base.OnEnter, which builds the duration and the
             // attack from them.
-            hitBoxGroupName = IsFinisher ? "JohnPorkSlashLarge" : "JohnPorkSlash";
+            hitBoxGroupName = IsFinisher ? JohnPorkSurvivor.HITBOX_SLASH_LARGE : JohnPorkSurvivor.HITBOX_SLASH;
             damageCoefficient = IsFinisher ? JohnPorkConfig.slashFinisherDamage.Value : JohnPorkConfig.slashDamage.Value;
             baseDuration = JohnPorkConfig.slashDuration.Value;
             procCoefficient = JohnPorkConfig.slashProc.Value;

@@ -71,7 +71,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
                     damage = JohnPorkConfig.chargeDamage.Value * damageStat,
                     procCoefficient = JohnPorkConfig.chargeProc.Value,
                     isCrit = RollCrit(),
-                    hitBoxGroup = FindHitBoxGroup("JohnPorkCharge"),
+                    hitBoxGroup = FindHitBoxGroup(JohnPorkSurvivor.HITBOX_CHARGE),
                     hitEffectPrefab = JohnPorkVfx.slapHit ? JohnPorkVfx.slapHit : LegacyResourcesAPI.Load<GameObject>("Prefabs/Effects/ImpactEffects/ImpactCrowbar"),
                     damageType = new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, DamageSource.Utility),
                     forceVector = dashDirection * JohnPorkConfig.chargeForce.Value + Vector3.up * 600f,
