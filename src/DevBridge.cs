@@ -18,7 +18,7 @@ namespace JohnPorkMod.Survivors.JohnPork
     // O agente escreve uma linha em cmd.txt, este arquivo executa no jogo e responde em out.txt.
     public class DevBridge : MonoBehaviour
     {
-        public static ConfigEntry<bool> enabled;
+        public static ConfigEntry<bool> bridgeEnabled;
         public static ConfigEntry<string> folder;
         private readonly Queue<string> queue = new();
         private bool busy;
@@ -38,11 +38,11 @@ namespace JohnPorkMod.Survivors.JohnPork
 
         public static void Init()
         {
-            enabled = JohnPorkPlugin.instance.Config.Bind("9. Dev", "Ponte de testes", false, "Só para desenvolvimento");
+            bridgeEnabled = JohnPorkPlugin.instance.Config.Bind("9. Dev", "Ponte de testes", false, "Só para desenvolvimento");
             folder = JohnPorkPlugin.instance.Config.Bind("9. Dev", "Pasta da ponte", @"C:\mods\johnpork\.bridge", "Pasta de comandos");
             // When disabled nothing is created. The value is read once, so changing it needs a
             // restart.
-            if (!enabled.Value)
+            if (!bridgeEnabled.Value)
             {
                 return;
             }

@@ -64,7 +64,7 @@ namespace JohnPorkMod.Survivors.JohnPork
             CreateSkin();
             CreateDisplay();
 
-            Prefabs.CloneDopplegangerMaster(bodyPrefab, MASTER_NAME, "Merc");
+            Prefabs.CloneDoppelgangerMaster(bodyPrefab, MASTER_NAME, "Merc");
 
             // displayPrefab must be set by this point, either in CreateBodyFromModel or in
             // CreateDisplay.
@@ -343,7 +343,7 @@ namespace JohnPorkMod.Survivors.JohnPork
 
             // ---- Primário: combo de 3 golpes ----
             Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Primary);
-            var hoofGatherDef = Skills.CreateSkillDef<SteppedSkillDef>(new SkillDefInfo(
+            var hoofSlapDef = Skills.CreateSkillDef<SteppedSkillDef>(new SkillDefInfo(
                 "JohnPorkHoofSlap",
                 "JALLEREL_JOHNPORK_PRIMARY_SLAP_NAME",
                 "JALLEREL_JOHNPORK_PRIMARY_SLAP_DESCRIPTION",
@@ -353,10 +353,10 @@ namespace JohnPorkMod.Survivors.JohnPork
                 false));
             // Three steps. A press more than 0.6 s after the previous step restarts the combo at
             // step one.
-            hoofGatherDef.stepCount = 3;
-            hoofGatherDef.stepGraceDuration = 0.6f;
-            hoofGatherDef.keywordTokens = ringingKeyword;
-            Skills.AddPrimarySkills(bodyPrefab, hoofGatherDef);
+            hoofSlapDef.stepCount = 3;
+            hoofSlapDef.stepGraceDuration = 0.6f;
+            hoofSlapDef.keywordTokens = ringingKeyword;
+            Skills.AddPrimarySkills(bodyPrefab, hoofSlapDef);
 
             var tracker = bodyPrefab.GetComponent<HuntressTracker>() ?? bodyPrefab.AddComponent<HuntressTracker>();
             tracker.maxTrackingDistance = JohnPorkConfig.phoneTrackRange.Value;
@@ -491,10 +491,10 @@ namespace JohnPorkMod.Survivors.JohnPork
 
             var skins = new List<SkinDef>();
 
-            SkinDef iconSkin = Skins.CreateSkinDef("JALLEREL_JOHNPORK_DEFAULT_SKIN_NAME",
+            SkinDef defaultSkin = Skins.CreateSkinDef("JALLEREL_JOHNPORK_DEFAULT_SKIN_NAME",
                 JohnPorkAssets.LoadSprite("Icons/texSkinDefault.png", 256),
                 defaultRendererInfos, model.gameObject);
-            skins.Add(iconSkin);
+            skins.Add(defaultSkin);
 
             // segunda skin: material alternativo do bundle, com desbloqueio
             Material altMaterial = customModel && bundle ? bundle.LoadAsset<Material>("matJohnPorkAlt") : null;
@@ -504,7 +504,7 @@ namespace JohnPorkMod.Survivors.JohnPork
                 Sprite altIcon = JohnPorkAssets.LoadSprite("Icons/texSkinAlt.png", 256);
                 // The alternate skin is gated by an unlockable tied to the mastery achievement
                 // name token.
-                altUnlockable = Content.CreateAndAddUnlockbleDef(
+                altUnlockable = Content.CreateAndAddUnlockableDef(
                     JohnPorkMasteryAchievement.UNLOCKABLE_IDENTIFIER,
                     Modules.Tokens.GetAchievementNameToken(JohnPorkMasteryAchievement.IDENTIFIER),
                     altIcon);

@@ -80,7 +80,7 @@ namespace JohnPorkMod.Modules
             return characterModel;
         }
 
-        public static void CloneDopplegangerMaster(GameObject bodyPrefab, string masterName, string masterToCopy)
+        public static void CloneDoppelgangerMaster(GameObject bodyPrefab, string masterName, string masterToCopy)
         {
             GameObject master = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/" + masterToCopy + "MonsterMaster"), masterName, true);
             master.GetComponent<CharacterMaster>().bodyPrefab = bodyPrefab;
