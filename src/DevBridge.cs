@@ -352,7 +352,7 @@ namespace JohnPorkMod.Survivors.JohnPork
             var flat = Vector3.ProjectOnPlane(cam.transform.forward, Vector3.up).normalized;
             flat = Quaternion.AngleAxis(yawDelta, Vector3.up) * flat;
             var up = pitchUp * Mathf.Deg2Rad;
-            mode.SetPitchYawFromLookVector((flat * Mathf.Cos(up) + Vector3.up * Mathf.Sin(up)));
+            mode.SetPitchYawFromLookVector(flat * Mathf.Cos(up) + Vector3.up * Mathf.Sin(up));
             var body = PlayerBody;
             if (body)
             {
@@ -448,7 +448,7 @@ namespace JohnPorkMod.Survivors.JohnPork
                 switch (cmd)
                 {
                     case "console":
-                        RoR2.Console.instance.SubmitCmd(DevBridge.LocalUser, arg, false);
+                        RoR2.Console.instance.SubmitCmd(LocalUser, arg, false);
                         break;
                     case "select":
                         Select();

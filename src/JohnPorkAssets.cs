@@ -192,7 +192,7 @@ namespace JohnPorkMod.Survivors.JohnPork
 
                 phoneGhost.AddComponent<PhoneSpin>();
                 // Without the ghost asset, the grenade's original ghost is kept.
-                Modules.Asset.ConvertAllRenderersToHopooShader(phoneGhost);
+                Asset.ConvertAllRenderersToHopooShader(phoneGhost);
                 phoneProjectile.GetComponent<ProjectileController>().ghostPrefab = phoneGhost;
             }
 
@@ -273,12 +273,12 @@ namespace JohnPorkMod.Survivors.JohnPork
                 }
 
                 phoneGhost.AddComponent<StickyPhoneVisual>().pivot = pivot;
-                Modules.Asset.ConvertAllRenderersToHopooShader(phoneGhost);
+                Asset.ConvertAllRenderersToHopooShader(phoneGhost);
                 stickyPhoneProjectile.GetComponent<ProjectileController>().ghostPrefab = phoneGhost;
             }
 
             // Lists the final components, to confirm which ones were removed and added.
-            Log.Info("celular grudento: " + string.Join(", ", stickyPhoneProjectile.GetComponents<UnityEngine.Component>().Select(c => c.GetType().Name)));
+            Log.Info("celular grudento: " + string.Join(", ", stickyPhoneProjectile.GetComponents<Component>().Select(c => c.GetType().Name)));
             Content.AddProjectilePrefab(stickyPhoneProjectile);
         }
     }

@@ -1,6 +1,7 @@
 using BepInEx.Bootstrap;
 using AncientScepter;
 using RoR2;
+using System.Runtime.CompilerServices;
 
 namespace JohnPorkMod.Survivors.JohnPork
 {
@@ -27,7 +28,7 @@ namespace JohnPorkMod.Survivors.JohnPork
         /// Kept out of TryInit and never inlined. That way the AncientScepter types are resolved
         /// only when this method runs, which is after the check that the mod is loaded.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining | System.Runtime.CompilerServices.MethodImplOptions.NoOptimization)]
+        [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
         private static void Register()
         {
             AncientScepterItem item = ItemBase<AncientScepterItem>.instance;

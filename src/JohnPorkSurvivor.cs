@@ -39,7 +39,7 @@ namespace JohnPorkMod.Survivors.JohnPork
         public static bool customModel;
         public static AssetBundle bundle;
 
-        public static RoR2.UnlockableDef altUnlockable;
+        public static UnlockableDef altUnlockable;
 
         public void Initialize()
         {
@@ -128,7 +128,7 @@ namespace JohnPorkMod.Survivors.JohnPork
             // from the base values.
             body.autoCalculateLevelStats = false;
 
-            var sfx = bodyPrefab.GetComponent<RoR2.SfxLocator>();
+            var sfx = bodyPrefab.GetComponent<SfxLocator>();
             if (sfx)
             {
                 sfx.deathSound = "Play_JohnPork_Death";
@@ -205,13 +205,13 @@ namespace JohnPorkMod.Survivors.JohnPork
                 Pair("PhoneProp", FindBone(model, "PhoneProp")),
             };
 
-            var ragdoll = model.AddComponent<RoR2.RagdollController>();
+            var ragdoll = model.AddComponent<RagdollController>();
             // Every Rigidbody under the model becomes a ragdoll bone. If the model has none, the
             // array is empty.
             ragdoll.bones = model.GetComponentsInChildren<Rigidbody>(true).Select(r => r.transform).ToArray();
             ragdoll.componentsToDisableOnRagdoll = Array.Empty<MonoBehaviour>();
 
-            var bodyInfo = new Modules.Characters.BodyInfo
+            var bodyInfo = new BodyInfo
             {
                 bodyName = BODY_NAME,
                 bodyNameToken = "JALLEREL_JOHNPORK_NAME",
@@ -506,7 +506,7 @@ namespace JohnPorkMod.Survivors.JohnPork
                 // name token.
                 altUnlockable = Content.CreateAndAddUnlockableDef(
                     JohnPorkMasteryAchievement.UNLOCKABLE_IDENTIFIER,
-                    Modules.Tokens.GetAchievementNameToken(JohnPorkMasteryAchievement.IDENTIFIER),
+                    Tokens.GetAchievementNameToken(JohnPorkMasteryAchievement.IDENTIFIER),
                     altIcon);
 
                 // Every renderer of the alternate skin gets the same single material.

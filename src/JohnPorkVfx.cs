@@ -57,7 +57,7 @@ namespace JohnPorkMod.Survivors.JohnPork
             callOrb = Clone("Prefabs/Effects/OrbEffects/LightningOrbEffect", "JohnPorkCallOrb");
             if (callOrb)
             {
-                var orb = callOrb.GetComponent<RoR2.Orbs.OrbEffect>();
+                var orb = callOrb.GetComponent<OrbEffect>();
                 // Clearing endEffect stops the orb visual from spawning anything on arrival.
                 // CallOrb.OnArrival spawns callHit itself.
                 if (orb) { orb.endEffect = null; }

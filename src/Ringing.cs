@@ -47,8 +47,8 @@ namespace JohnPorkMod.Survivors.JohnPork
             if (info.procCoefficient <= 0f) return;
 
             int amount = 0;
-            if (DamageAPI.HasModdedDamageType(report.damageInfo, applyOne)) amount += 1;
-            if (DamageAPI.HasModdedDamageType(report.damageInfo, applyTwo)) amount += JohnPorkConfig.phoneStacks.Value;
+            if (DamageAPI.HasModdedDamageType(info, applyOne)) amount += 1;
+            if (DamageAPI.HasModdedDamageType(info, applyTwo)) amount += JohnPorkConfig.phoneStacks.Value;
             if (amount > 0) AddStacks(report.victimBody, amount);
         }
 

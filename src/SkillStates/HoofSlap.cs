@@ -69,7 +69,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
 
             base.OnEnter();
             // Face the aim direction so the hitbox covers where the player is looking.
-            base.characterDirection.forward = GetAimRay().direction;
+            characterDirection.forward = GetAimRay().direction;
 
             // The attack may be null; where it exists, every hit also applies one Ringing.
             if (OverlapAttack != null)
@@ -105,7 +105,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
             juiced = true;
             Transform center = FindModelChild("SwingCenter");
             // Without the marker, use a point 1.5 units ahead of the body core.
-            Vector3 point = center ? center.position : base.characterBody.corePosition + base.characterDirection.forward * 1.5f;
+            Vector3 point = center ? center.position : characterBody.corePosition + characterDirection.forward * 1.5f;
             JohnPorkVfx.Shake(point, IsFinisher ? 1.3f : 0.5f, IsFinisher ? 0.3f : 0.15f, 20f);
             if (IsFinisher && JohnPorkVfx.slamWave)
                 EffectManager.SpawnEffect(JohnPorkVfx.slamWave, new EffectData { origin = point, scale = 2.5f }, transmit: true);
@@ -116,7 +116,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
             base.AuthorityModifyOverlapAttack(overlapAttack);
             if (IsFinisher)
             {
-                Vector3 fwd = base.characterDirection.forward;
+                Vector3 fwd = characterDirection.forward;
                 // Flatten the facing so the launch is horizontal plus a fixed 300 upward. With a
                 // force of 1000 the push is 1000 forward and 300 up.
                 fwd.y = 0f;

@@ -44,7 +44,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
             if (!isAuthority) return;
 
             Ray aim = GetAimRay();
-            FireProjectileInfo info = new FireProjectileInfo
+            ProjectileManager.instance.FireProjectile(new FireProjectileInfo
             {
                 projectilePrefab = JohnPorkAssets.stickyPhoneProjectile,
                 position = aim.origin,
@@ -54,8 +54,7 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
                 force = 0f,
                 crit = false,
                 speedOverride = JohnPorkConfig.forwardThrowSpeed.Value
-            };
-            ProjectileManager.instance.FireProjectile(info);
+            });
         }
 
         public override void OnExit()

@@ -40,9 +40,7 @@ namespace JohnPorkMod.Modules
 				description += " (restart required)";
 			}
 
-			ConfigEntry<T> entry = MyConfig.Bind<T>(section, name, defaultValue, description);
-
-			return entry;
+			return MyConfig.Bind<T>(section, name, defaultValue, description);
 		}
 
 		public static ConfigEntry<float> BindAndOptionsSlider(string section, string name, float defaultValue, string description, float min = 0f, float max = 20f, bool restartRequired = false)
