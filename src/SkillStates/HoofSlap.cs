@@ -72,8 +72,8 @@ namespace JohnPorkMod.Survivors.JohnPork.SkillStates
             characterDirection.forward = GetAimRay().direction;
 
             // The attack may be null; where it exists, every hit also applies one Ringing.
-            if (OverlapAttack != null)
-                DamageAPI.AddModdedDamageType(OverlapAttack, Ringing.applyOne);
+            if (overlapAttack != null)
+                DamageAPI.AddModdedDamageType(overlapAttack, Ringing.applyOne);
         }
 
         // Drives the hitbox parameter from the normalized swing time.

@@ -18,7 +18,7 @@ public partial class BasicMeleeAttack : BaseState
 
     protected float duration;
     protected Animator animator;
-    protected RoR2.OverlapAttack OverlapAttack;
+    protected OverlapAttack overlapAttack;
     private bool swung;
     private float hitPauseTimer;
 
@@ -30,18 +30,18 @@ public partial class BasicMeleeAttack : BaseState
         PlayAnimation();
         var hitBoxGroup = FindHitBoxGroup(hitBoxGroupName);
         if (!hitBoxGroup) return;
-        OverlapAttack = new RoR2.OverlapAttack
+        overlapAttack = new OverlapAttack
         {
             attacker = gameObject, inflictor = gameObject, teamIndex = GetTeam(), damage = damageCoefficient * damageStat,
             procCoefficient = procCoefficient, hitBoxGroup = hitBoxGroup, isCrit = RollCrit(), hitEffectPrefab = hitEffectPrefab,
             forceVector = forceVector, pushAwayForce = pushAwayForce, damageType = damageType,
             impactSound = impactSound ? impactSound.index : NetworkSoundEventIndex.Invalid,
         };
-        AuthorityModifyOverlapAttack(OverlapAttack);
+        AuthorityModifyOverlapAttack(overlapAttack);
     }
 
     public virtual void PlayAnimation() { }
-    public virtual void AuthorityModifyOverlapAttack(RoR2.OverlapAttack overlapAttack) { }
+    public virtual void AuthorityModifyOverlapAttack(OverlapAttack overlapAttack) { }
 
     /// <summary>A landed hit: the swing pauses, and a body in the air hops.</summary>
     public virtual void OnMeleeHitAuthority()
@@ -81,7 +81,7 @@ public partial class BasicMeleeAttack : BaseState
                 swung = true;
                 BeginMeleeAttackEffect();
             }
-            if (OverlapAttack != null && OverlapAttack.Fire()) OnMeleeHitAuthority();
+            if (overlapAttack != null && overlapAttack.Fire()) OnMeleeHitAuthority();
         }
         if (fixedAge >= duration) outer.SetNextStateToMain();
     }
