@@ -99,17 +99,17 @@ namespace JohnPorkMod.Modules
         }
 
         /// <summary>The machine that death and hurt states run on.</summary>
-        public static void AddMainEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initalStateType)
+        public static void AddMainEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initialStateType)
         {
-            EntityStateMachine esm = AddStateMachine(bodyPrefab, machineName, mainStateType, initalStateType);
+            EntityStateMachine esm = AddStateMachine(bodyPrefab, machineName, mainStateType, initialStateType);
             bodyPrefab.GetComponent<CharacterDeathBehavior>().deathStateMachine = esm;
             bodyPrefab.GetComponent<SetStateOnHurt>().targetStateMachine = esm;
         }
 
         /// <summary>Null types mean Idle; idled on hurt and death when asked.</summary>
-        public static void AddEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initalStateType, bool addToHurt, bool addToDeath)
+        public static void AddEntityStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initialStateType, bool addToHurt, bool addToDeath)
         {
-            EntityStateMachine esm = AddStateMachine(bodyPrefab, machineName, mainStateType, initalStateType);
+            EntityStateMachine esm = AddStateMachine(bodyPrefab, machineName, mainStateType, initialStateType);
             if (addToHurt)
             {
                 SetStateOnHurt setStateOnHurt = bodyPrefab.GetComponent<SetStateOnHurt>();
@@ -122,12 +122,12 @@ namespace JohnPorkMod.Modules
             }
         }
 
-        private static EntityStateMachine AddStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initalStateType)
+        private static EntityStateMachine AddStateMachine(GameObject bodyPrefab, string machineName, Type mainStateType, Type initialStateType)
         {
             EntityStateMachine esm = bodyPrefab.AddComponent<EntityStateMachine>();
             esm.customName = machineName;
             esm.mainStateType = new SerializableEntityStateType(mainStateType ?? typeof(Idle));
-            esm.initialStateType = new SerializableEntityStateType(initalStateType ?? typeof(Idle));
+            esm.initialStateType = new SerializableEntityStateType(initialStateType ?? typeof(Idle));
             NetworkStateMachine nsm = bodyPrefab.GetComponent<NetworkStateMachine>();
             nsm.stateMachines = nsm.stateMachines.Append(esm).ToArray();
             return esm;
